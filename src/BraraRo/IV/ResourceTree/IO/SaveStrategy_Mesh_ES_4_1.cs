@@ -1,0 +1,69 @@
+using System.IO;
+
+using UnityEngine;
+
+using System;
+
+using BraraRo.IV.Common;
+using BraraRo.IV.ResourceTree;
+using BraraRo.IV.ResourceTree.IO;
+
+
+
+namespace BraraRo.IV.ResourceTree.IO
+{
+    public class SaveStrategy_Mesh_ES_4_1 : SaveStrategy_ES<MeshResource>
+    {
+        public SaveStrategy_Mesh_ES_4_1(Uri uri) : base(uri)
+        {
+
+        }
+
+        public override void Save(MeshResource resource, ContainerNode root)
+        {
+            string loadFilePath = Uri.UnescapeDataString(uri.AbsolutePath);
+            using (var writer = ES2Writer.Create(loadFilePath))
+            {
+                WriteHeader(writer, "mes", 1);
+                writer.Write(resource.Mesh, new EasySaveLoadMesh());
+
+                int blendShapeCount = resource.Mesh.blendShapeCount;
+                writer.Write(blendShapeCount);
+                int vertCount = resource.Mesh.vertexCount;
+                for (int shapeIndex = 0; shapeIndex < blendShapeCount; shapeIndex++)
+                {
+                    int frameCount = resource.Mesh.GetBlendShapeFrameCount(shapeIndex);
+                    writer.Write(frameCount);
+                    string shapeName = resource.Mesh.GetBlendShapeName(shapeIndex);
+                    writer.Write(shapeName);
+                    for (int frameIndex = 0; frameIndex < frameCount; frameIndex++)
+                    {
+                        float w = resource.Mesh.GetBlendShapeFrameWeight(shapeIndex, frameIndex);
+                        writer.Write(w);
+                        Vector3[] deltaVertices = new Vector3[vertCount];
+                        Vector3[] deltaNormals = new Vector3[vertCount];
+                        Vector3[] deltaTangents = new Vector3[vertCount];
+                        resource.Mesh.GetBlendShapeFrameVertices(shapeIndex, frameIndex, deltaVertices, deltaNormals, deltaTangents);
+                        writer.Write(deltaVertices);
+                        writer.Write(deltaNormals);
+                        writer.Write(deltaTangents);
+                    }
+
+                }
+                writer.Save();
+            }
+            resource.Info = new ResourceInfo() {
+                state = ResourceState.Available,
+                typeName = "MES",
+                version = 1,
+                localUri = uri
+    };
+            Saved();
+        }
+
+        public readonly static Predicate<IResourceNode> Match = (resource) =>
+        {
+            return resource is MeshResource && resource.Uri.GetComponents(UriComponents.Scheme, UriFormat.Unescaped) == Uri.UriSchemeFile;
+        };
+    }
+}

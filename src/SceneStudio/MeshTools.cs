@@ -1,0 +1,46 @@
+using UnityEngine;
+using System.Linq;
+
+namespace SceneStudio
+{
+    public class MeshTools : MonoBehaviour
+    {
+        /// <summary>
+        /// Scales targets so its MeshCollider bounds fit within size, keeping proportions, and
+        /// moves the bounds' center to position.
+        /// </summary>
+        public static void MoveMesh(Transform targets, Vector3 position, Vector3 size)
+        {
+            float maxX = 0, maxY = 0, maxZ = 0, minX = 0, minY = 0, minZ = 0;
+            var mc = targets.GetComponentsInChildren<MeshCollider>().Select(o => o.bounds);
+
+            // A zero accumulator is treated as unset, so a bound equal to 0 can be overwritten by
+            // a later collider. With no colliders all bounds stay 0 and k becomes 0.
+            foreach (var c in mc)
+            {
+                maxX = maxX == 0 ? c.max.x : Mathf.Max(maxX, c.max.x);
+                maxY = maxY == 0 ? c.max.y : Mathf.Max(maxY, c.max.y);
+                maxZ = maxZ == 0 ? c.max.z : Mathf.Max(maxZ, c.max.z);
+                minX = minX == 0 ? c.min.x : Mathf.Min(minX, c.min.x);
+                minY = minY == 0 ? c.min.y : Mathf.Min(minY, c.min.y);
+                minZ = minZ == 0 ? c.min.z : Mathf.Min(minZ, c.min.z);
+            }
+
+            Vector3 center = new Vector3(maxX + minX, maxY + minY, maxZ + minZ) / 2;
+            Vector3 tmpsize = new Vector3(maxX - minX, maxY - minY, maxZ - minZ) / 2;
+
+            var k1 = (tmpsize * 2).x / size.x;
+            var k2 = (tmpsize * 2).y / size.y;
+            var k3 = (tmpsize * 2).z / size.z;
+
+            // The largest axis ratio wins so every axis fits. Example: bounds 4x2x2 into size
+            // 2x2x2 gives k = 2, halving the scale.
+            float k = Mathf.Max(k1, k2, k3);
+
+            targets.localScale = targets.localScale / k;
+            // Sets position to position - (center - oldPosition) / k, so the center, shrunk toward
+            // the pivot by k, lands on position.
+            targets.position -= (center - targets.position) / k + targets.position - position;
+        }
+    }
+}

@@ -44,6 +44,7 @@ public class BrowserApplicationInitState : FSMStateBase
         // raised during camera set-up is not missed.
         VuforiaRuntime.Instance.RegisterVuforiaInitErrorCallback(vuforiaInitErrorCallback);
         target.SendMsg(new MessageBase(MsgID.app_init_camera));
+        target.SendMsg(new MessageBase((ushort)GlobalDefine.Data_init));
     }
 
     /// <summary>

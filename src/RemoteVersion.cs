@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using ObdaZa;
 
 public class RemoteVersion
 {
@@ -34,7 +35,7 @@ public class RemoteVersion
             file.state = ResState.ResState_UseRemote;
             file.url = new Uri(new Uri(remotInfo.urlbase + "/"), path).AbsoluteUri;
             string baseDir;
-            if (file.compressType != CompressType.None)
+            if (file.compressType != ZipType.None)
             {
                 baseDir = ObdaZa.Config.packetidToTempPath(remotInfo.packetid);
             }

@@ -143,6 +143,9 @@ namespace ObdaZa
             return true;
         }
         
+        // Codes of the native getNetworkType: 0 no network, 1 Wi-Fi, 2 mobile, 3 other.
+        public const int NOT_NETWORK_REACHABLE = 0, ONLY_WIFI = 1;
+
         public static int getNetState() {
             return AndroidHelper.GetNetState();
         }

@@ -145,6 +145,12 @@ namespace ObdaZa
         {
             Debug.Log("text = " + text);
             WebConfig config = JsonMapper.ToObject<WebConfig>(text);
+            // The addresses are statics of WebConfig's nested request classes: set those named in the file.
+            JsonData jd = JsonMapper.ToObject(text);
+            foreach (Type t in typeof(WebConfig).GetNestedTypes())
+            {
+                if (((IDictionary) jd).Contains(t.Name)) JsonMapper.ToObject(jd[t.Name].ToJson(), t);
+            }
         }
 
         public static void loadErrorStrConfigJSON(string text)

@@ -7,7 +7,7 @@ namespace ObdaZa
     /// Root message manager as a MonoBehaviour: it receives context and object messages and
     /// forwards each payload to the subsystem manager matching its message ID.
     /// </summary>
-    public class MessageCenter : MsgManagerMono
+    public partial class MessageCenter : MsgManagerMono
     {
         private static MessageCenter g_this;
 

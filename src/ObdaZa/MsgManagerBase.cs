@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.Runtime.Remoting.Messaging;
+using System.Threading.Tasks;
 using UnityEngine;
 
 namespace ObdaZa
@@ -165,13 +165,13 @@ namespace ObdaZa
                 MessageException me = null;
                 try
                 {
-                    // Async listeners run through the delegate BeginInvoke, and their failures
+                    // Async listeners run on a worker task, and their failures
                     // arrive in AsyncHandleMsgCallBack rather than in this catch, so the loop
                     // continues regardless.
                     if (msg.isAsync)
                     {
                         MessageDelegate<MessageBase> mdele = new MessageDelegate<MessageBase>(tmp.listener.HandleMessage);
-                        mdele.BeginInvoke(msg, AsyncHandleMsgCallBack, msg);
+                        Task.Run(() => AsyncHandleMsgCallBack(mdele, msg));
 
                     }
                     else
@@ -263,12 +263,9 @@ namespace ObdaZa
         /// message is marked ignore; otherwise the message callback receives the result, so the
         /// callback never fires on a reported failure.
         /// </summary>
-        private void AsyncHandleMsgCallBack(IAsyncResult asyncResult)
+        private void AsyncHandleMsgCallBack(MessageDelegate<MessageBase> handle, MessageBase msg)
         {
-            AsyncResult ar = (AsyncResult)asyncResult;
-            MessageDelegate<MessageBase> handle = (MessageDelegate<MessageBase>)ar.AsyncDelegate;
-            bool result = handle.EndInvoke(asyncResult);
-            MessageBase msg = (MessageBase)asyncResult.AsyncState;
+            bool result = handle(msg);
             if (!result && msg.errorPriority != ErrorPriority.ignore)
             {
                 MessageException me = new MessageException();

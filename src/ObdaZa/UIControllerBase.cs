@@ -6,7 +6,7 @@ namespace ObdaZa
     {
         public ushort[] msgids;
 
-        private void Awake()
+        protected virtual void Awake()
         {
         }
 

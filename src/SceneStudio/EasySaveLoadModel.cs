@@ -90,10 +90,10 @@ namespace SceneStudio {
                     // top level of the scene.
                     item.Key.SetParent(lists.Find(o => o.GetComponent<ObjectData>().ID == item.Value.id), false);
                 }
-                // Root entries were given index 0, so every top-level loaded object is inserted at
-                // the front in turn. Objects with a parent get the index they had under that
+                // Root entries are moved to the end in turn, which keeps their saved top-level
+                // order. Objects with a parent get the index they had under that
                 // parent when saved.
-                item.Key.SetSiblingIndex(item.Value.index);
+                item.Key.SetSiblingIndex(item.Value.id != "root" ? item.Value.index : item.Key.parent.childCount - 1);
             }
 
         }
@@ -433,7 +433,7 @@ namespace SceneStudio {
 
                             // The material slots are written as table IDs in slot order. Load_7
                             // turns them back into materials through its own ID-to-material map.
-                            writer.Write((from o in sharedMaterials select dictionary_materials[o]).ToArray());
+                            writer.Write((from o in sharedMaterials select o == null ? 0 : dictionary_materials[o]).ToArray());
                         }
 
 
@@ -486,7 +486,7 @@ namespace SceneStudio {
                         Material[] sharedMaterials = skinnedMeshRenderer.sharedMaterials != null ? skinnedMeshRenderer.sharedMaterials : skinnedMeshRenderer.materials;
                         // These material IDs for the skinned renderer are written last in its
                         // record.
-                        writer.Write((from o in sharedMaterials select dictionary_materials[o]).ToArray());
+                        writer.Write((from o in sharedMaterials select o == null ? 0 : dictionary_materials[o]).ToArray());
                     });
                 }
 
@@ -1433,10 +1433,10 @@ namespace SceneStudio {
 
                             if (reader.Read<bool>()) {
                                 MeshRenderer meshRenderer = dictionary_goID[item_id].AddComponent<MeshRenderer>();
-                                // Every slot ID must be in the table. A missing one makes the
-                                // dictionary lookup throw. A shared material goes through
+                                // A slot ID missing from the table (an empty slot, saved as 0)
+                                // gives a null material. A shared material goes through
                                 // UpdataMaterialBlend once for each renderer that uses it.
-                                Material[] materials_temp= (from o in reader.ReadArray<int>().ToList() select dictionary_material[o]).ToArray();
+                                Material[] materials_temp= (from o in reader.ReadArray<int>().ToList() select dictionary_material.ContainsKey(o) ? dictionary_material[o] : null).ToArray();
                                 for (int j = 0; j < materials_temp.Length; j++) {
                                     MaterialHelper.UpdataMaterialBlend(materials_temp[j]);
                                 }
@@ -1490,7 +1490,7 @@ namespace SceneStudio {
                             skinnedMeshRenderer.updateWhenOffscreen = reader.Read<bool>();
 
                             // The skinned renderer's slots resolve through the same shared map.
-                            Material[] materials= (from o in reader.ReadArray<int>().ToList() select dictionary_material[o]).ToArray();
+                            Material[] materials= (from o in reader.ReadArray<int>().ToList() select dictionary_material.ContainsKey(o) ? dictionary_material[o] : null).ToArray();
                             for (int j = 0; j < materials.Length; j++) {
                                 MaterialHelper.UpdataMaterialBlend(materials[j]);
                             }

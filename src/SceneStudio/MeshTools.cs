@@ -11,19 +11,18 @@ namespace SceneStudio
         /// </summary>
         public static void MoveMesh(Transform targets, Vector3 position, Vector3 size)
         {
-            float maxX = 0, maxY = 0, maxZ = 0, minX = 0, minY = 0, minZ = 0;
+            float maxX = float.MinValue, maxY = float.MinValue, maxZ = float.MinValue, minX = float.MaxValue, minY = float.MaxValue, minZ = float.MaxValue;
             var mc = targets.GetComponentsInChildren<MeshCollider>().Select(o => o.bounds);
-
-            // A zero accumulator is treated as unset, so a bound equal to 0 can be overwritten by
-            // a later collider. With no colliders all bounds stay 0 and k becomes 0.
+            // With no colliders there are no bounds to fit, and the object is left as it is.
+            if (!mc.Any()) return;
             foreach (var c in mc)
             {
-                maxX = maxX == 0 ? c.max.x : Mathf.Max(maxX, c.max.x);
-                maxY = maxY == 0 ? c.max.y : Mathf.Max(maxY, c.max.y);
-                maxZ = maxZ == 0 ? c.max.z : Mathf.Max(maxZ, c.max.z);
-                minX = minX == 0 ? c.min.x : Mathf.Min(minX, c.min.x);
-                minY = minY == 0 ? c.min.y : Mathf.Min(minY, c.min.y);
-                minZ = minZ == 0 ? c.min.z : Mathf.Min(minZ, c.min.z);
+                maxX = Mathf.Max(maxX, c.max.x);
+                maxY = Mathf.Max(maxY, c.max.y);
+                maxZ = Mathf.Max(maxZ, c.max.z);
+                minX = Mathf.Min(minX, c.min.x);
+                minY = Mathf.Min(minY, c.min.y);
+                minZ = Mathf.Min(minZ, c.min.z);
             }
 
             Vector3 center = new Vector3(maxX + minX, maxY + minY, maxZ + minZ) / 2;

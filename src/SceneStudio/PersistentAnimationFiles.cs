@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System;
 using UnityEngine;
 using System.IO;
+using BraraRo.IV;
 namespace SceneStudio
 {
     /// <summary>

@@ -93,9 +93,8 @@ namespace SubScene
 
                 //free the memory
                 GC.Collect();
-
-                items.EndUpdate();
             }
+            items.EndUpdate();
             coverSprite = null;
             GC.Collect();
             Debug.Log("Custom tile view data loaded!");

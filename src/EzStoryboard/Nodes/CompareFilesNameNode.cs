@@ -29,6 +29,7 @@ namespace EzStoryboard.Nodes {
 		
 		[NodeMember("Do", true)]
 		public void Do() {
+			r.GenericValue=false;
 			// Lists only the top folder, with no subfolders. A folder that is missing throws here.
 			string[] paths=Directory.GetFiles(path);
 			foreach(string p in paths) {

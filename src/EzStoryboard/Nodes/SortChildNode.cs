@@ -98,7 +98,8 @@ namespace EzStoryboard.Nodes
         public int GetSpellByOneChar(char onechar)
         {
             var t = onechar.ToString();
-            byte[] array = System.Text.Encoding.Default.GetBytes(t);
+            System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance);
+            byte[] array = System.Text.Encoding.GetEncoding("GB2312").GetBytes(t);
 
             // A character that encodes to more than one byte takes this branch, and only its first
             // two bytes are used.

@@ -103,9 +103,8 @@ namespace BraraRo.IV.ResourceTree
                     // new load.
                     loadStrategy.OnLoaded += () => {
                         loadStrategy = null;
-                        // Raw data is dropped once the clip is built; use the persistData overload
-                        // to keep it.
-                        clipdata.Clear();
+                        // Raw data is kept so the resource can be saved again; the persistData
+                        // overload can drop it.
                         Loaded();
                     };
                     loadStrategy.Load(this, root);

@@ -20,9 +20,8 @@ namespace BraraRo.IV.ResourceTree
         {
             get
             {
-                // Always false, so Load never skips on already-loaded, and Save always returns at
-                // its first check.
-                return false;
+                // Loaded means data is held.
+                return data != null;
             }
         }
 

@@ -1,8 +1,6 @@
 using BraraRo.IV.Common;
 using BraraRo.IV.ResourceTree.IO;
 using BraraRo.IV.RuntimeData;
-using BraraRo.IV.UI;
-using BraraRo.IV.UI.RuntimePlayer;
 using System;
 using UnityEngine;
 

@@ -46,13 +46,13 @@ namespace BraraRo.IV.RuntimeData
                     }
                     if (!bundleAnimation.isPlaying)
                     {
-                        bundleAnimation.clip.SampleAnimation(gameObject, durationTime * speed);//采样录制
+                        bundleAnimation.clip.SampleAnimation(bundleAnimation.gameObject, durationTime * speed);//采样录制
                     }
                 }
                 else if (currentTime > delayTime + durationTime)
                 {
                     bundleAnimation.Stop();
-                    bundleAnimation.clip.SampleAnimation(gameObject, durationTime * speed);//采样录制
+                    bundleAnimation.clip.SampleAnimation(bundleAnimation.gameObject, durationTime * speed);//采样录制
                     if (callback != null)
                     {
                         callback();
@@ -94,15 +94,15 @@ namespace BraraRo.IV.RuntimeData
                 // After the loop the clip is taken from the last state enumerated.
                 bundleAnimation.clip = state.clip;
             }
-            AnimationState myState = bundleAnimation[bundleAnimation.clip.name];
-            myState.time = startTime;
-            myState.speed = speed;
             if (bundleAnimation.clip == null)
             {
                 Debug.LogError("No AnimationClip founded on Animation");
                 Destroy(gameObject);
                 return;
             }
+            AnimationState myState = bundleAnimation[bundleAnimation.clip.name];
+            myState.time = startTime;
+            myState.speed = speed;
             // A zero speed with a start time before the clip's end is rejected, and the player is
             // destroyed.
             if (startTime < bundleAnimation.clip.length && speed == 0)

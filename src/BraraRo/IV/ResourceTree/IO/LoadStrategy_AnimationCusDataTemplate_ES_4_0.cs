@@ -53,7 +53,7 @@ namespace BraraRo.IV.ResourceTree.IO
         /// </summary>
         static public Predicate<IResourceNode> Match = delegate (IResourceNode resource)
         {
-            return resource is AnimationCustomDataTemplateResource && resource.Uri.GetComponents(UriComponents.SchemeAndServer, UriFormat.Unescaped) == "file";
+            return resource is AnimationCustomDataTemplateResource && resource.Uri.GetComponents(UriComponents.Scheme, UriFormat.Unescaped) == "file";
         };
     }
 }

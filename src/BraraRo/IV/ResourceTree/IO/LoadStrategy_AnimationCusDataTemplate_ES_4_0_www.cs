@@ -41,8 +41,8 @@ namespace BraraRo.IV.ResourceTree.IO
         {
             // Remote animation templates match when the URI is "http" or "jar".
             return resource is AnimationCustomDataTemplateResource
-            && (resource.Uri.GetComponents(UriComponents.SchemeAndServer, UriFormat.Unescaped) == "http"
-            || resource.Uri.GetComponents(UriComponents.SchemeAndServer, UriFormat.Unescaped) == "jar");
+            && (resource.Uri.GetComponents(UriComponents.Scheme, UriFormat.Unescaped) == "http"
+            || resource.Uri.GetComponents(UriComponents.Scheme, UriFormat.Unescaped) == "jar");
         };
     }
 }

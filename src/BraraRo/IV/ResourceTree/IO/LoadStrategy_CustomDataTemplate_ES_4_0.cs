@@ -39,7 +39,7 @@ namespace BraraRo.IV.ResourceTree.IO
 
                 // Field kinds other than Primary and Enum are read but not added. Their bytes are
                 // still consumed, as long as they carry no extra payload.
-                if (customFieldType == CustomFieldType.Primary)
+                if (customFieldType == CustomFieldType.Common)
                 {
                     var newDefine = CustomDataTypeHelper.GetCustomFieldTemplate(defineType);
                     newDefine.Description = defineDescription;
@@ -49,7 +49,7 @@ namespace BraraRo.IV.ResourceTree.IO
                 }
                 else if (customFieldType == CustomFieldType.Enum)
                 {
-                    var newDefine = CustomDataTypeHelper.GetCustomFieldTemplate(defineType);
+                    var newDefine = (ICustomFieldTemplate)Activator.CreateInstance(typeof(EnumFieldTemplate<>).MakeGenericType(CustomDataTypeHelper.GetCustomField(defineType).Type), string.Empty, string.Empty, CustomDataTypeHelper.GetCustomField(defineType).Value);
                     newDefine.Description = defineDescription;
                     newDefine.Define.Name = defineName;
                     newDefine.Define.Value = defineValue;

@@ -40,8 +40,8 @@ namespace BraraRo.IV.ResourceTree.IO
         {
             // Remote object templates match when the URI is "http" or "jar".
             return resource is ObjectCustomDataTemplateResource
-            && (resource.Uri.GetComponents(UriComponents.SchemeAndServer, UriFormat.Unescaped) == "http"
-            || resource.Uri.GetComponents(UriComponents.SchemeAndServer, UriFormat.Unescaped) == "jar");
+            && (resource.Uri.GetComponents(UriComponents.Scheme, UriFormat.Unescaped) == "http"
+            || resource.Uri.GetComponents(UriComponents.Scheme, UriFormat.Unescaped) == "jar");
         };
     }
 }

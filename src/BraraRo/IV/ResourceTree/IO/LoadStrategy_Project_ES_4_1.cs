@@ -81,12 +81,12 @@ namespace BraraRo.IV.ResourceTree.IO
                         {
                             containerNode = resource.Resources;
                         }
-                        else
+                        containerNode.Guid = new Guid(reader.Read<string>());
+                        containerNode.Name = reader.Read<string>();
+                        if (inode != null)
                         {
                             (inode as ContainerNode).Nodes.Add(containerNode);
                         }
-                        containerNode.Guid = new Guid(reader.Read<string>());
-                        containerNode.Name = reader.Read<string>();
                         int count = reader.Read<int>();
                         for (int i = 0; i < count; i++)
                         {
@@ -134,6 +134,11 @@ namespace BraraRo.IV.ResourceTree.IO
                             resource.ProjectData.CustomDataList.Add(customData);
                         }
                     });
+                }
+                else if (res != null)
+                {
+                    customData.Template = res.CustomDataTemplate;
+                    resource.ProjectData.CustomDataList.Add(customData);
                 }
             }
         }

@@ -17,7 +17,7 @@ namespace BraraRo.IV.ResourceTree.IO
         /// Selects this loader only for scene resources whose scheme-and-server part is exactly
         /// "file", which means a local path with no host.
         /// </summary>
-        public static Predicate<IResourceNode> Match = resource => resource is SceneResource && resource.Uri.GetComponents(UriComponents.SchemeAndServer, UriFormat.SafeUnescaped) == "file";
+        public static Predicate<IResourceNode> Match = resource => resource is SceneResource && resource.Uri.GetComponents(UriComponents.Scheme, UriFormat.SafeUnescaped) == "file";
 
         protected int counter = 0;
         protected bool finish = false;
@@ -447,7 +447,7 @@ namespace BraraRo.IV.ResourceTree.IO
                 {
                     var value_type = reader.Read<string>();
                     var fieldName = reader.Read<string>();
-                    var value = ReadUntypedValue(reader, value_type, root, null);
+                    var value = ReadUntypedValue(reader, value_type, root, resource.SceneData.Root);
                     var field = CustomDataTypeHelper.GetCustomField(value_type);
                     field.Name = fieldName;
                     field.Value = value;

@@ -18,8 +18,8 @@ namespace BraraRo.IV.ResourceTree.IO
         /// this type to use it.
         /// </summary>
         public new static Predicate<IResourceNode> Match = resource => resource is SceneResource
-        && (resource.Uri.GetComponents(UriComponents.SchemeAndServer, UriFormat.SafeUnescaped) == "http"
-        || resource.Uri.GetComponents(UriComponents.SchemeAndServer, UriFormat.SafeUnescaped) == "jar");
+        && (resource.Uri.GetComponents(UriComponents.Scheme, UriFormat.SafeUnescaped) == "http"
+        || resource.Uri.GetComponents(UriComponents.Scheme, UriFormat.SafeUnescaped) == "jar");
 
         public LoadStrategy_Scene_ES_4_0_www(Uri uri) : base(uri)
         {

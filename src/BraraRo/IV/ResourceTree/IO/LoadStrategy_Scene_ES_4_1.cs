@@ -464,7 +464,7 @@ namespace BraraRo.IV.ResourceTree.IO
                 {
                     string type = reader.Read<string>();
                     string fieldName = reader.Read<String>();
-                    object value = ReadUntypedValue(reader, type, root, null);
+                    object value = ReadUntypedValue(reader, type, root, resource.SceneData.Root);
 
                     ICustomField field = CustomDataTypeHelper.GetCustomField(type);
                     field.Name = fieldName;

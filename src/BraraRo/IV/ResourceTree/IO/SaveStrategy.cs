@@ -4,7 +4,6 @@ using UnityEngine;
 
 namespace BraraRo.IV.ResourceTree.IO
 {
-    using InteractData;
 
     public abstract class SaveStrategy<T> : ISaveStrategy<T> where T : IResourceNode
     {

@@ -44,7 +44,7 @@ namespace BraraRo.IV.ResourceTree.IO
 
         static public Predicate<IResourceNode> Match = delegate (IResourceNode resource)
         {
-            return resource is ObjectCustomDataTemplateResource && resource.Uri.GetComponents(UriComponents.SchemeAndServer, UriFormat.Unescaped) == "file";
+            return resource is ObjectCustomDataTemplateResource && resource.Uri.GetComponents(UriComponents.Scheme, UriFormat.Unescaped) == "file";
         };
     }
 }

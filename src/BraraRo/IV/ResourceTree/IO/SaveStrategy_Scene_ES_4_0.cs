@@ -1,11 +1,8 @@
-using BraraRo.IV.Animation;
 using BraraRo.IV.Common;
 using BraraRo.IV.RuntimeData;
 using UnityEngine;
-using UnityEngine.Video;
 using System;
 using System.Linq;
-using BraraRo.IV.Common.Extensions;
 
 namespace BraraRo.IV.ResourceTree.IO
 {

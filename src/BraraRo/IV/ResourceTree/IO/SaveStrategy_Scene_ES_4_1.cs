@@ -467,7 +467,7 @@ namespace BraraRo.IV.ResourceTree.IO
         /// </summary>
         static public Predicate<IResourceNode> Match = delegate (IResourceNode resource)
         {
-            return resource is SceneResource && resource.Uri.GetComponents(UriComponents.SchemeAndServer, UriFormat.Unescaped) == "file";
+            return resource is SceneResource && resource.Uri.GetComponents(UriComponents.Scheme, UriFormat.Unescaped) == "file";
         };
     }
 }

@@ -1,0 +1,167 @@
+// Stand-in of the app's servers on 127.0.0.1: a CDN serving a folder (with HTTP Range), the app API's
+// two list calls answered from <root>/api/apps.json, and the three WeChat OAuth calls (a sign-in stand-in).
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Text;
+using System.Threading;
+using Newtonsoft.Json.Linq;
+
+namespace Server
+{
+    public class StubServer : IDisposable
+    {
+        readonly HttpListener listener = new HttpListener();
+        public string Root { get; }
+        public int Port { get; }
+        public bool Running => listener.IsListening;
+
+        public StubServer(string root, int port)
+        {
+            Root = Path.GetFullPath(root);
+            Port = port;
+            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+        }
+
+        public void Start()
+        {
+            listener.Start();
+            new Thread(Loop) { IsBackground = true, Name = "StubServer" }.Start();
+        }
+
+        public void Stop() { if (listener.IsListening) listener.Stop(); }
+        public void Dispose() { Stop(); listener.Close(); }
+
+        void Loop()
+        {
+            while (listener.IsListening)
+            {
+                HttpListenerContext ctx;
+                try { ctx = listener.GetContext(); } catch { return; }
+                ThreadPool.QueueUserWorkItem(_ => Handle(ctx));
+            }
+        }
+
+        void Handle(HttpListenerContext ctx)
+        {
+            var res = ctx.Response;
+            try
+            {
+                string path = Uri.UnescapeDataString(ctx.Request.Url.AbsolutePath).TrimStart('/');
+                string body = new StreamReader(ctx.Request.InputStream, Encoding.UTF8).ReadToEnd();
+                if (path == "api/weixin/allUserApp" || path == "api/weixin/free") Json(res, AppList(path, body));
+                else if (path.StartsWith("sns/")) Json(res, WeChat(path, ctx.Request.QueryString));
+                else ServeFile(ctx, Path.GetFullPath(Path.Combine(Root, path)));
+            }
+            catch (Exception e)
+            {
+                res.StatusCode = 500;
+                Write(res, Encoding.UTF8.GetBytes(e.Message));
+            }
+            finally { try { res.Close(); } catch { } }
+        }
+
+        // The two list calls: a WeChat user's paid apps (by mid and union_id) and the free apps (by mid).
+        JObject AppList(string path, string body)
+        {
+            var req = string.IsNullOrEmpty(body) ? new JObject() : JObject.Parse(body);
+            string file = Path.Combine(Root, "api", "apps.json");
+            var data = File.Exists(file) ? JObject.Parse(File.ReadAllText(file)) : new JObject();
+            string mid = (string)req["mid"] ?? "";
+            JArray list;
+            if (path.EndsWith("free")) list = data["free"]?[mid] as JArray ?? new JArray();
+            else
+            {
+                string union = (string)req["union_id"] ?? "";
+                list = new JArray((data["users"]?[union] as JArray ?? new JArray()).Where(a => (string)a["mid"] == mid));
+            }
+            return new JObject { ["code"] = 0, ["data"] = list };
+        }
+
+        // WeChat OAuth: access_token by code, refresh_token, userinfo. Answers are made from what is sent.
+        JObject WeChat(string path, System.Collections.Specialized.NameValueCollection q)
+        {
+            if (path == "sns/oauth2/access_token")
+            {
+                string code = q["code"];
+                if (string.IsNullOrEmpty(code) || string.IsNullOrEmpty(q["appid"]))
+                    return new JObject { ["errcode"] = 40029, ["errmsg"] = "invalid code" };
+                return Token(code);
+            }
+            if (path == "sns/oauth2/refresh_token")
+            {
+                string rt = q["refresh_token"];
+                if (string.IsNullOrEmpty(rt) || !rt.StartsWith("rt-"))
+                    return new JObject { ["errcode"] = 40030, ["errmsg"] = "invalid refresh_token" };
+                var t = Token(rt.Substring(3));
+                t["expires_in"] = 7200;
+                t["scope"] = "snsapi_userinfo";
+                return t;
+            }
+            if (path == "sns/userinfo")
+            {
+                string at = q["access_token"], openid = q["openid"];
+                if (string.IsNullOrEmpty(at) || !at.StartsWith("at-") || "openid-" + at.Substring(3) != openid)
+                    return new JObject { ["errcode"] = 40014, ["errmsg"] = "invalid access_token" };
+                string code = at.Substring(3);
+                return new JObject
+                {
+                    ["openid"] = openid, ["unionid"] = "union-" + code, ["nickname"] = "user-" + code,
+                    ["sex"] = 1, ["province"] = "", ["city"] = "", ["country"] = "CN",
+                    ["headimgurl"] = "http://127.0.0.1:" + Port + "/config/appicon.png", ["privilege"] = new JArray("chinaunicom")
+                };
+            }
+            return new JObject { ["errcode"] = 40001, ["errmsg"] = "unknown call " + path };
+        }
+
+        static JObject Token(string code) => new JObject
+        {
+            ["access_token"] = "at-" + code, ["openid"] = "openid-" + code,
+            ["refresh_token"] = "rt-" + code, ["unionid"] = "union-" + code, ["expires_in"] = 7200
+        };
+
+        void ServeFile(HttpListenerContext ctx, string file)
+        {
+            var res = ctx.Response;
+            if (!file.StartsWith(Root) || !File.Exists(file))
+            {
+                res.StatusCode = 404;
+                Write(res, Encoding.UTF8.GetBytes("404 Not Found"));
+                return;
+            }
+            byte[] all = File.ReadAllBytes(file);
+            long from = 0, to = all.Length - 1;
+            string range = ctx.Request.Headers["Range"];
+            res.AddHeader("Accept-Ranges", "bytes");
+            if (!string.IsNullOrEmpty(range) && range.StartsWith("bytes="))
+            {
+                string[] p = range.Substring(6).Split('-');
+                from = long.Parse(p[0]);
+                if (p.Length > 1 && p[1] != "") to = Math.Min(long.Parse(p[1]), all.Length - 1);
+                if (from >= all.Length)
+                {
+                    res.StatusCode = 416;
+                    res.AddHeader("Content-Range", "bytes */" + all.Length);
+                    return;
+                }
+                res.StatusCode = 206;
+                res.AddHeader("Content-Range", "bytes " + from + "-" + to + "/" + all.Length);
+            }
+            if (ctx.Request.HttpMethod == "HEAD") { res.ContentLength64 = to - from + 1; return; }
+            Write(res, all.Skip((int)from).Take((int)(to - from + 1)).ToArray());
+        }
+
+        static void Json(HttpListenerResponse res, JObject o)
+        {
+            res.ContentType = "application/json";
+            Write(res, Encoding.UTF8.GetBytes(o.ToString(Newtonsoft.Json.Formatting.None)));
+        }
+
+        static void Write(HttpListenerResponse res, byte[] data)
+        {
+            res.ContentLength64 = data.Length;
+            res.OutputStream.Write(data, 0, data.Length);
+        }
+    }
+}

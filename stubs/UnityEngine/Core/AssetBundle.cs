@@ -1,0 +1,112 @@
+// Stand-in for Unity's AssetBundle: a folder or zip archive of files; text files are TextAssets, .unity files are scene paths.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public class AssetBundleCreateRequest : AsyncOperation { public AssetBundle assetBundle { get; internal set; } }
+    public class AssetBundleRequest : AsyncOperation
+    {
+        public Object asset => allAssets.FirstOrDefault();
+        public Object[] allAssets { get; internal set; } = new Object[0];
+    }
+
+    public class AssetBundle : Object
+    {
+        readonly Dictionary<string, byte[]> m_files = new Dictionary<string, byte[]>(StringComparer.OrdinalIgnoreCase);
+        readonly Dictionary<string, TextAsset> m_loaded = new Dictionary<string, TextAsset>(StringComparer.OrdinalIgnoreCase);
+        AssetBundle() { }
+
+        public static AssetBundle LoadFromFile(string path)
+        {
+            try
+            {
+                if (Directory.Exists(path))
+                {
+                    var b = new AssetBundle { name = Path.GetFileName(path.TrimEnd('/', '\\')) };
+                    foreach (var f in Directory.GetFiles(path, "*", SearchOption.AllDirectories))
+                        b.m_files[Path.GetRelativePath(path, f).Replace('\\', '/')] = File.ReadAllBytes(f);
+                    return b.Opened();
+                }
+                if (File.Exists(path)) { var b = FromZip(File.ReadAllBytes(path)); if (b != null) b.name = Path.GetFileName(path); return b; }
+            }
+            catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException) { }
+            Debug.LogError("Unable to open archive file: " + path);
+            return null;
+        }
+        public static AssetBundle LoadFromMemory(byte[] binary)
+        {
+            var b = FromZip(binary);
+            if (b == null) Debug.LogError("Failed to decompress data for the AssetBundle 'Memory'.");
+            return b;
+        }
+        static AssetBundle FromZip(byte[] bytes)
+        {
+            if (bytes == null || bytes.Length == 0) return null;
+            try
+            {
+                var b = new AssetBundle { name = "Memory" };
+                using (var zip = new ZipArchive(new MemoryStream(bytes), ZipArchiveMode.Read))
+                    foreach (var e in zip.Entries)
+                    {
+                        if (e.FullName.EndsWith("/")) continue;
+                        using var s = e.Open(); var ms = new MemoryStream(); s.CopyTo(ms);
+                        b.m_files[e.FullName.Replace('\\', '/')] = ms.ToArray();
+                    }
+                return b.Opened();
+            }
+            catch (InvalidDataException) { return null; }
+        }
+        AssetBundle Opened() { foreach (var s in GetAllScenePaths()) SceneManagement.SceneManager.s_bundleScenes.Add(Path.GetFileNameWithoutExtension(s)); return this; }
+
+        public static AssetBundleCreateRequest LoadFromMemoryAsync(byte[] binary)
+        {
+            var r = new AssetBundleCreateRequest { assetBundle = LoadFromMemory(binary) };
+            EngineLoop.Post(r.Complete);
+            return r;
+        }
+
+        static bool IsScene(string k) => k.EndsWith(".unity", StringComparison.OrdinalIgnoreCase);
+        static bool IsText(string k) => TextAsset.Extensions.Contains(Path.GetExtension(k).ToLowerInvariant());
+        public string[] GetAllScenePaths() => m_files.Keys.Where(IsScene).ToArray();
+
+        string Key(string n)
+        {
+            if (n == null) return null;
+            n = n.Replace('\\', '/');
+            return m_files.Keys.FirstOrDefault(k => string.Equals(k, n, StringComparison.OrdinalIgnoreCase))
+                ?? m_files.Keys.FirstOrDefault(k => string.Equals(Path.GetFileName(k), Path.GetFileName(n), StringComparison.OrdinalIgnoreCase))
+                ?? m_files.Keys.FirstOrDefault(k => !IsScene(k) && string.Equals(TextAsset.AssetName(k), n, StringComparison.OrdinalIgnoreCase));
+        }
+        TextAsset Asset(string key)
+        {
+            if (!m_loaded.TryGetValue(key, out var t)) m_loaded[key] = t = new TextAsset(TextAsset.AssetName(key), m_files[key]);
+            return t;
+        }
+
+        public Object LoadAsset(string name) => LoadAsset(name, typeof(Object));
+        public T LoadAsset<T>(string name) where T : Object => LoadAsset(name, typeof(T)) as T;
+        public Object LoadAsset(string name, Type type)
+        {
+            var k = Key(name);
+            if (k == null || IsScene(k) || !type.IsAssignableFrom(typeof(TextAsset))) return null;
+            return Asset(k);
+        }
+        public T[] LoadAllAssets<T>() where T : Object => LoadAllAssets(typeof(T)).Cast<T>().ToArray();
+        public Object[] LoadAllAssets() => LoadAllAssets(typeof(Object));
+        public Object[] LoadAllAssets(Type type) => type.IsAssignableFrom(typeof(TextAsset)) ? m_files.Keys.Where(IsText).OrderBy(k => k).Select(Asset).ToArray() : new Object[0];
+        public AssetBundleRequest LoadAllAssetsAsync(Type type) { var r = new AssetBundleRequest { allAssets = LoadAllAssets(type) }; EngineLoop.Post(r.Complete); return r; }
+        public AssetBundleRequest LoadAllAssetsAsync() => LoadAllAssetsAsync(typeof(Object));
+
+        public void Unload(bool unloadAllLoadedObjects)
+        {
+            foreach (var s in GetAllScenePaths()) SceneManagement.SceneManager.s_bundleScenes.Remove(Path.GetFileNameWithoutExtension(s));
+            if (unloadAllLoadedObjects) foreach (var t in m_loaded.Values) t.m_destroyed = true;
+            m_files.Clear(); m_loaded.Clear();
+            m_destroyed = true;
+        }
+    }
+}

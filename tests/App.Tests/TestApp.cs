@@ -1,0 +1,71 @@
+// Test helper: boots the program in-process through the host's own start, with a copy of the shipped
+// StreamingAssets pointed at a free loopback port, and runs the player loop with a little real time.
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using Host;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace App.Tests
+{
+    public static class TestApp
+    {
+        public static readonly string Root = Path.Combine(Path.GetTempPath(), "apptests-" + Environment.ProcessId);
+        public static string Repo => FindRepo(AppContext.BaseDirectory);
+        public static int Port;
+        public static string Streaming => Path.Combine(Root, "streaming");
+        public static string ServerRoot => Path.Combine(Root, "server");
+
+        static string FindRepo(string dir) =>
+            Directory.Exists(Path.Combine(dir, "Assets", "StreamingAssets")) ? dir : FindRepo(Path.GetDirectoryName(dir));
+
+        // Clears the data root, copies the shipped StreamingAssets (edited by the test), starts the host.
+        public static void Boot(Action<string> editStreaming = null, bool clean = true)
+        {
+            Stop();
+            if (clean && Directory.Exists(Root)) Directory.Delete(Root, true);
+            Directory.CreateDirectory(Streaming);
+            Port = FreePort();
+            foreach (var f in Directory.GetFiles(Path.Combine(Repo, "Assets", "StreamingAssets")))
+                File.WriteAllText(Path.Combine(Streaming, Path.GetFileName(f)),
+                    File.ReadAllText(f).Replace("127.0.0.1:8765", "127.0.0.1:" + Port));
+            editStreaming?.Invoke(Streaming);
+            AppHost.Start(new HostOptions { DataRoot = Path.Combine(Root, "data"), Port = Port, ServerRoot = ServerRoot, StreamingAssets = Streaming });
+        }
+
+        public static void Stop()
+        {
+            AppHost.Stop();
+            EngineLoop.Reset();
+            var unused = ObdaZa.InstanceManager.Instance;
+            ObdaZa.InstanceManager.Exit();
+        }
+
+        public static bool RunUntil(Func<bool> cond, int maxFrames = 600)
+        {
+            for (int i = 0; i < maxFrames; i++)
+            {
+                if (cond()) return true;
+                EngineLoop.RunFrame();
+                Thread.Sleep(2);
+            }
+            return cond();
+        }
+
+        public static void Frames(int n) => RunUntil(() => false, n);
+
+        static int FreePort()
+        {
+            var l = new TcpListener(IPAddress.Loopback, 0);
+            l.Start();
+            int p = ((IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            return p;
+        }
+    }
+}

@@ -1,6 +1,7 @@
 // Does Unity's part for the app: data paths, the server stand-in, scene and prefab builders, the first
 // scene, and the typed commands that stand in for touch and native input.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -16,6 +17,8 @@ namespace Host
     {
         public const string FirstScene = "boot";
         public static StubServer Server;
+        // Commands added by the parts of the host: name -> (words of the line, output).
+        public static readonly Dictionary<string, Action<string[], TextWriter>> Commands = new Dictionary<string, Action<string[], TextWriter>>();
 
         public static void Start(HostOptions o)
         {
@@ -63,7 +66,10 @@ namespace Host
                         else if (rest.Length > 1) go.SendMessage(rest[0], rest[1]);
                         else go.SendMessage(rest[0]);
                         break;
-                    default: output.WriteLine("unknown command: " + p[0]); break;
+                    default:
+                        if (Commands.TryGetValue(p[0], out var run)) run(p, output);
+                        else output.WriteLine("unknown command: " + p[0]);
+                        break;
                 }
             }
             catch (Exception e) { output.WriteLine("command failed: " + e.Message); }

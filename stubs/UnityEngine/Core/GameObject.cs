@@ -89,10 +89,27 @@ namespace UnityEngine
             foreach (var rc in type.GetCustomAttributes<RequireComponent>(true))
                 if (rc.m_Type0 != null && GetComponent(rc.m_Type0) == null) AddComponent(rc.m_Type0);
             var c = (Component)Activator.CreateInstance(type, true);
+            if (c is MonoBehaviour) SerializedDefaults(c);
             AttachComponent(c);
             if (c is Behaviour b) b.RefreshState(activeInHierarchy);
             return c;
         }
+        // As Unity's serializer does: null serialized strings, arrays, lists, events and [Serializable] classes start empty.
+        static void SerializedDefaults(Component c)
+        {
+            for (var t = c.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute)) || !f.IsPublic && !f.IsDefined(typeof(SerializeField)) || f.GetValue(c) != null) continue;
+                    var ft = f.FieldType;
+                    if (ft == typeof(string)) f.SetValue(c, "");
+                    else if (ft.IsArray) f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
+                    else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) || typeof(Events.UnityEventBase).IsAssignableFrom(ft)
+                        || ft.IsClass && !ft.IsAbstract && !ft.IsGenericType && ft.Assembly != typeof(object).Assembly && ft.IsSerializable && !typeof(Object).IsAssignableFrom(ft) && !typeof(Delegate).IsAssignableFrom(ft) && ft.GetConstructor(Type.EmptyTypes) != null)
+                        f.SetValue(c, Activator.CreateInstance(ft));
+                }
+        }
+
         internal void AttachComponent(Component c) { c.m_gameObject = this; m_components.Add(c); }
 
         internal void ReplaceTransform(Transform nt)

@@ -12,6 +12,7 @@ namespace UnityEngine.EventSystems
     public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
     public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
 
+    [RequireComponent(typeof(RectTransform))]
     public class UIBehaviour : MonoBehaviour
     {
         protected virtual void Awake() { }

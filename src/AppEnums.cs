@@ -15,8 +15,9 @@ public static class StateType
 /// <summary>Where a shelf entry came from (tag group 400; 403 shows "install" on the detail panel).</summary>
 public enum SubAppOriginType { custom = 401, cloud = 402, import = 403 }
 
-/// <summary>PacketResConfig update tags (group 500).</summary>
-public enum UpdateType { updateData = 501, updateBinary = 502, downloadAsset = 503 }
+/// <summary>What a packet's install-state tag (group 300) says is pending, as the detail panel reads it: 302 an update
+/// found by the check, 301 downloaded but not unpacked, 306 a download started (SubAppDataController maps 301/306 the same way).</summary>
+public enum UpdateType { updateData = 302, updateBinary = 301, downloadAsset = 306 }
 
 /// <summary>PacketResConfig update-check tags: an installed packet (state tag 303) waits for the check;
 /// one found too old gets the tile's "update" type, which SubAppUITrans reads from resconfig.Tags.</summary>
@@ -25,8 +26,9 @@ public static class SubAppTypes
     public const ushort waitApp = 303, updateApp = AppTypes.update;
 }
 
-/// <summary>Which sub-app info file a SubAppBean tag asks for (group 700).</summary>
-public enum DataSeriveCfgType { subAppConfig = 701, subAppicon = 702, localsubAppConfig = 703 }
+/// <summary>Which info files a SubAppBean's origin tag asks for (SubAppDataController sends 6037 with beans tagged by origin):
+/// remote files for cloud and imported apps, local ones for custom apps.</summary>
+public enum DataSeriveCfgType { subAppConfig = SubAppOriginType.cloud, subAppicon = SubAppOriginType.import, localsubAppConfig = SubAppOriginType.custom }
 
 /// <summary>Network codes of the native getNetworkType: 0 none, 1 Wi-Fi, 2 mobile, 3 other.</summary>
 public static class NetWorkState

@@ -31,7 +31,7 @@ public class AppHotfixCtrl : HotfixControllerBase
     }
     void Start()
     {
-        update_span = PlayerPrefs.GetFloat("APP_CHECK_UPDATE_SPAN");
+        update_span = PlayerPrefs.GetFloat("APP_CHECK_UPDATE_SPAN", update_span);
         info = new AppConfigInfo();
         info.Build = PlayerPrefs.GetInt("buildVersionCode", 1);
         info.platform = Config.DEVICE;
@@ -132,6 +132,7 @@ public class AppHotfixCtrl : HotfixControllerBase
         configres.Tag += "&appconfig";
         configres.savepath = Path.Combine(Config.CACHE_ROOTPATH, resname);
         configres.taskType = TaskType.StreamDataTask;
+        configres.type = InfoType.TextInfo;
 
         StreamDataOrder configorder = new StreamDataOrder();
         configorder.autoStartTask = true;

@@ -146,6 +146,8 @@ public class BrowserApplicationCtrl : ApplicationController
 	private IEnumerator _LoadSceneAsync()
 	{
 		isloading = true;
+		SendMsg(new MessageBase(SceneMsgID.changeExtendScene));//当前场景离开 (Main/Browser/Extend)
+		SendMsg(new MessageBase(SceneMsgID.exitExtendScene));
 		yield return new WaitForSeconds(0.5f);
 		var objArr = SceneManager.GetActiveScene().GetRootGameObjects();
 		foreach (var obj in objArr)

@@ -123,6 +123,7 @@ public class BrowserDataController : DataControllerBase
 				}
 				SendMsg(new MessageBase((ushort)GlobalDefine.Login_init));
 				SendMsg(new MessageBase((ushort)GlobalDefine.Application_active));
+				SendMsg(new MessageBase(18014));
 				break;
 			case (ushort)GlobalDefine.UnZip_unZipFinish:
 				ObjectMessage unzipsucMsg = msg as ObjectMessage;

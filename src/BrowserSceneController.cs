@@ -51,8 +51,9 @@ public class BrowserSceneController : SceneControllerBase
 
         BrowserSceneChangeState changestate = new BrowserSceneChangeState(this);
         changestate.AddTransition(204, 204);
+        changestate.AddTransition(203, 203);
 
-        RegisterState(initstate, activestate, pausestate, changestate);
+        RegisterState(initstate, activestate, pausestate, changestate, new BrowserSceneExitState(this));
     }
 
 	public override bool HandleMessage (MessageBase msg)

@@ -2,8 +2,7 @@ using UnityEngine;
 using ObdaZa;
 
 /// <summary>
-/// Scene controller for the extend scene; it has no exit state, so exitExtendScene relies on how
-/// ChangeState treats an unregistered target.
+/// Scene controller for the extend scene; exitExtendScene leaves the change state for the exit state.
 /// </summary>
 public class ExtendSceneController : SceneControllerBase
 {
@@ -46,8 +45,9 @@ public class ExtendSceneController : SceneControllerBase
 
         ExtendSceneChangeState changestate = new ExtendSceneChangeState(this);
         changestate.AddTransition(204, 204);
+        changestate.AddTransition(203, 203);
 
-        RegisterState(initstate, activestate, pausestate, changestate);
+        RegisterState(initstate, activestate, pausestate, changestate, new ExtendSceneExitState(this));
     }
 
 	public override bool HandleMessage (MessageBase msg)

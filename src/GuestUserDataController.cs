@@ -74,7 +74,7 @@ public class GuestUserDataController : DataControllerBase
 			case (ushort)GlobalDefine.User_guestheadimg:
 				ObjectMessage seccmsg = msg as ObjectMessage;
 				ResloadInfo info = seccmsg.value as ResloadInfo;
-				if (info.Tag.Contains("@texture"))
+				if (info.Tag.Contains("@userhead"))
 				{
 					curUserBean.headImgTexture = info.data as Texture2D;
 				}

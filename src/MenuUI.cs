@@ -139,7 +139,7 @@ public class MenuUI: UIControllerBase
                         tipbean.title="版本更新";
                         // The dialog text is built from the update info's version, size and
                         // instruction.
-                        tipbean.message=string.Concat("版本更新  ",info.Version,"     大小  ",info.size,"\n",info.instruction);
+                        tipbean.message=string.Concat("版本更新  ",info.Version,"     大小  ",info.DownSize,"\n",info.instruction);
                         tipbean.yesmsgs = new MessageBase[1] { new MessageBase(30024) };
                         SendMsg(new ObjectMessage(15004,tipbean));
                     };

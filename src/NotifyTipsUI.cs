@@ -14,7 +14,7 @@ using Object = UnityEngine.Object;
 public class NotifyTipsUI : PanelUIBehaviour
 {
     private bool isopen;
-    private Coroutine coroutine;
+    private Coroutine coroutine, autoclose;
     private Tween closeTween;
     void Awake()
     {
@@ -54,7 +54,7 @@ public class NotifyTipsUI : PanelUIBehaviour
                     });
                 else
                 {
-                    StartCoroutine(_autoclose());
+                    autoclose = StartCoroutine(_autoclose());
                 }
                 break;
         }
@@ -68,9 +68,8 @@ public class NotifyTipsUI : PanelUIBehaviour
     }
     public override void open(bool turnblockedRaycast = true)
     {
-        // A new IEnumerator is passed here, so this call does not stop the auto-close coroutine
-        // already running.
-        StopCoroutine(_autoclose());
+        // Stops the auto-close still running for an earlier tip.
+        if (autoclose != null) StopCoroutine(autoclose);
         // Only one open coroutine at a time; further calls are dropped while one is pending.
         if (coroutine == null)
         {

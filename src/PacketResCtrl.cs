@@ -214,11 +214,15 @@ public class PacketResCtrl : ResourceController
     }
 
     /// <summary>
-    /// The result list is not checked for empty here. CreateResDownOrder reads its first entry and
-    /// would throw on an empty list.
+    /// An empty result builds no order, since CreateResDownOrder reads its first entry.
     /// </summary>
     private void InitInstallPacketResFinish(List<PacketResInfo> resinfos)
     {
+        if (resinfos == null || resinfos.Count <= 0)
+        {
+            Debug.Log("resinfos count is 0");
+            return;
+        }
         PacketResDownloadOrder resorder = CreateResDownOrder(resinfos);
         resorder.autoAssignTask = true;
         DecompressOrder tmpzip = CreateDecompressOrder(resorder.CreatorID, resinfos);

@@ -120,6 +120,7 @@ public class RemoteVersion
                 PacketResInfo file = new PacketResInfo(packetid, kvinfo.Key, kvinfo.Value.length);
                 file.state = ResState.ResState_NeedUpdate;
                 file.url = new Uri(new Uri(remoteInfo.urlbase + "/"), kvinfo.Value.name).AbsoluteUri;
+                file.savepath = System.IO.Path.Combine(file.compressType != ZipType.None ? ObdaZa.Config.packetidToTempPath(packetid) : localInfo.resSavePathBase, file.path);
                 localInfo.listfiles[kvinfo.Value.name] = file;
                 ret.Add(file);
                 addcount++;

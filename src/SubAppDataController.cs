@@ -14,9 +14,7 @@ public class SubAppDataController : DataControllerBase {
     void Awake(){
 
         datas = new Dictionary<string, SubAppBean>();
-        // 18092 and 18078 have cases below but are not in this list, so they only run if
-        // registered somewhere else.
-        this.msgids = new ushort[] { 18082 , 18091 ,18090 ,18088 , 18089,18085,18083,18086,18093,18017,18018, 18019,18087,18094,18075,9003 };
+        this.msgids = new ushort[] { 18082 , 18091 ,18090 ,18088 , 18089,18085,18083,18086,18093,18017,18018, 18019,18087,18094,18075,18092,18078 };
         RegisterSelf(this, this.msgids);
         ConvertInstance();
     }
@@ -189,8 +187,8 @@ public class SubAppDataController : DataControllerBase {
                 }
                 break;
             case 18088:
-                ObjectMessage msg88 = new ObjectMessage(15042, this.datas);
-                SendMsg(msg88);
+                foreach (SubAppBean item in this.datas.Values)
+                    SendMsg(new ObjectMessage(15042, item));
 
                 break;
             case 18089:
@@ -308,9 +306,9 @@ public class SubAppDataController : DataControllerBase {
             case 18075:
                 ObjectMessage msg75 = msg as ObjectMessage;
                 PlayerPrefsBean prefsBean = msg75.value as PlayerPrefsBean;
-                // Apps tagged 3 are moved to type 4 and each is sent on 18032, but only when the
-                // Wi-Fi-only option is switched on while already on Wi-Fi.
-                if (prefsBean.Key.Equals("OnlyWiFiDown") && prefsBean.IntValue == 1 && Config.getNetState() == NetWorkState.WIFI)
+                // Apps tagged 3 are moved to type 4 and each is sent on 18032 when the Wi-Fi-only
+                // option is switched on while not on Wi-Fi.
+                if (prefsBean.Key.Equals("OnlyWiFiDown") && prefsBean.IntValue == 1 && Config.getNetState() != NetWorkState.WIFI)
                 {
                     foreach (SubAppBean item in this.datas.Values)
                     {

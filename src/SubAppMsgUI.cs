@@ -151,10 +151,12 @@ public class SubAppMsgUI : UIControllerBase, IPointerDownHandler,IPointerUpHandl
         stateInit.AddTransition((ushort)SubAppUITranID.update, (ushort)SubAppUIID.update);
         stateInit.AddTransition((ushort)SubAppUITranID.error, (ushort)SubAppUIID.error);
         stateInit.AddTransition((ushort)SubAppUITranID.local, (ushort)SubAppUIID.local);
+        stateInit.AddTransition((ushort)SubAppUITranID.decompress, SubAppUIStateID.Zip);
         
         stateLocal.AddTransition((ushort)SubAppUITranID.update, (ushort)SubAppUIID.update);
         stateLocal.AddTransition((ushort)SubAppUITranID.init, (ushort)SubAppUIID.init);
         stateLocal.AddTransition((ushort)SubAppUITranID.delete, (ushort)SubAppUIID.del);
+        stateLocal.AddTransition((ushort)SubAppUITranID.cloud, (ushort)SubAppUIID.cloud);
 
         //状态 删除 
         stateDel.AddTransition((ushort)SubAppUITranID.init, (ushort)SubAppUIID.init);
@@ -167,6 +169,7 @@ public class SubAppMsgUI : UIControllerBase, IPointerDownHandler,IPointerUpHandl
         stateDown.AddTransition((ushort)SubAppUITranID.init, (ushort)SubAppUIID.init);
         stateDown.AddTransition((ushort)SubAppUITranID.error, (ushort)SubAppUIID.error);
         stateDown.AddTransition((ushort)SubAppUITranID.local, (ushort)SubAppUIID.local);
+        stateDown.AddTransition((ushort)SubAppUITranID.decompress, SubAppUIStateID.Zip);
 
       
         
@@ -174,10 +177,12 @@ public class SubAppMsgUI : UIControllerBase, IPointerDownHandler,IPointerUpHandl
         stateUpdate.AddTransition((ushort)SubAppUITranID.download, (ushort)SubAppUIID.download);
         stateUpdate.AddTransition((ushort)SubAppUITranID.init, (ushort)SubAppUIID.init);
         stateUpdate.AddTransition((ushort)SubAppUITranID.delete, (ushort)SubAppUIID.del);
+        stateUpdate.AddTransition((ushort)SubAppUITranID.local, (ushort)SubAppUIID.local);
         
         stateZip.AddTransition((ushort)SubAppUITranID.cloud, (ushort)SubAppUIID.cloud);
         stateZip.AddTransition((ushort)SubAppUITranID.init, (ushort)SubAppUIID.init);
         stateZip.AddTransition((ushort)SubAppUITranID.local, (ushort)SubAppUIID.local);
+        stateZip.AddTransition((ushort)SubAppUITranID.error, (ushort)SubAppUIID.error);
        
       
         
@@ -188,6 +193,9 @@ public class SubAppMsgUI : UIControllerBase, IPointerDownHandler,IPointerUpHandl
         stateError.AddTransition((ushort)SubAppUITranID.init, (ushort)SubAppUIID.init);
         stateError.AddTransition((ushort)SubAppUITranID.error, (ushort)SubAppUIID.error);
         stateError.AddTransition((ushort)SubAppUITranID.download, (ushort)SubAppUIID.download);
+        stateError.AddTransition((ushort)SubAppUITranID.local, (ushort)SubAppUIID.local);
+        stateError.AddTransition((ushort)SubAppUITranID.cloud, (ushort)SubAppUIID.cloud);
+        stateError.AddTransition((ushort)SubAppUITranID.decompress, SubAppUIStateID.Zip);
 
         // Init is registered first.
         RegisterState(stateInit, stateLocal, stateZip, stateCloud, stateUpdate, stateDown, stateError,stateDel);

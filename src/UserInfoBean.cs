@@ -11,7 +11,7 @@ public class UserInfoBean : DataBase
     private string city;
     private string country;
     private string _headimgurl = ObdaZa.ExtConfig.BUCKETROOTURL + "config/appicon.png";
-    private ArrayList privilege;
+    private ArrayList privilege = new ArrayList();
     private string _unionid;
     private string _username = ObdaZa.ExtConfig.APPNAME;
     private int _type;

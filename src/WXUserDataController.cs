@@ -64,7 +64,7 @@ public class WXUserDataController : DataControllerBase
             case 18104:
                 ObjectMessage _sendmObject = msg as ObjectMessage;
                 ResloadInfo info = _sendmObject.value as ResloadInfo;
-                if (info.Tag.Contains("@texture"))
+                if (info.Tag.Contains("@userhead"))
                 {
                     this.curUserBean.headImgTexture = info.data as Texture2D;
                 }

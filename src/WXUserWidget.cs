@@ -44,7 +44,7 @@ public class WXUserWidget : UserWidgetBase
         // copied inside that callback.
         SendMsg(new NetMessage(9008, wxcode, (data) =>
         {
-            foreach (var wxat in data as List<ResponseBean.refreshTokenBean>)
+            foreach (var wxat in data as List<ResponseBean.wxAccessTokenBean>)
             {
                 EventMessage msg = new EventMessage(18102, (datas) =>
                 {

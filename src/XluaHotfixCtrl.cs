@@ -28,6 +28,7 @@ public class XluaHotfixCtrl : HotfixControllerBase
             MsgIDUtils.XluaHotfixCtrl_Require,//X.lua
             MsgIDUtils.XluaHotfixCtrl_RegisterClass,//XLuaBehaviour，lua脚本注册
             MsgIDUtils.XluaHotfixCtrl_UnRegisterClass,//XLuaBehaviour
+            MsgIDUtils.XluaHotfixCtrl_Require_assetbundle,//xlua.bundle 加载完成
         };
         RegisterSelf(this, msgids);
         ConvertInstance();
@@ -53,8 +54,7 @@ public class XluaHotfixCtrl : HotfixControllerBase
                     Require(scripts);
                     break;
                 }
-            // This id is not in msgids, so this branch runs only if the message reaches
-            // HandleMessage by another route.
+            // The xlua.bundle load order, finished: its scripts are required from the bundle.
             case MsgIDUtils.XluaHotfixCtrl_Require_assetbundle:
                 {
                     ObjectMessage omes = msg as ObjectMessage;

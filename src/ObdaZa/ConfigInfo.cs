@@ -69,6 +69,8 @@ namespace ObdaZa
                     // float.Parse uses the current culture and throws on malformed text.
                     DownSize = float.Parse(parts[0]);
                 }
+                if (row.IndexOf("build:") == 0 && this is AppConfigInfo)
+                    ((AppConfigInfo)this).Build = int.Parse(row.Substring("build:".Length));
             }
         }
     }

@@ -70,7 +70,7 @@ namespace ObdaZa
         private string GetFilename(object key)
         {
             // Files sit directly in DataDiretory, named from key.ToString().
-            return Path.Combine(this.DataDiretory, string.Format("{0}.{1}", key.ToString(), ".xml"));
+            return Path.Combine(this.DataDiretory, string.Format("{0}{1}", key.ToString(), ".xml"));
         }
     }
 }

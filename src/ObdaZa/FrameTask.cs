@@ -4,7 +4,7 @@ namespace ObdaZa
     {
         public FrameTask()
         {
-
+            type = TaskType.FileLoadTask;
             
         }
 

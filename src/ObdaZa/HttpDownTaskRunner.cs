@@ -61,8 +61,9 @@ namespace ObdaZa
             pauseState.AddTransition(DownloaderTranID.download, DownloaderStateID.active);
             pauseState.AddTransition(DownloaderTranID.timeout, DownloaderStateID.stop);
 
-            // save can go back to active to fetch the next range chunk, or on to finish.
+            // save can go back to active to fetch the next range chunk, on to finish, or to error when the write fails.
             saveState.AddTransition(DownloaderTranID.download, DownloaderStateID.active);
+            saveState.AddTransition(DownloaderTranID.error, DownloaderStateID.error);
             saveState.AddTransition(DownloaderTranID.downfinish, DownloaderStateID.finish);
 
             finishState.AddTransition(DownloaderTranID.download, DownloaderStateID.active);

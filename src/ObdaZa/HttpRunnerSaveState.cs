@@ -34,6 +34,7 @@ namespace ObdaZa
         /// </summary>
         private void savefinish(Exception e)
         {
+            if (e != null) { target.task.errorid = DownloaderErrorID.reserror; target.ChangeState(DownloaderTranID.error); return; }
             Range range = target.request.GetRange();
             Debug.Log("range.LastBytePos = " + range.LastBytePos);
             Debug.Log("range.ContentLength = " + range.ContentLength);
@@ -71,6 +72,7 @@ namespace ObdaZa
 
                 Action<Exception> callback = (Exception e) =>
                 {
+                    if (e != null) { target.task.errorid = DownloaderErrorID.reserror; target.ChangeState(DownloaderTranID.error); return; }
                     target.task.successful = true;
                     target.ChangeState(DownloaderTranID.downfinish);
                     return;

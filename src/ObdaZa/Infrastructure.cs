@@ -2,6 +2,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Reflection;
 using System.Threading;
 using UnityEngine;
@@ -138,15 +139,48 @@ namespace ObdaZa
         }
     }
 
-    /// <summary>Base of message listeners (Foundation.Databinding's observable MonoBehaviour).</summary>
-    public class ObservableBehaviour : MonoBehaviour
+    /// <summary>Base of message listeners and of bindable models: NotifyProperty tells the binders a member changed.</summary>
+    public class ObservableBehaviour : MonoBehaviour, INotifyPropertyChanged
     {
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        public void NotifyProperty(string memberName)
+        {
+            if (PropertyChanged != null) PropertyChanged(this, new PropertyChangedEventArgs(memberName));
+        }
     }
 
-    /// <summary>Holds the model that binders in its children read and write.</summary>
+    /// <summary>Holds the model that binders in its children read and write; a change the model notifies reaches them.</summary>
     public class BindingContext : MonoBehaviour
     {
-        public object DataInstance;
+        private object data;
+        internal readonly List<BindingBase> binders = new List<BindingBase>();
+
+        public object DataInstance
+        {
+            get { return data; }
+            set
+            {
+                Watch(false);
+                data = value;
+                Watch(true);
+                foreach (var b in binders.ToArray()) b.Refresh(null);
+            }
+        }
+
+        private void Watch(bool on)
+        {
+            var n = data as INotifyPropertyChanged;
+            if (n == null) return;
+            if (on) n.PropertyChanged += Changed; else n.PropertyChanged -= Changed;
+        }
+
+        private void Changed(object sender, PropertyChangedEventArgs e)
+        {
+            foreach (var b in binders.ToArray()) b.Refresh(e.PropertyName);
+        }
+
+        private void OnDestroy() { Watch(false); }
     }
 
     /// <summary>Base of the UI binders: reads and writes members of the nearest BindingContext's model.</summary>
@@ -173,6 +207,30 @@ namespace ObdaZa
 
         public abstract void Init();
 
+        private void OnEnable()
+        {
+            if (Context == null) return;
+            Context.binders.Add(this);
+            Refresh(null);
+        }
+
+        private void OnDisable()
+        {
+            if (Context != null) Context.binders.Remove(this);
+        }
+
+        /// <summary>Shows the model's value on each bound property binding (all, or those bound to member).</summary>
+        internal void Refresh(string member)
+        {
+            foreach (FieldInfo f in GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
+            {
+                var b = f.FieldType == typeof(BindingInfo) ? (BindingInfo)f.GetValue(this) : null;
+                if (b == null || b.Action == null || b.Filters != BindingFilter.Properties || string.IsNullOrEmpty(b.MemberName)) continue;
+                if ((member == null || member == b.MemberName) && Member(b.MemberName) != null) b.Action(GetValue(b.MemberName));
+            }
+        }
+
+        /// <summary>Calls the model's method of that name (a command) or writes its property or field.</summary>
         protected void SetValue(string member, object arg)
         {
             object model = Context == null ? null : Context.DataInstance;
@@ -186,14 +244,19 @@ namespace ObdaZa
             if (f != null) f.SetValue(model, arg);
         }
 
-        protected object GetValue(string member)
+        /// <summary>The model's property or field of that name (null without one).</summary>
+        private MemberInfo Member(string member)
         {
             object model = Context == null ? null : Context.DataInstance;
             if (model == null || string.IsNullOrEmpty(member)) return null;
-            PropertyInfo p = model.GetType().GetProperty(member);
-            if (p != null) return p.GetValue(model);
-            FieldInfo f = model.GetType().GetField(member);
-            return f == null ? null : f.GetValue(model);
+            return (MemberInfo)model.GetType().GetProperty(member) ?? model.GetType().GetField(member);
+        }
+
+        protected object GetValue(string member)
+        {
+            MemberInfo m = Member(member);
+            if (m is PropertyInfo) return ((PropertyInfo)m).GetValue(Context.DataInstance);
+            return m == null ? null : ((FieldInfo)m).GetValue(Context.DataInstance);
         }
     }
 }

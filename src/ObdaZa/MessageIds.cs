@@ -46,7 +46,7 @@ namespace ObdaZa
     /// <summary>Ids of the application, scene and panel states (root code).</summary>
     public static class MsgID
     {
-        public const ushort app_open_start_scene = 27501, app_load_next_scene = 27502, app_init_camera = 27503,
+        public const ushort app_open_start_scene = 27501, app_load_next_scene = SceneMsgID.showScene, app_init_camera = 27503, // next scene loaded (SceneBean)
             app_reload_application = 27504, app_gl_isnotsupport_ar = 27505;
         public const ushort show_sys_mess = (ushort)WindowMsgID.DialogMsgTip, show_tips = (ushort)WindowMsgID.OpenMsgTip;
         public const ushort pack_error = (ushort)ErrorMsgID.TipError;  // carries the app's ErrorTipsBean
@@ -69,16 +69,17 @@ namespace ObdaZa
         public const ushort XluaHotfixCtrl_InitScript = 30503, XluaHotfixCtrl_ClearScene = 30504, XluaHotfixCtrl_Require = 30505,
             XluaHotfixCtrl_RegisterClass = (ushort)global::IDDefine.LuaController_Register,
             XluaHotfixCtrl_UnRegisterClass = (ushort)global::IDDefine.LuaController_Unregister,
-            XluaHotfixCtrl_Require_assetbundle = 30508;
+            XluaHotfixCtrl_Require_assetbundle = MessageCenter.XLUA_LOAD_XLUA_COMPLETE; // the xlua.bundle load order, finished
     }
 
     public static class SceneMsgID
     {
-        public const ushort enterBrowserScene = 21001, launchSubApp = 21002, SubAppToFront = 21003, SubAppToBack = 21005,
+        // One id per scene step for whichever scene controller is loaded: shown (SceneBean), left (change), exit.
+        public const ushort enterBrowserScene = 21001, launchSubApp = showScene, SubAppToFront = 21003, SubAppToBack = 21005,
             SubAppReLaunch = 21006; // 21004 is BrowserSceneController's own exit id
         public const ushort enterMainScene = 21011, showScene = 21012, disableScene = 21013, enableScene = 21014,
-            changeMainScene = 21015, exitMainScene = 21016;
-        public const ushort enterExtendScene = 21021, changeExtendScene = 21022, exitExtendScene = 21023;
+            changeMainScene = SubAppReLaunch, exitMainScene = 21004;
+        public const ushort enterExtendScene = 21021, changeExtendScene = SubAppReLaunch, exitExtendScene = 21004;
     }
 
     public static class CoreMsgID
@@ -148,7 +149,7 @@ namespace ObdaZa
             ORDER_FINISHED_LOADORDERCTRL = 6502, ORDER_FINISHED_DOWNLOADORDER_PACKETRES = MessageID.DELETE_UNZIPFILE,
             ORDER_FINISHED_GET_ONLINEAPP_INFO = 6503, RESOURCE_PACKET_NEEDDELETREPACKETID = 6504;
         public const ushort ORDER_FINISHED_DECOMPRESS = 18017, ORDER_INIT_INSTALLPACKET_START = 18016,
-            ORDER_UPDATE_PACKETRES_TASKPRODUCE = 18516, ORDER_FINISHED_GET_ONLINEAPP_CONFIG = 18086;
+            ORDER_UPDATE_PACKETRES_TASKPRODUCE = 18019 /* update order produced: PacketDataController tags 302 */, ORDER_FINISHED_GET_ONLINEAPP_CONFIG = 18086;
         // ApplicationResCtrl (Resource block).
         public const ushort RESOURCE_APPLICATION_INIT_PACKET_APP = 6505, RESOURCE_APPLICATION_NEED_INIT_PACKET_APP = 6506,
             RESOURCE_APPLICATION_INIT_PACKET_SCENE = 6507, RESOURCE_APPLICATION_DOWNLOADRES = CoreMsgID.DownlaodSubAppOrder;
@@ -204,16 +205,19 @@ namespace ObdaZa
     /// <summary>Download (C2O.Order_*) and stream (C2O.StreamOrder_*) order controllers; Data block.</summary>
     public enum C2O : ushort
     {
-        Order_CheckContainOrderByCreatorID = 18520, Order_GetTaskByCreatorIDAndResid = 18521, Order_DeleteAll = 18522,
-        Order_StopReasourceDownloadOrder = 18031, Order_GetOrderState = 18523,
+        Order_CheckContainOrderByCreatorID = 18520, Order_DeleteAll = 18522, Order_StopReasourceDownloadOrder = 18031,
+        Order_GetTaskByCreatorIDAndResid = MessageID.COMMAND_RESUME_DOWN,   // StringMessage appid: start the queued order's tasks
+        Order_GetOrderState = MessageID.COMMAND_SUBAPP_PAUSEDOWN,           // StringMessage appid: pause them
         Order_RegisterReasourceDownloadOrder = 18041, // ResDownloadCtrl turns runner progress 3008 into 18041
-        Order_GetDownloadOrderProgress = 18524, Order_HandleContinueDownloadTask = 18525, Order_DeleteOrder = 18526,
+        Order_GetDownloadOrderProgress = 18524, Order_HandleContinueDownloadTask = 18525,
+        Order_DeleteOrder = MessageID.DldFail,              // a download runner stopped or failed reports its CreatorID: the order is dropped
         Order_SetOrderProgessChangedEvent = 18527, Order_GetDownloadOrderProgressByCreatorID = 18528, Order_ClearCache = 18529,
         Order_HandleOrder = OrderMsgID.AddAndAssignOrder,
         StreamOrder_CheckContainOrderByCreatorID = 18530, StreamOrder_GetTaskByCreatorIDAndResid = 18531, StreamOrder_DeleteAll = 18532,
         StreamOrder_StopReasourceDownloadOrder = Order_StopReasourceDownloadOrder, StreamOrder_GetOrderState = 18533,
         StreamOrder_RegisterReasourceDownloadOrder = 18052, // ...and stream progress into 18052
-        StreamOrder_HandleContinueDownloadTask = 18534, StreamOrder_DeleteOrder = 18535, StreamOrder_ClearCache = 18536,
+        StreamOrder_HandleContinueDownloadTask = 18534, StreamOrder_ClearCache = 18536,
+        StreamOrder_DeleteOrder = 18049,                    // the stream runner reports a failed last task by CreatorID on 18049: the order is dropped
         Order_StreamUpdate2 = 18537
     }
 

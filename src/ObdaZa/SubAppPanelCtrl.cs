@@ -57,6 +57,7 @@ public class SubAppPanelCtrl : PanelUIBehaviour, IDragHandler {
         zipstate.AddTransition((ushort)SubAppPanelTranID.update,(ushort)SubAppPanelTranID.update);
         zipstate.AddTransition((ushort)SubAppPanelTranID.cloud,(ushort)SubAppPanelTranID.cloud);
         zipstate.AddTransition((ushort)SubAppPanelTranID.error,(ushort)SubAppPanelTranID.error);
+        zipstate.AddTransition((ushort)SubAppPanelTranID.local,(ushort)SubAppPanelTranID.local);
 
         localstate.AddTransition((ushort)SubAppPanelTranID.close,(ushort)SubAppPanelTranID.close);
         localstate.AddTransition((ushort)SubAppPanelTranID.update,(ushort)SubAppPanelTranID.update);
@@ -78,6 +79,7 @@ public class SubAppPanelCtrl : PanelUIBehaviour, IDragHandler {
         updatestate.AddTransition((ushort)SubAppPanelTranID.cloud,(ushort)SubAppPanelTranID.cloud);
         updatestate.AddTransition((ushort)SubAppPanelTranID.local,(ushort)SubAppPanelTranID.local);
         updatestate.AddTransition((ushort)SubAppPanelTranID.error,(ushort)SubAppPanelTranID.error);
+        updatestate.AddTransition((ushort)SubAppPanelTranID.loading,(ushort)SubAppPanelTranID.loading);
 
         pendingdownstate.AddTransition((ushort)SubAppPanelTranID.cloud,(ushort)SubAppPanelTranID.cloud);
         pendingdownstate.AddTransition((ushort)SubAppPanelTranID.local,(ushort)SubAppPanelTranID.local);
@@ -100,6 +102,7 @@ public class SubAppPanelCtrl : PanelUIBehaviour, IDragHandler {
         errorstate.AddTransition((ushort)SubAppPanelTranID.zip,(ushort)SubAppPanelTranID.zip);
         errorstate.AddTransition((ushort)SubAppPanelTranID.close,(ushort)SubAppPanelTranID.close);
         errorstate.AddTransition((ushort)SubAppPanelTranID.local,(ushort)SubAppPanelTranID.local);
+        errorstate.AddTransition((ushort)SubAppPanelTranID.cloud,(ushort)SubAppPanelTranID.cloud);
 
 
         RegisterState(initstate,localstate,cloudstate,closestate,openstate,updatestate,downloadstate,

@@ -31,6 +31,9 @@ public class SubAppUI : UIControllerBase , IEndDragHandler , IPointerClickHandle
     void Start(){
         refreshanim = this.GetUI("refreshport").GetComponentInChildren<Animator>();
         initcustomtips();
+        // The shelf starts with the stored sub-apps, then asks the server for the user's list.
+        SendMsg(new MessageBase(18082));
+        SendMsg(new MessageBase(MessageID.COMMAND_GET_SUBAPPLIST));
         if(!Config.ISIPHONEX){
             // Tiles are 20% larger on every device except the one the ISIPHONEX flag marks.
             grid.cellSize = grid.cellSize * 1.2f;

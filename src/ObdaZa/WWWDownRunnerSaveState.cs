@@ -32,10 +32,10 @@ namespace ObdaZa
         {
 
             WWW www = target.www;
-            // The exception handed to the callback is ignored, so the task is marked successful
-            // even when the write fails.
+            // A failed write goes to the error state (retry, then the error report).
             Action<Exception> OnSaveFinish = new Action<Exception>((Exception e) =>
               {
+                  if (e != null) { target.task.errorid = DownloaderErrorID.reserror; target.ChangeState(DownloaderTranID.error); return; }
                   target.task.successful = true;
                   target.ChangeState(DownloaderTranID.downfinish);
               }

@@ -59,6 +59,7 @@ namespace ObdaZa
             wwwPauseState.AddTransition((ushort)DownloadHandlerTranID.stop, (ushort)DownloadHandlerStateID.StopState);
 
             wwwsaveState.AddTransition((ushort)DownloadHandlerTranID.start, (ushort)DownloadHandlerStateID.ActiveState);
+            wwwsaveState.AddTransition((ushort)DownloadHandlerTranID.error, (ushort)DownloadHandlerStateID.ErrorState);
             wwwsaveState.AddTransition((ushort)DownloadHandlerTranID.finish, (ushort)DownloadHandlerStateID.FinishState);
 
             wwwFinishState.AddTransition((ushort)DownloadHandlerTranID.start, (ushort)DownloadHandlerStateID.ActiveState);

@@ -41,24 +41,31 @@ namespace Lean
             if (!instance) { var go = new GameObject("LeanTouch"); DontDestroyOnLoad(go); go.AddComponent<LeanTouch>(); }
             pending += () =>
             {
-                for (int i = 0; i < fingers; i++) Fingers.Add(new LeanFinger { Index = i, ScreenPosition = position, ScreenDelta = delta, IsOverGui = overGui });
+                // Gestures queued for one frame share their fingers (a pinch with a twist is two fingers).
+                for (int i = Fingers.Count; i < fingers; i++) Fingers.Add(new LeanFinger { Index = i, ScreenPosition = position, ScreenDelta = delta, IsOverGui = overGui });
                 raise();
             };
         }
 
         public static void SimulateTap(Vector2 position, bool overGui = false)
-            => Queue(1, position, Vector2.zero, overGui, () => OnFingerTap?.Invoke(Fingers[0]));
+            => Queue(1, position, Vector2.zero, overGui, () => Raise(OnFingerTap, Fingers[0]));
         public static void SimulateDrag(Vector2 delta, int fingers = 1, bool overGui = false)
             => Queue(fingers, Vector2.zero, delta, overGui, () =>
             {
                 DragDelta = delta;
-                foreach (var f in Fingers.ToArray()) OnFingerDrag?.Invoke(f);
-                OnMultiDrag?.Invoke(delta);
+                foreach (var f in Fingers.ToArray()) Raise(OnFingerDrag, f);
+                Raise(OnMultiDrag, delta);
             });
         public static void SimulatePinch(float scale, bool overGui = false)
             => Queue(2, Vector2.zero, Vector2.zero, overGui, () => PinchScale = scale);
         public static void SimulateTwist(float degrees, bool overGui = false)
-            => Queue(2, Vector2.zero, Vector2.zero, overGui, () => { TwistDegrees = degrees; OnTwistDegrees?.Invoke(degrees); });
+            => Queue(2, Vector2.zero, Vector2.zero, overGui, () => { TwistDegrees = degrees; Raise(OnTwistDegrees, degrees); });
+
+        // Handlers of destroyed objects are skipped (a test's EngineLoop.Reset destroys them without OnDisable).
+        static void Raise<T>(Action<T> e, T arg)
+        {
+            if (e != null) foreach (Action<T> h in e.GetInvocationList()) if (!(h.Target is UnityEngine.Object o) || o) h(arg);
+        }
 
         // Turns the object about the camera's view axis (world z without a camera).
         public static void RotateObject(Transform transform, float deltaRotation, Camera camera = null)

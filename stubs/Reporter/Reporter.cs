@@ -19,8 +19,9 @@ public class Reporter : MonoBehaviour
     void CaptureLog(string condition, string stacktrace, LogType type)
         => logs.Add(new Log { condition = condition, stacktrace = stacktrace, logType = type });
 
-    // Draws nothing: there is no IMGUI here; the collected logs stay in `logs`.
-    public void OnGUIDraw() { }
+    // There is no IMGUI here: a draw only records how many collected log lines the window shows (none while disabled).
+    public int drawnLines = -1;
+    public void OnGUIDraw() { drawnLines = enabled ? logs.Count : 0; }
 }
 
 // Stand-in for the Logs Viewer's message receiver: the app only switches it on.

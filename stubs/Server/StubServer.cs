@@ -1,4 +1,4 @@
-// Stand-in of the app's servers on 127.0.0.1: a CDN serving a folder (with HTTP Range), the app API's
+// Stand-in of the app's servers on 127.0.0.1: a CDN serving a folder (with HTTP Range; requests logged), the app API's
 // two list calls answered from <root>/api/apps.json, and the three WeChat OAuth calls (a sign-in stand-in).
 using System;
 using System.IO;
@@ -16,6 +16,8 @@ namespace Server
         public string Root { get; }
         public int Port { get; }
         public bool Running => listener.IsListening;
+        // Each file request as "<path> <Range header>", in arrival order (tests check resumed ranges).
+        public readonly System.Collections.Concurrent.ConcurrentQueue<string> Requests = new System.Collections.Concurrent.ConcurrentQueue<string>();
 
         public StubServer(string root, int port)
         {
@@ -56,8 +58,8 @@ namespace Server
             }
             catch (Exception e)
             {
-                res.StatusCode = 500;
-                Write(res, Encoding.UTF8.GetBytes(e.Message));
+                // The listener may already be closed (server stopped mid-request): then there is no one to answer.
+                try { res.StatusCode = 500; Write(res, Encoding.UTF8.GetBytes(e.Message)); } catch { }
             }
             finally { try { res.Close(); } catch { } }
         }
@@ -124,6 +126,7 @@ namespace Server
         void ServeFile(HttpListenerContext ctx, string file)
         {
             var res = ctx.Response;
+            Requests.Enqueue(file.Substring(Math.Min(file.Length, Root.Length)).Replace('\\', '/').TrimStart('/') + " " + ctx.Request.Headers["Range"]);
             if (!file.StartsWith(Root) || !File.Exists(file))
             {
                 res.StatusCode = 404;
@@ -149,7 +152,7 @@ namespace Server
                 res.AddHeader("Content-Range", "bytes " + from + "-" + to + "/" + all.Length);
             }
             if (ctx.Request.HttpMethod == "HEAD") { res.ContentLength64 = to - from + 1; return; }
-            Write(res, all.Skip((int)from).Take((int)(to - from + 1)).ToArray());
+            Write(res, all.AsSpan((int)from, (int)(to - from + 1)).ToArray());
         }
 
         static void Json(HttpListenerResponse res, JObject o)

@@ -15,7 +15,6 @@ namespace App.Tests
         public void StartLoadsConfigAndRequestsLoginScene()
         {
             TestApp.Boot();
-            SceneManager.RegisterScene("mainSceneugui", s => { });
             Assert.True(TestApp.RunUntil(() => Loaded("mainSceneugui")));
             Assert.Equal("http://127.0.0.1:" + TestApp.Port + "/", ExtConfig.BUCKETROOTURL);
             Assert.Equal("3", ExtConfig.VERSION);

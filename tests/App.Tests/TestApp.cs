@@ -2,6 +2,8 @@
 // StreamingAssets pointed at a free loopback port, and runs the player loop with a little real time.
 using System;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
@@ -16,7 +18,8 @@ namespace App.Tests
     public static class TestApp
     {
         public static readonly string Root = Path.Combine(Path.GetTempPath(), "apptests-" + Environment.ProcessId);
-        public static string Repo => FindRepo(AppContext.BaseDirectory);
+        public static string Repo => FindRepo(Source());
+        static string Source([System.Runtime.CompilerServices.CallerFilePath] string file = "") => Path.GetDirectoryName(file);
         public static int Port;
         public static string Streaming => Path.Combine(Root, "streaming");
         public static string ServerRoot => Path.Combine(Root, "server");
@@ -24,13 +27,14 @@ namespace App.Tests
         static string FindRepo(string dir) =>
             Directory.Exists(Path.Combine(dir, "Assets", "StreamingAssets")) ? dir : FindRepo(Path.GetDirectoryName(dir));
 
-        // Clears the data root, copies the shipped StreamingAssets (edited by the test), starts the host.
+        // Clears the data root (or, not clean, restarts on the same data and port), copies the shipped
+        // StreamingAssets (edited by the test), starts the host.
         public static void Boot(Action<string> editStreaming = null, bool clean = true)
         {
             Stop();
             if (clean && Directory.Exists(Root)) Directory.Delete(Root, true);
             Directory.CreateDirectory(Streaming);
-            Port = FreePort();
+            if (clean || Port == 0) Port = FreePort();
             foreach (var f in Directory.GetFiles(Path.Combine(Repo, "Assets", "StreamingAssets")))
                 File.WriteAllText(Path.Combine(Streaming, Path.GetFileName(f)),
                     File.ReadAllText(f).Replace("127.0.0.1:8765", "127.0.0.1:" + Port));
@@ -44,6 +48,12 @@ namespace App.Tests
             EngineLoop.Reset();
             var unused = ObdaZa.InstanceManager.Instance;
             ObdaZa.InstanceManager.Exit();
+            // A restart is a new process on the device: the message managers and the main-thread queue start empty.
+            ((System.Collections.IList)typeof(ObdaZa.ThreadsHelper).GetField("queue", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+            foreach (var t in typeof(ObdaZa.UIManager).Assembly.GetTypes())
+                for (var b = t.BaseType; b != null; b = b.BaseType)
+                    if (b.IsGenericType && b.GetGenericTypeDefinition() == typeof(ObdaZa.Singleton<>) && !b.ContainsGenericParameters)
+                        b.GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         }
 
         public static bool RunUntil(Func<bool> cond, int maxFrames = 600)

@@ -1,4 +1,4 @@
-// Stand-in for Unity's AssetBundle: a folder or zip archive of files; text files are TextAssets, .unity files are scene paths.
+// Stand-in for Unity's AssetBundle: a folder or zip archive of files; text files are TextAssets, .unity files are scene paths, .prefab files name registered prefabs.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -60,7 +60,7 @@ namespace UnityEngine
             }
             catch (InvalidDataException) { return null; }
         }
-        AssetBundle Opened() { foreach (var s in GetAllScenePaths()) SceneManagement.SceneManager.s_bundleScenes.Add(Path.GetFileNameWithoutExtension(s)); return this; }
+        AssetBundle Opened() { foreach (var s in GetAllScenePaths()) SceneManagement.SceneManager.s_bundleScenes[Path.GetFileNameWithoutExtension(s)] = System.Text.Encoding.UTF8.GetString(m_files[s]).TrimStart('\uFEFF'); return this; }
 
         public static AssetBundleCreateRequest LoadFromMemoryAsync(byte[] binary)
         {
@@ -97,7 +97,10 @@ namespace UnityEngine
         }
         public T[] LoadAllAssets<T>() where T : Object => LoadAllAssets(typeof(T)).Cast<T>().ToArray();
         public Object[] LoadAllAssets() => LoadAllAssets(typeof(Object));
-        public Object[] LoadAllAssets(Type type) => type.IsAssignableFrom(typeof(TextAsset)) ? m_files.Keys.Where(IsText).OrderBy(k => k).Select(Asset).ToArray() : new Object[0];
+        public Object[] LoadAllAssets(Type type) => (type.IsAssignableFrom(typeof(TextAsset)) ? m_files.Keys.Where(IsText).OrderBy(k => k).Select(k => (Object)Asset(k)) : new Object[0])
+            .Concat(type.IsAssignableFrom(typeof(GameObject)) ? m_files.Keys.Where(IsPrefab).OrderBy(k => k).Select(k => (Object)Resources.Load<GameObject>(Path.GetFileNameWithoutExtension(k))).Where(o => o != null) : new Object[0]).ToArray();
+        // A ".prefab" entry stands for the prefab of that name that the host registered (Resources.Register).
+        static bool IsPrefab(string k) => k.EndsWith(".prefab", StringComparison.OrdinalIgnoreCase);
         public AssetBundleRequest LoadAllAssetsAsync(Type type) { var r = new AssetBundleRequest { allAssets = LoadAllAssets(type) }; EngineLoop.Post(r.Complete); return r; }
         public AssetBundleRequest LoadAllAssetsAsync() => LoadAllAssetsAsync(typeof(Object));
 

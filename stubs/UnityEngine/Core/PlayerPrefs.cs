@@ -25,7 +25,7 @@ namespace UnityEngine
             }
         }
         internal static void Reset() { lock (s_lock) s_data = null; }
-        static void Set(string key, JToken v) { lock (s_lock) { Data[key] = v; Save(); } }
+        static void Set(string key, JToken v) { lock (s_lock) { Data[key ?? ""] = v; Save(); } } // a null key is the empty key, as the engine marshals it
         static T Get<T>(string key, T def, JTokenType type) { lock (s_lock) return Data.TryGetValue(key, out var v) && v.Type == type ? v.ToObject<T>() : def; }
 
         public static void SetInt(string key, int value) => Set(key, new JValue(value));
@@ -35,7 +35,7 @@ namespace UnityEngine
         public static float GetFloat(string key, float defaultValue = 0f) => Get(key, defaultValue, JTokenType.Float);
         public static string GetString(string key, string defaultValue = "") => Get(key, defaultValue, JTokenType.String);
         public static bool HasKey(string key) { lock (s_lock) return Data.ContainsKey(key); }
-        public static void DeleteKey(string key) { lock (s_lock) { if (key != null && Data.Remove(key)) Save(); } }
+        public static void DeleteKey(string key) { lock (s_lock) { if (Data.Remove(key ?? "")) Save(); } }
         public static void DeleteAll() { lock (s_lock) { Data.Clear(); Save(); } }
         public static void Save() { lock (s_lock) File.WriteAllText(s_file ?? Path.Combine(Application.persistentDataPath, "PlayerPrefs.json"), JsonConvert.SerializeObject(Data, Formatting.Indented)); }
     }

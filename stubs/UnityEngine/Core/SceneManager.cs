@@ -42,7 +42,8 @@ namespace UnityEngine.SceneManagement
         internal sealed class Pending { public AsyncOperation op; public SceneData data; public LoadSceneMode mode; public int frames; public bool unload; }
         static readonly Dictionary<string, Action<Scene>> s_builders = new Dictionary<string, Action<Scene>>();
         static readonly List<string> s_buildOrder = new List<string>();
-        internal static readonly HashSet<string> s_bundleScenes = new HashSet<string>();
+        internal static readonly Dictionary<string, string> s_bundleScenes = new Dictionary<string, string>(); // scene name -> its .unity file's text
+        static Action<Scene, string> s_bundleBuilder;
         static readonly List<SceneData> s_scenes = new List<SceneData>();
         internal static readonly List<Pending> s_pendingLoads = new List<Pending>();
         static SceneData s_active, s_dontDestroy;
@@ -66,12 +67,14 @@ namespace UnityEngine.SceneManagement
             if (!s_builders.ContainsKey(name)) s_buildOrder.Add(name);
             s_builders[name] = build;
         }
+        // Builds a scene of a loaded AssetBundle that has no builder of its own, given its .unity file's text.
+        public static void RegisterBundleScenes(Action<Scene, string> build) => s_bundleBuilder = build;
         static string Resolve(string name)
         {
             if (name == null) return null;
-            if (s_builders.ContainsKey(name) || s_bundleScenes.Contains(name)) return name;
+            if (s_builders.ContainsKey(name) || s_bundleScenes.ContainsKey(name)) return name;
             var n = Path.GetFileNameWithoutExtension(name);
-            return s_builders.ContainsKey(n) || s_bundleScenes.Contains(n) ? n : null;
+            return s_builders.ContainsKey(n) || s_bundleScenes.ContainsKey(n) ? n : null;
         }
 
         public static int sceneCount => s_scenes.Count;
@@ -149,7 +152,7 @@ namespace UnityEngine.SceneManagement
             GameObject.s_deferDepth++;
             var prevBuild = GameObject.s_buildScene;
             GameObject.s_buildScene = p.data;
-            try { if (s_builders.TryGetValue(p.data.name, out var build)) build(scene); }
+            try { if (s_builders.TryGetValue(p.data.name, out var build)) build(scene); else if (s_bundleScenes.TryGetValue(p.data.name, out var text)) s_bundleBuilder?.Invoke(scene, text); }
             catch (Exception ex) { Debug.LogException(ex); }
             finally { GameObject.s_buildScene = prevBuild; GameObject.EndDefer(); }
             sceneLoaded?.Invoke(scene, p.mode);

@@ -1,0 +1,280 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Host;
+using ObdaZa;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace App.Tests
+{
+    // Accounts: login menu, guest/admin/WeChat login, logout, token expiry, Wi-Fi-only pref, native callbacks.
+    public class AccountTests
+    {
+        static BrowserApplicationCtrl App => Object.FindObjectOfType<BrowserApplicationCtrl>();
+        static bool InScene(string name) => App != null && App.curScene != null && App.curScene.name == name;
+        static bool Shown(string id) => UIManager.Instance?.GetUI(id) is MsgUIBehaviour v && v.GetComponent<CanvasGroup>().alpha == 1;
+        static UserInfoBean CurrentUser => new DataBase("userbean").Value as UserInfoBean;
+        static List<UserInfoBean> Users() => DBHelper.dbManager.Query<UserInfoBean>("select * from userinfos order by id");
+        static double Now => (DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds;
+
+        static string Cmd(string line)
+        {
+            var w = new StringWriter();
+            AppHost.Command(line, w, out _);
+            return w.ToString();
+        }
+
+        // A restart is a new process: the bus's managers (users, shared data, views) start empty.
+        // Edits the copied extconfig.json before the boot reads it.
+        static Action<string> ExtConfigEdit(string from, string to) => dir =>
+        {
+            string f = Path.Combine(dir, "extconfig.json");
+            File.WriteAllText(f, File.ReadAllText(f).Replace(from, to));
+        };
+
+        // Boots to the login menu, whose guest button the main scene's active state shows.
+        static void BootToMenu(Action<string> edit = null)
+        {
+            TestApp.Boot(edit);
+            Assert.True(TestApp.RunUntil(() => Shown("MainLayerUI/Panel/GuestLoginButton")));
+        }
+
+        // Boots once to create the database, stores a user row as the app's SQL does, and boots again on it.
+        static void BootWithStoredUser(string unionid, int type, string refreshtoken, string lasttime, Action<string> edit = null)
+        {
+            TestApp.Boot(edit);
+            Assert.True(TestApp.RunUntil(() => Loaded("mainSceneugui")));
+            DBHelper.dbManager.Execute("insert into userinfos (unionid,username,headimgurl,refreshtoken,lasttime,type,lastuser) values (?,?,?,?,?,?,?)",
+                unionid, "stored", "", refreshtoken, lasttime, type, 1);
+            TestApp.Boot(edit, clean: false);
+        }
+
+        static bool Loaded(string scene) => SceneManager.GetSceneByName(scene).isLoaded;
+
+        [Fact]
+        public void GuestButtonSavesTheGuestAndOpensTheShelfAndTheGuestLogsInAgainAfterRestart()
+        {
+            BootToMenu();
+            Cmd("click MainLayerUI/Panel/GuestLoginButton");
+            Assert.True(TestApp.RunUntil(() => InScene("BrowserSceneugui")));
+            var u = Assert.Single(Users());
+            Assert.Equal(("guest", 1, 1), (u.unionid, u.type, u.lastuser));
+            Assert.EndsWith("free/shop/index.html", ExtConfig.WEBVIEWURL);
+
+            TestApp.Boot(clean: false);
+            Assert.True(TestApp.RunUntil(() => InScene("BrowserSceneugui")));
+            Assert.Equal("guest", CurrentUser.unionid);
+            Assert.False(SceneManager.GetSceneByName("mainSceneugui").IsValid());
+        }
+
+        [Fact]
+        public void ChannelMinusOneLogsTheAdminInWithoutTheMenu()
+        {
+            TestApp.Boot(ExtConfigEdit("\"channelid\": 0", "\"channelid\": -1"));
+            Assert.True(TestApp.RunUntil(() => InScene("BrowserSceneugui")));
+            Assert.Equal(-1, ExtConfig.channelid);
+            var u = Assert.Single(Users());
+            Assert.Equal(("admin", 0), (u.unionid, u.type));
+            Assert.False(SceneManager.GetSceneByName("mainSceneugui").IsValid());
+        }
+
+        [Fact]
+        public void WeChatLoginFetchesTokenAndUserInfoAndSavesTheUser()
+        {
+            var log = new List<string>();
+            Application.LogCallback onLog = (m, s, t) => log.Add(m);
+            Application.logMessageReceived += onLog;
+            try
+            {
+                BootToMenu(ExtConfigEdit("\"open_reporter\": 0", "\"open_reporter\": 1"));
+                Assert.Contains(log, l => l.Contains("isWXAppInstalled"));
+                Assert.False(Shown("MainLayerUI/Panel/WXLoginButton"));
+                Cmd("sendmessage UserInfoController receiveWXCode INSTALL");
+                Assert.True(Shown("MainLayerUI/Panel/WXLoginButton"));
+                Cmd("click MainLayerUI/Panel/WXLoginButton");
+                Assert.Contains(log, l => l.Contains("loginByWeChat"));
+                Cmd("sendmessage UserInfoController receiveWXCode c42");
+                Assert.True(TestApp.RunUntil(() => InScene("BrowserSceneugui")));
+            }
+            finally { Application.logMessageReceived -= onLog; }
+            var u = Assert.Single(Users());
+            Assert.Equal(("union-c42", "user-c42", 2, "rt-c42"), (u.unionid, u.username, u.type, u.refreshtoken));
+            Assert.InRange(Now - double.Parse(u.lasttime), 0, 60);
+            Assert.Equal("chinaunicom", CurrentUser.Privilege[0]);
+        }
+
+        [Fact]
+        public void AStoredWeChatUserLogsInByItselfAndRefreshesItsToken()
+        {
+            BootWithStoredUser("union-c5", 2, "rt-c5", (Now - 100).ToString("R"));
+            Assert.True(TestApp.RunUntil(() => InScene("BrowserSceneugui") && Users().Single().username == "user-c5"));
+            Assert.Equal(0, CurrentUser.tokenexpired);
+            Assert.InRange(Now - double.Parse(Users().Single().lasttime), 0, 60);
+        }
+
+        [Fact]
+        public void AnEmptyWeChatCodeRequestsNothingAndStaysOnTheMenu()
+        {
+            BootToMenu();
+            Cmd("sendmessage UserInfoController receiveWXCode INSTALL");
+            Cmd("click MainLayerUI/Panel/WXLoginButton");
+            GameObject.Find("UserInfoController").SendMessage("receiveWXCode", "");
+            TestApp.Frames(60);
+            Assert.Empty(Users());
+            Assert.True(Loaded("mainSceneugui"));
+        }
+
+        [Fact]
+        public void ACodeTheSignInServiceRejectsTakesTheErrorPath()
+        {
+            string appid = ExtConfig.WX_APPID;
+            try
+            {
+                BootToMenu(ExtConfigEdit("\"channelid\"", "\"WX_APPID\": \"\", \"channelid\""));
+                Cmd("sendmessage UserInfoController receiveWXCode INSTALL");
+                Cmd("click MainLayerUI/Panel/WXLoginButton");
+                Cmd("sendmessage UserInfoController receiveWXCode c1");
+                TestApp.Frames(90);
+            }
+            finally { ExtConfig.WX_APPID = appid; }
+            Assert.Empty(Users());
+            Assert.False(InScene("BrowserSceneugui"));
+        }
+
+        [Theory]
+        [InlineData("ERR_USER_CANCEL")]
+        [InlineData("ERR_AUTH_DENIED")]
+        public void ACancelledWeChatLoginShowsTheMenuAgain(string code)
+        {
+            BootToMenu();
+            Cmd("sendmessage UserInfoController receiveWXCode INSTALL");
+            Cmd("click MainLayerUI/Panel/WXLoginButton");
+            Assert.False(Shown("MainLayerUI/Panel/GuestLoginButton"));
+            Cmd("sendmessage UserInfoController receiveWXCode " + code);
+            Assert.True(Shown("MainLayerUI/Panel/GuestLoginButton"));
+            Assert.Empty(Users());
+        }
+
+        [Fact]
+        public void LogoutFromTheAccountPageReturnsToTheMenuAndKeepsTheUser()
+        {
+            BootToMenu();
+            Cmd("click MainLayerUI/Panel/GuestLoginButton");
+            Assert.True(TestApp.RunUntil(() => InScene("BrowserSceneugui") && GameObject.Find("MenuUI/content/userdomain/LogoutButton") != null));
+            Cmd("click MenuUI/content/userdomain/LogoutButton");
+            Assert.True(TestApp.RunUntil(() => GameObject.Find("DialogTipUI/div/YesButton") != null));
+            Cmd("click DialogTipUI/div/YesButton");
+            Assert.True(TestApp.RunUntil(() => InScene("mainSceneugui") && Shown("MainLayerUI/Panel/GuestLoginButton")));
+            Assert.Null(CurrentUser);
+            Assert.Equal("guest", Assert.Single(Users()).unionid);
+            Cmd("click MainLayerUI/Panel/GuestLoginButton");
+            Assert.True(TestApp.RunUntil(() => InScene("BrowserSceneugui")));
+        }
+
+        [Fact]
+        public void AnExpiredWeChatUserIsAskedToLogInAgain()
+        {
+            BootWithStoredUser("union-old", 2, "revoked", (Now - ExtConfig.TOKEN_EXPIRED_TIME - 3600).ToString());
+            Assert.True(TestApp.RunUntil(() => InScene("BrowserSceneugui") && GameObject.Find("MenuUI/title/username") != null));
+            TestApp.Frames(30);
+            Assert.Equal(1, CurrentUser.tokenexpired);
+            Assert.Equal("点击登录", GameObject.Find("MenuUI/title/username").GetComponent<Text>().text);
+            Cmd("click MenuUI/title/username");
+            Assert.True(TestApp.RunUntil(() => InScene("mainSceneugui")));
+        }
+
+        // The expiry rule at its boundary: a token as old as TOKEN_EXPIRED_TIME (or unreadable) is expired.
+        [Theory]
+        [InlineData(-60, 0)]
+        [InlineData(0, 1)]
+        [InlineData(3600, 1)]
+        [InlineData(null, 1)]
+        public void TokenExpiryBoundary(int? overBy, int expired)
+        {
+            string lasttime = overBy == null ? "not-a-time" : (Now - ExtConfig.TOKEN_EXPIRED_TIME - overBy.Value).ToString("R");
+            BootWithStoredUser("union-b", 2, "revoked", lasttime);
+            Assert.True(TestApp.RunUntil(() => CurrentUser != null));
+            Assert.Equal(expired, CurrentUser.tokenexpired);
+        }
+
+        [Fact]
+        public void UserInfosRoundTripKeepsOneRowPerUserAndTheNewestDecides()
+        {
+            TestApp.Boot();
+            Assert.True(TestApp.RunUntil(() => Loaded("mainSceneugui")));
+            var a = new UserInfoBean { unionid = "u1", username = "名", headimgurl = "http://h/1.png", refreshtoken = "rt-1", lasttime = "123.5", type = 2 };
+            Assert.True(DBHelper.CreateUserinfo(a));
+            Assert.True(DBHelper.CreateUserinfo(new UserInfoBean { unionid = "guest", type = 1 }));
+            Assert.Null(DBHelper.GetLastUser(2));
+            a.username = "new";
+            DBHelper.CreateUserinfo(a);
+            var back = DBHelper.GetLastUser(2);
+            Assert.Equal(("u1", "new", "http://h/1.png", "rt-1", "123.5", 1), (back.unionid, back.username, back.headimgurl, back.refreshtoken, back.lasttime, back.lastuser));
+            Assert.Equal(2, Users().Count);
+        }
+
+        [Fact]
+        public void TheOldDatabasesBooksAreMergedIntoTheWorkingOne()
+        {
+            TestApp.Boot();
+            Assert.True(TestApp.RunUntil(() => Loaded("mainSceneugui")));
+            using (var old = new SQLite.SQLiteConnection(Path.Combine(Application.persistentDataPath, Scenes.OldDatabase)))
+                old.Execute("insert into bookinfo (appid,name,type,tag,money,intruduction,isBuy,dlurl) values (?,?,?,?,?,?,?,?)", "a7", "Book", 1, "&300|301", 0, "i", 1, "http://cdn/a7");
+            TestApp.Boot(clean: false);
+            Assert.True(TestApp.RunUntil(() => Loaded("mainSceneugui")));
+            var book = DBHelper.GetSingleAppByAppID("a7");
+            Assert.Equal(("Book", "http://cdn/a7", 1), (book.name, book.dlurl, book.isBuy));
+            Assert.Equal(Scenes.WorkingDatabase, DBHelper.dbManager.workingName);
+        }
+
+        [Fact]
+        public void WifiOnlySwitchIsStoredPerUserAndReadBack()
+        {
+            BootToMenu();
+            Cmd("click MainLayerUI/Panel/GuestLoginButton");
+            Assert.True(TestApp.RunUntil(() => InScene("BrowserSceneugui")));
+            var sw = Object.FindObjectsOfType<SwitchMsgUI>().Single(s => s.key == "OnlyWiFiDown");
+            Assert.True(TestApp.RunUntil(() => PlayerPrefs.HasKey("OnlyWiFiDown")));
+            int flipped = 1 - PlayerPrefs.GetInt("OnlyWiFiDown");
+            Assert.Equal(1 - flipped, CurrentUser.isonlywifi);
+            Cmd("click " + PathOf(sw.transform));
+            Assert.True(TestApp.RunUntil(() => PlayerPrefs.GetInt("guestONLYWIFI", -1) == flipped));
+            Assert.Equal(flipped, CurrentUser.isonlywifi);
+
+            TestApp.Boot(clean: false);
+            Assert.True(TestApp.RunUntil(() => CurrentUser != null));
+            Assert.Equal(flipped, CurrentUser.isonlywifi);
+        }
+
+        static string PathOf(Transform t) => t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
+
+        class Listener : IMessageListener
+        {
+            public readonly List<ushort> got = new List<ushort>();
+            public bool HandleMessage(MessageBase msg) { got.Add(msg.msgID); return true; }
+            public int MessagePriority() => 0;
+        }
+
+        [Theory]
+        [InlineData("0", GlobalDefine.NetMessage_NetDisconnect)]
+        [InlineData("1", GlobalDefine.NetMessage_WifiConnect)]
+        [InlineData("2", GlobalDefine.NetMessage_MobileConnect)]
+        [InlineData("3", GlobalDefine.NetMessage_WifiConnect)]
+        public void NetworkStateCallbackSendsTheMatchingMessage(string state, GlobalDefine expected)
+        {
+            TestApp.Boot();
+            TestApp.Frames(2);
+            var l = new Listener();
+            Singleton<DataManager>.Instance.RegisterMessage(l, (ushort)GlobalDefine.NetMessage_NetDisconnect,
+                (ushort)GlobalDefine.NetMessage_WifiConnect, (ushort)GlobalDefine.NetMessage_MobileConnect);
+            Assert.Equal("", Cmd("sendmessage NativeDataController receiveNativeNetWorkState " + state));
+            Assert.Equal(new[] { (ushort)expected }, l.got);
+        }
+    }
+}

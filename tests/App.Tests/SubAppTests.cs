@@ -1,0 +1,180 @@
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Text;
+using ObdaZa;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Vuforia;
+using Xunit;
+
+namespace App.Tests
+{
+    // Opening an installed sub-app: its scene bundle and Lua bundle, the AR scene, tracking, the way back.
+    public class SubAppTests
+    {
+        const string Lua = @"
+local frames = 0
+function start() print('subapp start') end
+function update() frames = frames + 1; if frames == 2 then print('subapp update') end end
+function back() CS.XLuaLoader.Instance:Back() end";
+
+        readonly List<string> log = new List<string>();
+
+        // Boots with the log kept on, waits for the login scene, and installs a sub-app (files the install
+        // pipeline leaves in vercache/<appid>_android/), optionally without its scene bundle.
+        PacketResConfig Start(string appid, bool withScene = true)
+        {
+            TestApp.Boot(dir => File.WriteAllText(Path.Combine(dir, "extconfig.json"),
+                File.ReadAllText(Path.Combine(dir, "extconfig.json")).Replace("\"open_reporter\": 0", "\"open_reporter\": 1")));
+            Application.logMessageReceived += (m, s, t) => log.Add(m);
+            Assert.True(TestApp.RunUntil(() => Ctrl != null && Ctrl.curScene?.name == "mainSceneugui"));
+            string dir = Config.packetidToCachePath(appid);
+            Directory.CreateDirectory(dir);
+            File.WriteAllText(dir + "subapp_config.json", "{\"appid\":\"" + appid + "\",\"appname\":\"Book\",\"template\":\"bookscene\",\"icon\":\"\",\"maxver\":3,\"minver\":1}");
+            if (withScene) Zip(dir + "scene.unity3d", ("bookscene.unity", "main.lua\n"));
+            Zip(dir + "xlua.bundle", ("main.lua.txt", Lua));
+            VideoBackgroundManager.Instance.SetVideoBackgroundEnabled(false);
+            return new PacketResConfig { packetid = appid, scenetemplate = "bookscene" };
+        }
+
+        static void Zip(string file, params (string name, string text)[] entries)
+        {
+            using var zip = ZipFile.Open(file, ZipArchiveMode.Create);
+            foreach (var (name, text) in entries)
+                using (var w = new StreamWriter(zip.CreateEntry(name).Open(), new UTF8Encoding(false))) w.Write(text);
+        }
+
+        static BrowserApplicationCtrl Ctrl => Object.FindObjectOfType<BrowserApplicationCtrl>();
+        static GameObject MainController => GameObject.Find("booksceneMainController");
+
+        // What the shelf panel's Start button sends with the packet's config (SubAppPanelCtrl.OpenSubAppScene).
+        static void Open(PacketResConfig config) =>
+            MessageCenter.Instance.SendMsg(new ObjectMessage(MessageID.COMMAND_UI_LOADSCENE, config));
+
+        bool Opened(int times = 1) => TestApp.RunUntil(() => log.Count(l => l == "LUA: subapp update") >= times && MainController != null, 900);
+
+        // From the shelf: logged in as a guest, the sub-app on the free list is downloaded from its panel and started.
+        [Fact]
+        public void StartButtonOpensTheDownloadedSubApp()
+        {
+            Start("book0");
+            string url = "http://127.0.0.1:" + TestApp.Port + "/vercache_3", root = Path.Combine(TestApp.ServerRoot, "vercache_3");
+            Directory.CreateDirectory(Path.Combine(TestApp.ServerRoot, "api"));
+            File.WriteAllText(Path.Combine(TestApp.ServerRoot, "api", "apps.json"), "{\"free\":{\"ganzhi\":[{\"mid\":\"ganzhi\",\"cid\":\"book6\",\"cName\":\"Book\",\"url\":\"" + url + "\"}]}}");
+            Directory.CreateDirectory(Path.Combine(root, "book6_config"));
+            File.WriteAllText(Path.Combine(root, "book6_config", "appinfo.txt"), "appname:Book\nappver:1\nappsize:1MB\n");
+            File.WriteAllText(Path.Combine(root, "book6_config", "releaseinfo.txt"), "authorname:Ann\nreleasedata:2020-01-02\nreleaseid:ISBN-6\n");
+            string dir = Config.packetidToCachePath("book0");
+            Directory.CreateDirectory(Path.Combine(root, "book6_android"));
+            string res = Path.Combine(root, "book6_android", "res.zip");
+            using (var zip = ZipFile.Open(res, ZipArchiveMode.Create))
+            {
+                zip.CreateEntryFromFile(dir + "scene.unity3d", "book6_android/scene.unity3d");
+                zip.CreateEntryFromFile(dir + "xlua.bundle", "book6_android/xlua.bundle");
+                using var w = new StreamWriter(zip.CreateEntry("book6_android/subapp_config.json").Open());
+                w.Write(File.ReadAllText(dir + "subapp_config.json").Replace("book0", "book6"));
+            }
+            File.WriteAllText(Path.Combine(root, "book6_android.ver.txt"), "Ver:1|FileCount:1\nres.zip|" + new FileInfo(res).Length + "\n");
+            Run("click Canvas/MainLayerUI/Panel/GuestLoginButton");
+            Assert.True(TestApp.RunUntil(() => Object.FindObjectsOfType<SubAppMsgUI>().Any(t => t.data?.appid == "book6" && t.data.releaseid == "ISBN-6"), 900));
+            Run("tile book6 click");
+            var panel = Object.FindObjectOfType<SubAppPanelCtrl>();
+            Assert.True(TestApp.RunUntil(() => panel.getCurState() == (ushort)SubAppPanelTranID.cloud));
+            Run("click Canvas/SubAppPanelCtrl/bottom/DownButton");
+            Assert.True(TestApp.RunUntil(() => panel.getCurState() == (ushort)SubAppPanelTranID.local, 3000));
+            Run("click Canvas/SubAppPanelCtrl/bottom/StartButton");
+            Assert.True(Opened());
+            Assert.Equal("book6", Object.FindObjectOfType<ExtendSceneController>().curScene.fid);
+        }
+
+        static void Run(string line)
+        {
+            var w = new StringWriter();
+            Host.AppHost.Command(line, w, out _);
+            Assert.True(w.ToString() == "", w.ToString());
+        }
+
+        // The AR camera starts for every sub-app but those whose id says "_free".
+        [Theory]
+        [InlineData("book1", true)]
+        [InlineData("book1_free", false)]
+        public void AnInstalledSubAppLoadsItsScenesRunsItsLuaAndStartsArUnlessFree(string appid, bool ar)
+        {
+            Open(Start(appid));
+            Assert.True(Opened());
+            Assert.Contains("LUA: subapp start", log);
+            var ext = Object.FindObjectOfType<ExtendSceneController>();
+            Assert.Equal(StateID.extendscene_active, ext.getCurState());
+            Assert.Equal(appid, ext.curScene.fid);
+            Assert.True(MainController.activeSelf);
+            Assert.NotNull(GameObject.Find("StandardCube(Clone)"));
+            Assert.Equal(Config.packetidToCachePath(appid), GameObject.Find("Main Storyboard").GetComponent<EzStoryboard.Player.EzStoryboardPlayer>().Path);
+            Assert.Equal(ScreenOrientation.LandscapeRight, Screen.orientation);
+            Assert.Equal(ar, VideoBackgroundManager.Instance.VideoBackgroundEnabled);
+        }
+
+        [Fact]
+        public void ATrackableFoundOrLostShowsOrHidesTheContent()
+        {
+            Open(Start("book2"));
+            Assert.True(Opened());
+            var target = MainController.GetComponentInChildren<TrackableBehaviour>();
+            var content = target.GetComponentInChildren<Renderer>();
+            Run("track bookscene TRACKED");
+            Assert.True(content.enabled);
+            Run("track bookscene NO_POSE");
+            Assert.False(content.enabled);
+            Run("track bookscene EXTENDED_TRACKED");
+            Assert.True(content.enabled);
+        }
+
+        [Fact]
+        public void LuaBackLeavesTheSubAppForTheShelfAndItOpensAgain()
+        {
+            var config = Start("book3");
+            Open(config);
+            Assert.True(Opened());
+            var lua = MainController.GetComponent<XLuaBehaviour>();
+            lua.scriptEnv.Get<System.Action>("back")();
+            Assert.True(TestApp.RunUntil(() => Ctrl.curScene.name == "BrowserSceneugui", 900));
+            Assert.Null(MainController);
+            Assert.Null(GameObject.Find("StandardCube(Clone)"));
+            Assert.Null(Object.FindObjectOfType<ExtendSceneController>());
+            Assert.False(VideoBackgroundManager.Instance.VideoBackgroundEnabled);
+            Open(config);
+            Assert.True(Opened(2));
+            Assert.True(VideoBackgroundManager.Instance.VideoBackgroundEnabled);
+        }
+
+        [Fact]
+        public void PauseStopsTimeAndQuitEndsTheApp()
+        {
+            Start("book4");
+            MessageCenter.Instance.SendMsg(new MessageBase((ushort)GlobalDefine.Application_pause));
+            Assert.Equal(0f, Time.timeScale);
+            Assert.False(EngineLoop.QuitRequested);
+            MessageCenter.Instance.SendMsg(new MessageBase((ushort)GlobalDefine.Application_quit));
+            Assert.True(EngineLoop.QuitRequested);
+            // The process would end here; the next test's app needs its singletons back.
+            foreach (var t in typeof(XluaHotfixCtrl).Assembly.GetTypes().Select(t => t.BaseType).Where(b => b != null && b.IsGenericType && !b.ContainsGenericParameters && b.GetGenericTypeDefinition() == typeof(SingletonMonoBehaviour<>)))
+                t.GetField("_applicationIsQuitting", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
+        }
+
+        [Fact]
+        public void ASubAppWithoutItsSceneBundleEndsInTheErrorPath()
+        {
+            var config = Start("book5", withScene: false);
+            Open(config);
+            Assert.True(TestApp.RunUntil(() => log.Contains("DisposeOrder = book5")));
+            TestApp.Frames(60);
+            Assert.Null(Object.FindObjectOfType<ExtendSceneController>());
+            Assert.Equal("mainSceneugui", Ctrl.curScene.name);
+            // The failed order is gone: once the bundle is there, the same sub-app opens.
+            Zip(Config.appidToSceneFile("book5"), ("bookscene.unity", "main.lua\n"));
+            Open(config);
+            Assert.True(Opened());
+        }
+    }
+}

@@ -21,7 +21,7 @@ namespace ObdaZa
         /// 加载prefab加载完成后为挂载了MonoBehaviour的GameObject
         /// 该GameObject加载完成后执行该场景的构造函数
         /// </summary>
-        public List<MonobehaviorListener> listenerLists = new List<MonobehaviorListener>();
+        public List<MonobehaviorListener> listenerLists;
         private FSMSystem fsm;
        public  SceneControllerBase() : base()
         {

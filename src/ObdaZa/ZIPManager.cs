@@ -325,12 +325,13 @@ namespace ObdaZa
 
                 return;
             zipparam.onFinish(zipparam.state);
-            ziparams.Remove(zipparam);
 
-            // Cleanup and starting the next task run in a later main-thread callback, after
-            // onFinish has returned.
+            // Removal, cleanup and starting the next task run in a later main-thread callback, after
+            // onFinish has returned; until then the finished entry still counts toward capacity, so
+            // a task added meanwhile waits instead of starting twice.
             ThreadsHelper.QueueOnMainThread(() =>
             {
+                ziparams.Remove(zipparam);
                 // Only a result of 1 on a once task removes the source.
                 if (zipparam.state == 1 && zipparam.once)
                 {

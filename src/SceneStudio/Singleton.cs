@@ -3,21 +3,9 @@ using UnityEngine;
 namespace SceneStudio
 {
     /// <summary>
-    /// MonoBehaviour singleton of the studio managers, joined with ObdaZa.SingletonMonoBehaviour: a component
-    /// already in the scene (found by type, subclasses included) is used; otherwise the base creates one.
+    /// MonoBehaviour singleton of the studio managers: the same as the IV studio's (BraraRo.IV.Common.Singleton).
     /// </summary>
-    public abstract class Singleton<T> : ObdaZa.SingletonMonoBehaviour<T> where T : MonoBehaviour
+    public abstract class Singleton<T> : BraraRo.IV.Common.Singleton<T> where T : MonoBehaviour
     {
-        private static T found;
-
-        public static new T Instance
-        {
-            get
-            {
-                if (found == null)
-                    found = FindObjectOfType<T>();
-                return found != null ? found : ObdaZa.SingletonMonoBehaviour<T>.Instance;
-            }
-        }
     }
 }

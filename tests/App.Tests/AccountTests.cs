@@ -23,21 +23,6 @@ namespace App.Tests
         static List<UserInfoBean> Users() => DBHelper.dbManager.Query<UserInfoBean>("select * from userinfos order by id");
         static double Now => (DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds;
 
-        static string Cmd(string line)
-        {
-            var w = new StringWriter();
-            AppHost.Command(line, w, out _);
-            return w.ToString();
-        }
-
-        // A restart is a new process: the bus's managers (users, shared data, views) start empty.
-        // Edits the copied extconfig.json before the boot reads it.
-        static Action<string> ExtConfigEdit(string from, string to) => dir =>
-        {
-            string f = Path.Combine(dir, "extconfig.json");
-            File.WriteAllText(f, File.ReadAllText(f).Replace(from, to));
-        };
-
         // Boots to the login menu, whose guest button the main scene's active state shows.
         static void BootToMenu(Action<string> edit = null)
         {
@@ -61,7 +46,7 @@ namespace App.Tests
         public void GuestButtonSavesTheGuestAndOpensTheShelfAndTheGuestLogsInAgainAfterRestart()
         {
             BootToMenu();
-            Cmd("click MainLayerUI/Panel/GuestLoginButton");
+            TestApp.Command("click MainLayerUI/Panel/GuestLoginButton");
             Assert.True(TestApp.RunUntil(() => InScene("BrowserSceneugui")));
             var u = Assert.Single(Users());
             Assert.Equal(("guest", 1, 1), (u.unionid, u.type, u.lastuser));
@@ -76,7 +61,7 @@ namespace App.Tests
         [Fact]
         public void ChannelMinusOneLogsTheAdminInWithoutTheMenu()
         {
-            TestApp.Boot(ExtConfigEdit("\"channelid\": 0", "\"channelid\": -1"));
+            TestApp.Boot(TestApp.ExtConfig("\"channelid\": 0", "\"channelid\": -1"));
             Assert.True(TestApp.RunUntil(() => InScene("BrowserSceneugui")));
             Assert.Equal(-1, ExtConfig.channelid);
             var u = Assert.Single(Users());
@@ -92,14 +77,14 @@ namespace App.Tests
             Application.logMessageReceived += onLog;
             try
             {
-                BootToMenu(ExtConfigEdit("\"open_reporter\": 0", "\"open_reporter\": 1"));
+                BootToMenu(TestApp.ExtConfig("\"open_reporter\": 0", "\"open_reporter\": 1"));
                 Assert.Contains(log, l => l.Contains("isWXAppInstalled"));
                 Assert.False(Shown("MainLayerUI/Panel/WXLoginButton"));
-                Cmd("sendmessage UserInfoController receiveWXCode INSTALL");
+                TestApp.Command("sendmessage UserInfoController receiveWXCode INSTALL");
                 Assert.True(Shown("MainLayerUI/Panel/WXLoginButton"));
-                Cmd("click MainLayerUI/Panel/WXLoginButton");
+                TestApp.Command("click MainLayerUI/Panel/WXLoginButton");
                 Assert.Contains(log, l => l.Contains("loginByWeChat"));
-                Cmd("sendmessage UserInfoController receiveWXCode c42");
+                TestApp.Command("sendmessage UserInfoController receiveWXCode c42");
                 Assert.True(TestApp.RunUntil(() => InScene("BrowserSceneugui")));
             }
             finally { Application.logMessageReceived -= onLog; }
@@ -122,8 +107,8 @@ namespace App.Tests
         public void AnEmptyWeChatCodeRequestsNothingAndStaysOnTheMenu()
         {
             BootToMenu();
-            Cmd("sendmessage UserInfoController receiveWXCode INSTALL");
-            Cmd("click MainLayerUI/Panel/WXLoginButton");
+            TestApp.Command("sendmessage UserInfoController receiveWXCode INSTALL");
+            TestApp.Command("click MainLayerUI/Panel/WXLoginButton");
             GameObject.Find("UserInfoController").SendMessage("receiveWXCode", "");
             TestApp.Frames(60);
             Assert.Empty(Users());
@@ -136,10 +121,10 @@ namespace App.Tests
             string appid = ExtConfig.WX_APPID;
             try
             {
-                BootToMenu(ExtConfigEdit("\"channelid\"", "\"WX_APPID\": \"\", \"channelid\""));
-                Cmd("sendmessage UserInfoController receiveWXCode INSTALL");
-                Cmd("click MainLayerUI/Panel/WXLoginButton");
-                Cmd("sendmessage UserInfoController receiveWXCode c1");
+                BootToMenu(TestApp.ExtConfig("\"channelid\"", "\"WX_APPID\": \"\", \"channelid\""));
+                TestApp.Command("sendmessage UserInfoController receiveWXCode INSTALL");
+                TestApp.Command("click MainLayerUI/Panel/WXLoginButton");
+                TestApp.Command("sendmessage UserInfoController receiveWXCode c1");
                 TestApp.Frames(90);
             }
             finally { ExtConfig.WX_APPID = appid; }
@@ -153,10 +138,10 @@ namespace App.Tests
         public void ACancelledWeChatLoginShowsTheMenuAgain(string code)
         {
             BootToMenu();
-            Cmd("sendmessage UserInfoController receiveWXCode INSTALL");
-            Cmd("click MainLayerUI/Panel/WXLoginButton");
+            TestApp.Command("sendmessage UserInfoController receiveWXCode INSTALL");
+            TestApp.Command("click MainLayerUI/Panel/WXLoginButton");
             Assert.False(Shown("MainLayerUI/Panel/GuestLoginButton"));
-            Cmd("sendmessage UserInfoController receiveWXCode " + code);
+            TestApp.Command("sendmessage UserInfoController receiveWXCode " + code);
             Assert.True(Shown("MainLayerUI/Panel/GuestLoginButton"));
             Assert.Empty(Users());
         }
@@ -165,15 +150,15 @@ namespace App.Tests
         public void LogoutFromTheAccountPageReturnsToTheMenuAndKeepsTheUser()
         {
             BootToMenu();
-            Cmd("click MainLayerUI/Panel/GuestLoginButton");
+            TestApp.Command("click MainLayerUI/Panel/GuestLoginButton");
             Assert.True(TestApp.RunUntil(() => InScene("BrowserSceneugui") && GameObject.Find("MenuUI/content/userdomain/LogoutButton") != null));
-            Cmd("click MenuUI/content/userdomain/LogoutButton");
+            TestApp.Command("click MenuUI/content/userdomain/LogoutButton");
             Assert.True(TestApp.RunUntil(() => GameObject.Find("DialogTipUI/div/YesButton") != null));
-            Cmd("click DialogTipUI/div/YesButton");
+            TestApp.Command("click DialogTipUI/div/YesButton");
             Assert.True(TestApp.RunUntil(() => InScene("mainSceneugui") && Shown("MainLayerUI/Panel/GuestLoginButton")));
             Assert.Null(CurrentUser);
             Assert.Equal("guest", Assert.Single(Users()).unionid);
-            Cmd("click MainLayerUI/Panel/GuestLoginButton");
+            TestApp.Command("click MainLayerUI/Panel/GuestLoginButton");
             Assert.True(TestApp.RunUntil(() => InScene("BrowserSceneugui")));
         }
 
@@ -185,7 +170,7 @@ namespace App.Tests
             TestApp.Frames(30);
             Assert.Equal(1, CurrentUser.tokenexpired);
             Assert.Equal("点击登录", GameObject.Find("MenuUI/title/username").GetComponent<Text>().text);
-            Cmd("click MenuUI/title/username");
+            TestApp.Command("click MenuUI/title/username");
             Assert.True(TestApp.RunUntil(() => InScene("mainSceneugui")));
         }
 
@@ -237,13 +222,13 @@ namespace App.Tests
         public void WifiOnlySwitchIsStoredPerUserAndReadBack()
         {
             BootToMenu();
-            Cmd("click MainLayerUI/Panel/GuestLoginButton");
+            TestApp.Command("click MainLayerUI/Panel/GuestLoginButton");
             Assert.True(TestApp.RunUntil(() => InScene("BrowserSceneugui")));
             var sw = Object.FindObjectsOfType<SwitchMsgUI>().Single(s => s.key == "OnlyWiFiDown");
             Assert.True(TestApp.RunUntil(() => PlayerPrefs.HasKey("OnlyWiFiDown")));
             int flipped = 1 - PlayerPrefs.GetInt("OnlyWiFiDown");
             Assert.Equal(1 - flipped, CurrentUser.isonlywifi);
-            Cmd("click " + PathOf(sw.transform));
+            TestApp.Command("click " + PathOf(sw.transform));
             Assert.True(TestApp.RunUntil(() => PlayerPrefs.GetInt("guestONLYWIFI", -1) == flipped));
             Assert.Equal(flipped, CurrentUser.isonlywifi);
 
@@ -273,7 +258,7 @@ namespace App.Tests
             var l = new Listener();
             Singleton<DataManager>.Instance.RegisterMessage(l, (ushort)GlobalDefine.NetMessage_NetDisconnect,
                 (ushort)GlobalDefine.NetMessage_WifiConnect, (ushort)GlobalDefine.NetMessage_MobileConnect);
-            Assert.Equal("", Cmd("sendmessage NativeDataController receiveNativeNetWorkState " + state));
+            Assert.Equal("", TestApp.Command("sendmessage NativeDataController receiveNativeNetWorkState " + state));
             Assert.Equal(new[] { (ushort)expected }, l.got);
         }
     }

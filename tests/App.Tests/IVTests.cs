@@ -139,8 +139,7 @@ namespace App.Tests
 
         public static StudioDataManager Boot()
         {
-            TestApp.Boot(dir => File.WriteAllText(Path.Combine(dir, "extconfig.json"),
-                File.ReadAllText(Path.Combine(dir, "extconfig.json")).Replace("\"open_reporter\": 0", "\"open_reporter\": 1")));
+            TestApp.Boot(TestApp.ExtConfig("\"open_reporter\": 0", "\"open_reporter\": 1"));
             Log.Clear();
             // The app's start first switches to its main scene (clearing the old scene's objects); a sub-app's scene comes after.
             TestApp.RunUntil(() => UnityEngine.Object.FindObjectOfType<BrowserApplicationCtrl>()?.curScene?.name == "mainSceneugui", 120);
@@ -151,19 +150,12 @@ namespace App.Tests
 
         public static string Dir(string name) => Path.Combine(TestApp.Root, "iv", name);
 
-        public static void Send(string line)
-        {
-            var output = new StringWriter();
-            AppHost.Command(line, output, out _);
-            Assert.Equal("", output.ToString());
-        }
-
         public static StudioDataManager OpenProject(string file)
         {
             var mgr = GameObject.Find("StudioDataManager").GetComponent<StudioDataManager>();
             bool done = false;
             mgr.OnProjectLoaded.AddListener(() => done = true);
-            Send("sendmessage StudioDataManager LoadIVFromMobile " + file);
+            TestApp.Run("sendmessage StudioDataManager LoadIVFromMobile " + file);
             Assert.True(TestApp.RunUntil(() => done));
             return mgr;
         }
@@ -173,7 +165,7 @@ namespace App.Tests
             var mgr = OpenProject(file);
             bool done = false;
             mgr.OnSceneResourceLoaded.AddListener(() => done = true);
-            Send("sendmessage StudioDataManager LoadScene " + scene);
+            TestApp.Run("sendmessage StudioDataManager LoadScene " + scene);
             Assert.True(TestApp.RunUntil(() => done));
             return mgr;
         }

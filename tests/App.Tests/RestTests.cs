@@ -24,9 +24,7 @@ namespace App.Tests
 
         public static void Do(string line, int frames = 2)
         {
-            var output = new StringWriter();
-            AppHost.Command(line, output, out _);
-            Assert.Equal("", output.ToString());
+            TestApp.Run(line);
             TestApp.Frames(frames);
         }
 
@@ -98,8 +96,7 @@ namespace App.Tests
         [InlineData(0, false)]
         public void OpenReporterInExtConfigSwitchesTheLogViewerOn(int open, bool on)
         {
-            Rest.BootToLogin(dir => File.WriteAllText(Path.Combine(dir, "extconfig.json"),
-                File.ReadAllText(Path.Combine(dir, "extconfig.json")).Replace("\"open_reporter\": 0", "\"open_reporter\": " + open)));
+            Rest.BootToLogin(TestApp.ExtConfig("\"open_reporter\": 0", "\"open_reporter\": " + open));
             var ctrl = UnityEngine.Object.FindObjectOfType<ReportErrorCtrl>();
             var reporter = ctrl.GetComponent<Reporter>();
             Assert.Equal(on, reporter.enabled);

@@ -56,8 +56,7 @@ namespace App.Tests
         // Boots and logs in: as a guest from the login menu, or (admin) by the automatic admin login of channel -1.
         static void BootShelf(bool admin, params (string id, string name)[] apps)
         {
-            TestApp.Boot(admin ? dir => File.WriteAllText(Path.Combine(dir, "extconfig.json"),
-                File.ReadAllText(Path.Combine(dir, "extconfig.json")).Replace("\"channelid\": 0", "\"channelid\": -1")) : (Action<string>)null);
+            TestApp.Boot(admin ? TestApp.ExtConfig("\"channelid\": 0", "\"channelid\": -1") : null);
             FreeList(apps);
             foreach (var a in apps) Info(a.id, a.name, "12MB");
             Directory.CreateDirectory(Path.Combine(TestApp.ServerRoot, "config"));
@@ -66,17 +65,9 @@ namespace App.Tests
             {
                 Assert.True(TestApp.RunUntil(() => SceneManager.GetSceneByName("mainSceneugui").isLoaded, 3000));
                 TestApp.Frames(5);
-                Run("click Canvas/MainLayerUI/Panel/GuestLoginButton");
+                TestApp.Run("click Canvas/MainLayerUI/Panel/GuestLoginButton");
             }
             Assert.True(TestApp.RunUntil(() => GameObject.Find("Canvas/BrowserMainPanelUI") != null, 3000), AppHost.Tree());
-        }
-
-        static string Run(string line)
-        {
-            var w = new StringWriter();
-            AppHost.Command(line, w, out _);
-            Assert.True(w.ToString() == "", w.ToString());
-            return w.ToString();
         }
 
         static SubAppMsgUI Tile(string appid) => Object.FindObjectsOfType<SubAppMsgUI>().FirstOrDefault(t => t.data != null && t.data.appid == appid);
@@ -91,7 +82,7 @@ namespace App.Tests
             Assert.True(TestApp.RunUntil(() => Tile("bookA") != null && Tile("bookB") != null && Tile("bookA").nametext.text == "Book A", 900));
             Assert.Equal(AppTypes.cloud, Tile("bookA").data.type);
             FreeList(("bookA", "Book A"), ("bookB", "Book B"), ("bookC", "Book C"));
-            Run("pull Canvas/BrowserMainPanelUI/Scroll View 300");
+            TestApp.Run("pull Canvas/BrowserMainPanelUI/Scroll View 300");
             Assert.True(TestApp.RunUntil(() => Tile("bookC") != null, 900));
             Assert.Equal(3, Object.FindObjectsOfType<SubAppMsgUI>().Length);
         }
@@ -102,7 +93,7 @@ namespace App.Tests
             BootShelf(("bookA", "Book A"));
             Assert.True(TestApp.RunUntil(() => Tile("bookA") != null && Tile("bookA").data.releaseid == "ISBN-7" && Tile("bookA").data.sizeinfo == "12MB", 900));
             TestApp.Frames(3);
-            Run("tile bookA click");
+            TestApp.Run("tile bookA click");
             Assert.True(TestApp.RunUntil(() => DetailPanel.getCurState() == (ushort)SubAppPanelTranID.cloud));
             Assert.Equal("Book A", Text(Panel + "viewport/content/info/text/SubApptitle"));
             Assert.Equal("大小:12MB", Text(Panel + "viewport/content/info/text/subappsize"));
@@ -120,9 +111,9 @@ namespace App.Tests
             BootShelf(("bookA", "Book A"));
             Publish("bookA", 8000000);
             Assert.True(TestApp.RunUntil(() => Tile("bookA") != null && Tile("bookA").data.releaseid == "ISBN-7", 900));
-            Run("tile bookA click");
+            TestApp.Run("tile bookA click");
             Assert.True(TestApp.RunUntil(() => DetailPanel.getCurState() == (ushort)SubAppPanelTranID.cloud));
-            Run("click " + Panel + "bottom/DownButton");
+            TestApp.Run("click " + Panel + "bottom/DownButton");
             bool tileDown = false, progress = false;
             Assert.True(TestApp.RunUntil(() =>
             {
@@ -135,7 +126,7 @@ namespace App.Tests
             Assert.True(Shown(Panel + "bottom/StartButton") && !Shown(Panel + "bottom/DownButton"));
             Assert.True(TestApp.RunUntil(() => Tile("bookA").getCurState() == SubAppUIStateID.Local));
             Assert.Equal(AppTypes.local, DBHelper.GetSingleAppByAppID("bookA").type);
-            Run("click " + Panel + "bottom/StartButton");
+            TestApp.Run("click " + Panel + "bottom/StartButton");
             Assert.Equal((ushort)SubAppPanelTranID.loading, DetailPanel.getCurState());
             Assert.Equal("加载中...", Text(Panel + "bottom/StartButton/Text"));
         }
@@ -145,7 +136,7 @@ namespace App.Tests
         static void OpenPanel(string appid)
         {
             Assert.True(TestApp.RunUntil(() => Tile(appid) != null && Tile(appid).data.releaseid == "ISBN-7", 900));
-            Run("tile " + appid + " click");
+            TestApp.Run("tile " + appid + " click");
             Assert.True(TestApp.RunUntil(() => DetailPanel.getCurState() != (ushort)SubAppPanelTranID.close && DetailPanel.getCurState() != (ushort)SubAppPanelTranID.open));
         }
 
@@ -154,15 +145,15 @@ namespace App.Tests
         {
             BootShelf(("bookA", "Book A"));
             Publish("bookA");
-            Run("click Canvas/BrowserMainPanelUI/MenuUI/content/userdomain/OnlyWiFiSwitch");
+            TestApp.Run("click Canvas/BrowserMainPanelUI/MenuUI/content/userdomain/OnlyWiFiSwitch");
             Assert.True(TestApp.RunUntil(() => (new DataBase("userbean").Value as UserInfoBean).isonlywifi == 1));
-            Run("network 2");
+            TestApp.Run("network 2");
             OpenPanel("bookA");
-            Run("click " + Panel + "bottom/DownButton");
+            TestApp.Run("click " + Panel + "bottom/DownButton");
             Assert.True(TestApp.RunUntil(() => Text("Canvas/DialogTipUI/div/errortitle") == "使用运营商网络下载？" && Shown("Canvas/DialogTipUI")));
             TestApp.Frames(10);
             Assert.Equal(AppTypes.cloud, Tile("bookA").data.type);
-            Run("click Canvas/DialogTipUI/div/YesButton");
+            TestApp.Run("click Canvas/DialogTipUI/div/YesButton");
             Assert.True(TestApp.RunUntil(() => DetailPanel.getCurState() == (ushort)SubAppPanelTranID.local, 3000));
         }
 
@@ -172,11 +163,11 @@ namespace App.Tests
             BootShelf(("bookA", "Book A"));
             Publish("bookA", 30000000);
             OpenPanel("bookA");
-            Run("click " + Panel + "bottom/DownButton");
+            TestApp.Run("click " + Panel + "bottom/DownButton");
             Assert.True(TestApp.RunUntil(() => Shown(Panel + "bottom/downmodel/stopdownButton") && DetailPanel.resconfig != null));
-            Run("click " + Panel + "bottom/downmodel/stopdownButton");
+            TestApp.Run("click " + Panel + "bottom/downmodel/stopdownButton");
             Assert.True(TestApp.RunUntil(() => Text("Canvas/DialogTipUI/div/errortitle") == "结束下载?"));
-            Run("click Canvas/DialogTipUI/div/YesButton");
+            TestApp.Run("click Canvas/DialogTipUI/div/YesButton");
             Assert.True(TestApp.RunUntil(() => DetailPanel.getCurState() == (ushort)SubAppPanelTranID.cloud), AppHost.Tree());
             Assert.True(TestApp.RunUntil(() => Tile("bookA").getCurState() == SubAppUIStateID.Cloud));
             Assert.Null(DBHelper.GetSingleAppByAppID("bookA"));
@@ -189,23 +180,23 @@ namespace App.Tests
             BootShelf(("bookA", "Book A"));
             Publish("bookA", minver: minver);
             OpenPanel("bookA");
-            Run("click " + Panel + "bottom/DownButton");
+            TestApp.Run("click " + Panel + "bottom/DownButton");
             Assert.True(TestApp.RunUntil(() => DetailPanel.getCurState() == (ushort)SubAppPanelTranID.local && Tile("bookA").getCurState() == SubAppUIStateID.Local, 3000));
-            Run("click " + Panel + "title/backButton");
+            TestApp.Run("click " + Panel + "title/backButton");
         }
 
         [Fact]
         public void LongPressDeleteAndConfirmRemovesFilesAndRecordAndTheTileGoesBackToCloud()
         {
             BootInstalled();
-            Run("tile bookA press");
+            TestApp.Run("tile bookA press");
             Assert.True(TestApp.RunUntil(() => Tile("bookA").getCurState() == SubAppUIStateID.Del));
-            Run("tile bookA release");
+            TestApp.Run("tile bookA release");
             Assert.Equal("删除", Text("Canvas/BrowserMainPanelUI/titlePanel/text"));
             Assert.True(Tile("bookA").delmodel.GetComponent<CanvasGroup>().alpha == 1);
-            Run("tile bookA delete");
+            TestApp.Run("tile bookA delete");
             Assert.True(TestApp.RunUntil(() => Text("Canvas/DialogTipUI/div/errortitle") == "卸载子应用？"));
-            Run("click Canvas/DialogTipUI/div/YesButton");
+            TestApp.Run("click Canvas/DialogTipUI/div/YesButton");
             Assert.True(TestApp.RunUntil(() => Tile("bookA").getCurState() == SubAppUIStateID.Cloud));
             Assert.Null(DBHelper.GetSingleAppByAppID("bookA"));
             Assert.True(TestApp.RunUntil(() => !Directory.Exists(Path.Combine(Config.CACHE_PATH, "bookA_android"))));
@@ -217,20 +208,20 @@ namespace App.Tests
         public void ShopAccountHelpAndQAPagesOpenAndTheBackKeyClosesTheTopPanel()
         {
             BootShelf(true);
-            Run("click Canvas/BrowserMainPanelUI/bottomPanel/ShopButton");
+            TestApp.Run("click Canvas/BrowserMainPanelUI/bottomPanel/ShopButton");
             Assert.True(TestApp.RunUntil(() => GameObject.Find("Canvas/BrowserMainPanelUI/UniWebViewUI").GetComponent<UniWebView>()?.Url == ExtConfig.WEBVIEWURL));
             Assert.Equal("发现", Text("Canvas/BrowserMainPanelUI/titlePanel/text"));
             var user = new DataBase("userbean").Value as UserInfoBean;
             Assert.Equal(0, user.type);
             Assert.Equal(user.username, Text("Canvas/BrowserMainPanelUI/MenuUI/title/username"));
             Assert.Equal("版本号:" + PlayerPrefs.GetString("version"), Text("Canvas/BrowserMainPanelUI/MenuUI/buttom/versionButton/Text"));
-            Run("click Canvas/BrowserMainPanelUI/MenuUI/content/userdomain/helpButton");
-            Run("click Canvas/BrowserMainPanelUI/MenuUI/content/userdomain/QAButton");
+            TestApp.Run("click Canvas/BrowserMainPanelUI/MenuUI/content/userdomain/helpButton");
+            TestApp.Run("click Canvas/BrowserMainPanelUI/MenuUI/content/userdomain/QAButton");
             Assert.True(Shown("Canvas/HelpPanelUI") && Shown("Canvas/QAPanelUI"));
-            Run("key Escape");
+            TestApp.Run("key Escape");
             Assert.True(TestApp.RunUntil(() => !Shown("Canvas/QAPanelUI")));
             Assert.True(Shown("Canvas/HelpPanelUI"));
-            Run("key Escape");
+            TestApp.Run("key Escape");
             Assert.True(TestApp.RunUntil(() => !Shown("Canvas/HelpPanelUI")));
         }
 
@@ -249,10 +240,10 @@ namespace App.Tests
         {
             BootInstalled(minver: 1);
             Assert.True(TestApp.RunUntil(() => Tile("bookA").getCurState() == SubAppUIStateID.Update, 3000));
-            Run("tile bookA click");
+            TestApp.Run("tile bookA click");
             Assert.True(TestApp.RunUntil(() => DetailPanel.getCurState() == (ushort)SubAppPanelTranID.update));
             Assert.True(Shown(Panel + "bottom/UpdateButton") && !Shown(Panel + "bottom/StartButton"));
-            Run("click " + Panel + "bottom/UpdateButton");
+            TestApp.Run("click " + Panel + "bottom/UpdateButton");
             Assert.True(TestApp.RunUntil(() => Shown("Canvas/UpdatePanelUI")));
             Assert.Equal("子应用版本过旧，请更新到最新版本后使用", Text("Canvas/UpdatePanelUI/content/insScrollView/Viewport/intruduction"));
         }
@@ -266,14 +257,14 @@ namespace App.Tests
             string zip = Path.Combine(TestApp.ServerRoot, "vercache_3", "bookA_android", "res.zip");
             File.Move(zip, zip + ".away");
             OpenPanel("bookA");
-            Run("click " + Panel + "bottom/DownButton");
+            TestApp.Run("click " + Panel + "bottom/DownButton");
             Assert.True(TestApp.RunUntil(() => DetailPanel.getCurState() == (ushort)SubAppPanelTranID.error, 3000), AppHost.Tree());
             Assert.True(TestApp.RunUntil(() => Shown("Canvas/CustomTipsUI2") && Text("Canvas/CustomTipsUI2/anim/title") == "网络错误"));
             Assert.Equal(SubAppUIStateID.Error, Tile("bookA").getCurState());
             string retry = Shown(Panel + "bottom/downmodel/resumedownButton") ? "resumedownButton" : "replayButton";
             Assert.True(Shown(Panel + "bottom/downmodel/" + retry));
             File.Move(zip + ".away", zip);
-            Run("click " + Panel + "bottom/downmodel/" + retry);
+            TestApp.Run("click " + Panel + "bottom/downmodel/" + retry);
             Assert.True(TestApp.RunUntil(() => DetailPanel.getCurState() == (ushort)SubAppPanelTranID.local, 3000), AppHost.Tree());
             Assert.True(TestApp.RunUntil(() => Tile("bookA").getCurState() == SubAppUIStateID.Local));
         }
@@ -285,15 +276,15 @@ namespace App.Tests
             BootShelf(("bookA", "Book A"));
             Publish("bookA", 30000000);
             OpenPanel("bookA");
-            Run("click " + Panel + "bottom/DownButton");
+            TestApp.Run("click " + Panel + "bottom/DownButton");
             Assert.True(TestApp.RunUntil(() => Shown(Panel + "bottom/downmodel/pausedownButton")));
-            Run("click " + Panel + "bottom/downmodel/pausedownButton");
+            TestApp.Run("click " + Panel + "bottom/downmodel/pausedownButton");
             Assert.True(TestApp.RunUntil(() => DetailPanel.getCurState() == (ushort)SubAppPanelTranID.pendingdown));
             Assert.Equal("等待下载", Text(Panel + "bottom/downmodel/progresssize"));
             Assert.True(Shown(Panel + "bottom/downmodel/resumedownButton"));
             TestApp.Frames(30);
             Assert.False(File.Exists(Path.Combine(Config.CACHE_PATH, "bookA_android", "scene.unity3d")));
-            Run("click " + Panel + "bottom/downmodel/resumedownButton");
+            TestApp.Run("click " + Panel + "bottom/downmodel/resumedownButton");
             Assert.True(TestApp.RunUntil(() => DetailPanel.getCurState() == (ushort)SubAppPanelTranID.local, 3000), AppHost.Tree());
             Assert.True(File.Exists(Path.Combine(Config.CACHE_PATH, "bookA_android", "scene.unity3d")));
         }
@@ -329,7 +320,7 @@ namespace App.Tests
         public void DetailPanelFollowsItsTransitionTable(string path, SubAppPanelTranID expected)
         {
             BootInstalled();
-            Run("tile bookA click");
+            TestApp.Run("tile bookA click");
             Assert.True(TestApp.RunUntil(() => DetailPanel.getCurState() == (ushort)SubAppPanelTranID.local && DetailPanel.resconfig != null));
             foreach (var t in path.Split(',')) DetailPanel.ChangeState((SubAppPanelTranID)Enum.Parse(typeof(SubAppPanelTranID), t));
             Assert.Equal((ushort)expected, DetailPanel.getCurState());
@@ -340,7 +331,7 @@ namespace App.Tests
         {
             BootInstalled();
             FreeList(("bookA", "Book A"), ("bookB", "Book B"));
-            Run("pull Canvas/BrowserMainPanelUI/Scroll View 300");
+            TestApp.Run("pull Canvas/BrowserMainPanelUI/Scroll View 300");
             Assert.True(TestApp.RunUntil(() => Tile("bookB") != null, 900));
             TestApp.Frames(5);
             Assert.Equal(AppTypes.cloud, Tile("bookB").data.type);
@@ -358,10 +349,10 @@ namespace App.Tests
             BootShelf(("bookA", "Book A"));
             Publish("bookA", 30000000);
             OpenPanel("bookA");
-            Run("click " + Panel + "bottom/DownButton");
+            TestApp.Run("click " + Panel + "bottom/DownButton");
             Assert.True(TestApp.RunUntil(() => Shown(Panel + "bottom/downmodel/pausedownButton")));
-            Run("network " + network);
-            Run("click Canvas/BrowserMainPanelUI/MenuUI/content/userdomain/OnlyWiFiSwitch");
+            TestApp.Run("network " + network);
+            TestApp.Run("click Canvas/BrowserMainPanelUI/MenuUI/content/userdomain/OnlyWiFiSwitch");
             Assert.True(TestApp.RunUntil(() => (new DataBase("userbean").Value as UserInfoBean).isonlywifi == 1));
             Assert.Equal(expected, Tile("bookA").data.type);
         }

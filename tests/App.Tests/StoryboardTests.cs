@@ -24,8 +24,7 @@ namespace App.Tests
         static void Boot()
         {
             SharedEvent.listeners.Clear();
-            TestApp.Boot(dir => File.WriteAllText(Path.Combine(dir, "extconfig.json"),
-                File.ReadAllText(Path.Combine(dir, "extconfig.json")).Replace("\"open_reporter\": 0", "\"open_reporter\": 1")));
+            TestApp.Boot(TestApp.ExtConfig("\"open_reporter\": 0", "\"open_reporter\": 1"));
             Assert.True(TestApp.RunUntil(() => SceneManager.GetSceneByName("mainSceneugui").isLoaded));
             Directory.CreateDirectory(Dir);
             Application.logMessageReceived -= OnLog;

@@ -19,9 +19,7 @@ namespace App.Tests
 
         static void Run(string line)
         {
-            var w = new StringWriter();
-            AppHost.Command(line, w, out _);
-            Assert.DoesNotContain("failed", w.ToString());
+            Assert.DoesNotContain("failed", TestApp.Command(line));
         }
 
         // The program started and its first scene up (objects made earlier would go with the boot load).

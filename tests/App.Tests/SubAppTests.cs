@@ -26,8 +26,7 @@ function back() CS.XLuaLoader.Instance:Back() end";
         // pipeline leaves in vercache/<appid>_android/), optionally without its scene bundle.
         PacketResConfig Start(string appid, bool withScene = true)
         {
-            TestApp.Boot(dir => File.WriteAllText(Path.Combine(dir, "extconfig.json"),
-                File.ReadAllText(Path.Combine(dir, "extconfig.json")).Replace("\"open_reporter\": 0", "\"open_reporter\": 1")));
+            TestApp.Boot(TestApp.ExtConfig("\"open_reporter\": 0", "\"open_reporter\": 1"));
             Application.logMessageReceived += (m, s, t) => log.Add(m);
             Assert.True(TestApp.RunUntil(() => Ctrl != null && Ctrl.curScene?.name == "mainSceneugui"));
             string dir = Config.packetidToCachePath(appid);
@@ -77,23 +76,16 @@ function back() CS.XLuaLoader.Instance:Back() end";
                 w.Write(File.ReadAllText(dir + "subapp_config.json").Replace("book0", "book6"));
             }
             File.WriteAllText(Path.Combine(root, "book6_android.ver.txt"), "Ver:1|FileCount:1\nres.zip|" + new FileInfo(res).Length + "\n");
-            Run("click Canvas/MainLayerUI/Panel/GuestLoginButton");
+            TestApp.Run("click Canvas/MainLayerUI/Panel/GuestLoginButton");
             Assert.True(TestApp.RunUntil(() => Object.FindObjectsOfType<SubAppMsgUI>().Any(t => t.data?.appid == "book6" && t.data.releaseid == "ISBN-6"), 900));
-            Run("tile book6 click");
+            TestApp.Run("tile book6 click");
             var panel = Object.FindObjectOfType<SubAppPanelCtrl>();
             Assert.True(TestApp.RunUntil(() => panel.getCurState() == (ushort)SubAppPanelTranID.cloud));
-            Run("click Canvas/SubAppPanelCtrl/bottom/DownButton");
+            TestApp.Run("click Canvas/SubAppPanelCtrl/bottom/DownButton");
             Assert.True(TestApp.RunUntil(() => panel.getCurState() == (ushort)SubAppPanelTranID.local, 3000));
-            Run("click Canvas/SubAppPanelCtrl/bottom/StartButton");
+            TestApp.Run("click Canvas/SubAppPanelCtrl/bottom/StartButton");
             Assert.True(Opened());
             Assert.Equal("book6", Object.FindObjectOfType<ExtendSceneController>().curScene.fid);
-        }
-
-        static void Run(string line)
-        {
-            var w = new StringWriter();
-            Host.AppHost.Command(line, w, out _);
-            Assert.True(w.ToString() == "", w.ToString());
         }
 
         // The AR camera starts for every sub-app but those whose id says "_free".
@@ -122,11 +114,11 @@ function back() CS.XLuaLoader.Instance:Back() end";
             Assert.True(Opened());
             var target = MainController.GetComponentInChildren<TrackableBehaviour>();
             var content = target.GetComponentInChildren<Renderer>();
-            Run("track bookscene TRACKED");
+            TestApp.Run("track bookscene TRACKED");
             Assert.True(content.enabled);
-            Run("track bookscene NO_POSE");
+            TestApp.Run("track bookscene NO_POSE");
             Assert.False(content.enabled);
-            Run("track bookscene EXTENDED_TRACKED");
+            TestApp.Run("track bookscene EXTENDED_TRACKED");
             Assert.True(content.enabled);
         }
 

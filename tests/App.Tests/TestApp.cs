@@ -48,8 +48,9 @@ namespace App.Tests
             EngineLoop.Reset();
             var unused = ObdaZa.InstanceManager.Instance;
             ObdaZa.InstanceManager.Exit();
-            // A restart is a new process on the device: the message managers and the main-thread queue start empty.
+            // A restart is a new process on the device: the message managers, the main-thread queue and the unzip queue start empty.
             ((System.Collections.IList)typeof(ObdaZa.ThreadsHelper).GetField("queue", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+            typeof(ObdaZa.ZIPManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             foreach (var t in typeof(ObdaZa.UIManager).Assembly.GetTypes())
                 for (var b = t.BaseType; b != null; b = b.BaseType)
                     if (b.IsGenericType && b.GetGenericTypeDefinition() == typeof(ObdaZa.Singleton<>) && !b.ContainsGenericParameters)
@@ -68,6 +69,24 @@ namespace App.Tests
         }
 
         public static void Frames(int n) => RunUntil(() => false, n);
+
+        // Edits the copied extconfig.json before the boot reads it.
+        public static Action<string> ExtConfig(string from, string to) => dir =>
+        {
+            string f = Path.Combine(dir, "extconfig.json");
+            File.WriteAllText(f, File.ReadAllText(f).Replace(from, to));
+        };
+
+        // Types one command into the host, as on its stdin; returns what it printed.
+        public static string Command(string line)
+        {
+            var output = new StringWriter();
+            AppHost.Command(line, output, out _);
+            return output.ToString();
+        }
+
+        // A command that must run without the host printing an error.
+        public static void Run(string line) => Assert.Equal("", Command(line));
 
         static int FreePort()
         {

@@ -56,7 +56,7 @@ namespace Host
                     case "quit": return false;
                     case "frames": wait = int.Parse(p[1]); break;
                     case "tree": output.Write(Tree()); break;
-                    case "click": Click(Find(p[1])); break;
+                    case "click": Click(Find(string.Join(" ", p.Skip(1)))); break;
                     case "type": Type(Find(p[1]), p.Length > 2 ? p[2] : ""); break;
                     case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), p[1], true)); break;
                     case "sendmessage":

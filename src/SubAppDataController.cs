@@ -14,7 +14,7 @@ public class SubAppDataController : DataControllerBase {
     void Awake(){
 
         datas = new Dictionary<string, SubAppBean>();
-        this.msgids = new ushort[] { 18082 , 18091 ,18090 ,18088 , 18089,18085,18083,18086,18093,18017,18018, 18019,18087,18094,18075,18092,18078 };
+        this.msgids = new ushort[] { 18082 , 18091 ,18090 ,18088 , 18089,18085,18083,18086,18093,18017,18018, 18019,18087,18094,18075,18092,18078,MessageID.CS_DownSubAppResFiles };
         RegisterSelf(this, this.msgids);
         ConvertInstance();
     }
@@ -330,6 +330,18 @@ public class SubAppDataController : DataControllerBase {
                 break;
             case 18087:
                 this.PauseInstallOrder();
+                break;
+            case MessageID.CS_DownSubAppResFiles:
+                // The detail panel's update state: an update that the check found (302) starts the
+                // order it queued, as an install does.
+                string updateid = ((msg as ObjectMessage).value as SubAppBean).appid;
+                SendMsg(new EventMessage(18015, delegate(object[] configdata) {
+                    if ((configdata[0] as PacketResConfig).Tags.hasType((ushort)UpdateType.updateData))
+                    {
+                        SendMsg(new StringMessage(18091, updateid));
+                        SendMsg(new StringMessage(MessageID.COMMAND_RESUME_DOWN, updateid));
+                    }
+                }, updateid));
                 break;
             case 18094:
                 this.PauseInstallOrder();

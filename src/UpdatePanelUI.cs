@@ -119,9 +119,7 @@ public class UpdatePanelUI : PanelUIBehaviour
         trans.onCheck += () => { 
             DataBase db = new DataBase("userbean");
             UserInfoBean ufb = db.Value as UserInfoBean;
-                // Network state 2 is treated as the only state that allows downloading without the
-                // data warning when wifi-only is set.
-                if (ufb.isonlywifi==1&&Config.getNetState()!=2)
+                if (ufb.isonlywifi==1&&Config.getNetState()!=Config.ONLY_WIFI)
                 {
                     trans.allow = false;
                     TipsBean tipsb = new TipsBean();
@@ -155,7 +153,7 @@ public class UpdatePanelUI : PanelUIBehaviour
         trans.onCheck += () => {
             DataBase db = new DataBase("userbean");
             UserInfoBean ufb = db.Value as UserInfoBean;
-            if (ufb.isonlywifi == 1 && Config.getNetState() != 2)
+            if (ufb.isonlywifi == 1 && Config.getNetState() != Config.ONLY_WIFI)
             {
                 trans.allow = false;
                 TipsBean tipsb = new TipsBean();

@@ -18,16 +18,18 @@ namespace ObdaZa
 
         // Shelf (ObdaZa.SubAppUI) and detail panel (ObdaZa.SubAppPanelCtrl).
         public const ushort UPDATE_ADD_SUBAPP = 15042;             // SubAppDataController sends tiles on 15042
-        public const ushort PANELACTION_ENTEASYMODEL = 15501, PANELACTION_LEAVEEASYMODEL = 15502, PANEL_SELETYPE_UPDATE = 15503,
-            SUBAPP_REFRESH = 15504, SUBAPP_UIINITED = 15505, SUBAPP_UIUPDATED = 15506, SUBAPP_UIUNFEPARED = 15507;
+        public const ushort PANELACTION_ENTEASYMODEL = CS_StartSubApp, PANELACTION_LEAVEEASYMODEL = CS_RelDelState; // delete mode on / off
+        public const ushort PANEL_SELETYPE_UPDATE = 15503, SUBAPP_REFRESH = 15504, SUBAPP_UIINITED = 15505, SUBAPP_UIUPDATED = 15506;
+        public const ushort SUBAPP_UIUNFEPARED = 15035;            // SubAppDataController: the list is still empty after the merge
         public const ushort COMMAND_GET_SUBAPPLIST = 18085;        // SubAppDataController: request the list from the server
         public const ushort RE_LOCAL_SUBAPP_SELECTED = 15044;      // SubAppMsgUI tap sends 15044 with the SubAppBean
-        public const ushort SUBAPP_TAG_UPDATED = 15508, SUBAPP_BUTTON_DOWN_UPDATED = 15509, PANELACTION_EVENT = 15510;
+        public const ushort SUBAPP_TAG_UPDATED = 15036;            // SubAppDataController sends 15036 with the bean after each info file
+        public const ushort SUBAPP_BUTTON_DOWN_UPDATED = 15509, PANELACTION_EVENT = 15510;
         public const ushort TERM_PANELACTION_EVENT = 15047;        // UpdatePanelUI sends 15047 with a SubAppPanelTranID
         public const ushort COMMAND_SUBAPP_PAUSEDOWN = 18032;      // SubAppDataController pauses an install by appid on 18032
         public const ushort DELETE_UNZIPFILE = 6022, COMMAND_REMOVE_LOCALSUBAPP = 18090; // SubAppMsgUI uninstall: 18090, 6022, 18021
         public const ushort COMMAND_OPEN_TIPS = 15004;             // DialogTipUI (TipsBean)
-        public const ushort INTER_UPDATE_DETERMINE = 18501;
+        public const ushort INTER_UPDATE_DETERMINE = MsgIDUtils.PacketResHotfixCtrl_clear; // the packet leaves the update check
         public const ushort SUBAPP_OPTION_EVENT = 18091;           // UpdatePanelUI: 18091, 18030, 15047(download)
         public const ushort COMMAND_RESUME_DOWN = 18030;
         public const ushort COMMAND_LOCAL_ADDSUBAPP = CoreMsgID.DownlaodSubAppOrder;
@@ -37,8 +39,9 @@ namespace ObdaZa
         // Shelf tile and panel states (root SubAppUITrans.cs).
         public const ushort CS_GetSubAppResConfig = 18015;         // PacketDataController: EventMessage appid -> PacketResConfig
         public const ushort CS_ReloadPreviewPicItemListSlide = 15016; // SteamDataImage: reload its uri
-        public const ushort CS_DownSubAppResFiles = CoreMsgID.DownlaodSubAppOrder;
-        public const ushort CS_StopDownSubAppReplace = 15511, CS_RefreshDownLocalList = 15512;
+        public const ushort CS_DownSubAppResFiles = 18538;         // SubAppDataController starts the update order the check queued
+        public const ushort CS_StopDownSubAppReplace = 18087;      // SubAppDataController pauses running installs
+        public const ushort CS_RefreshDownLocalList = 18088;       // SubAppDataController sends every app to the shelf again
         public const ushort CS_StartSubApp = 15038, CS_RelDelState = 15039, CS_DelApp = RE_LOCAL_SUBAPP_SELECTED; // as SubAppMsgUI's click: 15039 + 15044
         public const ushort SS_GetDownSubAppReplaceProgress = (ushort)C2O.Order_GetDownloadOrderProgressByCreatorID;
     }
@@ -50,7 +53,7 @@ namespace ObdaZa
             app_reload_application = 27504, app_gl_isnotsupport_ar = 27505;
         public const ushort show_sys_mess = (ushort)WindowMsgID.DialogMsgTip, show_tips = (ushort)WindowMsgID.OpenMsgTip;
         public const ushort pack_error = (ushort)ErrorMsgID.TipError;  // carries the app's ErrorTipsBean
-        public const ushort ui_hot_updata = 15513, ui_activate = 15514, ui_after_activate = 15515, ui_before_deactivate = 15516;
+        public const ushort ui_hot_updata = (ushort)C2C.Hotfix_StartGetConfig, ui_activate = 15514, ui_after_activate = 15515, ui_before_deactivate = 15516;
         public const ushort mainscene_refresh = 15050, update_application = 15064;
         public const ushort extendscene_change_main_scene = 21501, extendscene_change_change_lightmanager = 21502;
         public const ushort getDataHotConfig = MessageID.CS_GetSubAppResConfig, getHotPercent = MessageID.SS_GetDownSubAppReplaceProgress;
@@ -241,7 +244,8 @@ namespace ObdaZa
     {
         // Data block: BrowserDataController, user data controllers, NativeDataController.
         Data_init = 18001, Config_load = 18002, UnZip_unZipFinish = 18003, UnZip_unZipFail = 18004, Update_unZipFinish = 18005,
-        RecoverExtensionOrder = 18006, NetMessage_NetDisconnect = 18007, NetMessage_WifiConnect = 18008, NetMessage_MobileConnect = 18009,
+        RecoverExtensionOrder = 18006, NetMessage_NetDisconnect = 18007,
+        NetMessage_WifiConnect = 18077, NetMessage_MobileConnect = 18078, // WXUserDataController asks for the user again on both; SubAppDataController pauses on mobile
         DownLoad_startload = OrderMsgID.AddAndAssignOrder,
         Config_changeSystemConfig = 18075,                 // SwitchMsgUI's PlayerPrefsBean, as WXUserDataController registers it
         User_guestinit = 18107, User_guestload = 18108, User_guestother = 18109, User_guestsave = 18110, User_guestclear = 18111,

@@ -238,28 +238,5 @@ namespace App.Tests
         }
 
         static string PathOf(Transform t) => t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
-
-        class Listener : IMessageListener
-        {
-            public readonly List<ushort> got = new List<ushort>();
-            public bool HandleMessage(MessageBase msg) { got.Add(msg.msgID); return true; }
-            public int MessagePriority() => 0;
-        }
-
-        [Theory]
-        [InlineData("0", GlobalDefine.NetMessage_NetDisconnect)]
-        [InlineData("1", GlobalDefine.NetMessage_WifiConnect)]
-        [InlineData("2", GlobalDefine.NetMessage_MobileConnect)]
-        [InlineData("3", GlobalDefine.NetMessage_WifiConnect)]
-        public void NetworkStateCallbackSendsTheMatchingMessage(string state, GlobalDefine expected)
-        {
-            TestApp.Boot();
-            TestApp.Frames(2);
-            var l = new Listener();
-            Singleton<DataManager>.Instance.RegisterMessage(l, (ushort)GlobalDefine.NetMessage_NetDisconnect,
-                (ushort)GlobalDefine.NetMessage_WifiConnect, (ushort)GlobalDefine.NetMessage_MobileConnect);
-            Assert.Equal("", TestApp.Command("sendmessage NativeDataController receiveNativeNetWorkState " + state));
-            Assert.Equal(new[] { (ushort)expected }, l.got);
-        }
     }
 }

@@ -88,6 +88,20 @@ namespace App.Tests
         }
 
         [Fact]
+        public void AnEmptyListShowsTheErrorViewAndItsRefreshButtonShowsTheTiles()
+        {
+            const string Error = "Canvas/BrowserMainPanelUI/Scroll View/Viewport/error";
+            BootShelf();
+            Assert.True(TestApp.RunUntil(() => Shown(Error), 900));
+            Assert.Equal("不慌~试试刷新界面", Text(Error + "/errormsg"));
+            FreeList(("bookA", "Book A"));
+            Info("bookA", "Book A", "12MB");
+            TestApp.Run("click " + Error + "/Button");
+            Assert.True(TestApp.RunUntil(() => Tile("bookA") != null && Tile("bookA").nametext.text == "Book A", 900));
+            Assert.False(Shown(Error));
+        }
+
+        [Fact]
         public void TapOnATileOpensTheDetailPanelWithItsInfoAndCloudButtons()
         {
             BootShelf(("bookA", "Book A"));
@@ -243,6 +257,7 @@ namespace App.Tests
             TestApp.Run("tile bookA click");
             Assert.True(TestApp.RunUntil(() => DetailPanel.getCurState() == (ushort)SubAppPanelTranID.update));
             Assert.True(Shown(Panel + "bottom/UpdateButton") && !Shown(Panel + "bottom/StartButton"));
+            Assert.Equal(AppTypes.local, Tile("bookA").data.type);   // no update files to fetch: nothing starts
             TestApp.Run("click " + Panel + "bottom/UpdateButton");
             Assert.True(TestApp.RunUntil(() => Shown("Canvas/UpdatePanelUI")));
             Assert.Equal("子应用版本过旧，请更新到最新版本后使用", Text("Canvas/UpdatePanelUI/content/insScrollView/Viewport/intruduction"));
@@ -357,6 +372,40 @@ namespace App.Tests
             Assert.Equal(expected, Tile("bookA").data.type);
         }
     
+
+        [Fact]
+        public void AMobileConnectionUnderWifiOnlyPausesTheRunningDownload()
+        {
+            BootShelf(("bookA", "Book A"));
+            Publish("bookA", 30000000);
+            TestApp.Run("click Canvas/BrowserMainPanelUI/MenuUI/content/userdomain/OnlyWiFiSwitch");
+            Assert.True(TestApp.RunUntil(() => (new DataBase("userbean").Value as UserInfoBean).isonlywifi == 1));
+            OpenPanel("bookA");
+            TestApp.Run("click " + Panel + "bottom/DownButton");
+            Assert.True(TestApp.RunUntil(() => Shown(Panel + "bottom/downmodel/pausedownButton")));
+            TestApp.Run("network 2");
+            TestApp.Run("sendmessage NativeDataController receiveNativeNetWorkState 2");
+            Assert.True(TestApp.RunUntil(() => DetailPanel.getCurState() == (ushort)SubAppPanelTranID.pendingdown));
+            Assert.Equal(AppTypes.pendingdown, Tile("bookA").data.type);
+        }
+
+        [Fact]
+        public void TheUpdateStateDownloadsTheChangedFilesAndStartOpensTheUpdatedSubApp()
+        {
+            BootInstalled();
+            string root = Path.Combine(TestApp.ServerRoot, "update_vercache_3");
+            Directory.CreateDirectory(Path.Combine(root, "bookA_android"));
+            File.WriteAllText(Path.Combine(root, "bookA_android", "scene.unity3d"), "new scene");
+            File.WriteAllText(Path.Combine(root, "bookA_android.ver.txt"), "Ver:2|FileCount:1\nscene.unity3d|9\n");
+            TestApp.Run("tile bookA click");
+            Assert.True(TestApp.RunUntil(() => DetailPanel.getCurState() == (ushort)SubAppPanelTranID.update, 3000));
+            Assert.True(Shown(Panel + "bottom/StartButton"));
+            string scene = Path.Combine(Config.CACHE_PATH, "bookA_android", "scene.unity3d");
+            Assert.True(TestApp.RunUntil(() => File.ReadAllText(scene) == "new scene" && Tile("bookA").data.type == AppTypes.local, 3000));
+            Assert.StartsWith("Ver:2|", File.ReadAllText(Path.Combine(Config.CACHE_PATH, "bookA_android.ver.txt")));
+            TestApp.Run("click " + Panel + "bottom/StartButton");
+            Assert.Equal((ushort)SubAppPanelTranID.loading, DetailPanel.getCurState());
+        }
 
         [Fact]
         public void AfterARestartTheStoredSubAppIsListedAsLocal()

@@ -1,5 +1,6 @@
 // Stand-in of the app's servers on 127.0.0.1: a CDN serving a folder (with HTTP Range; requests logged), the app API's
-// two list calls answered from <root>/api/apps.json, and the three WeChat OAuth calls (a sign-in stand-in).
+// two list calls answered from <root>/api/apps.json, and the three WeChat OAuth calls (a sign-in stand-in:
+// codes good once, refresh tokens that expire 30 days after their issue).
 using System;
 using System.IO;
 using System.Linq;
@@ -18,6 +19,9 @@ namespace Server
         public bool Running => listener.IsListening;
         // Each file request as "<path> <Range header>", in arrival order (tests check resumed ranges).
         public readonly System.Collections.Concurrent.ConcurrentQueue<string> Requests = new System.Collections.Concurrent.ConcurrentQueue<string>();
+        // A refresh token lives 30 days from its issue; a code is good once.
+        const long RefreshTokenLife = 30 * 24 * 3600;
+        readonly System.Collections.Concurrent.ConcurrentDictionary<string, byte> usedCodes = new System.Collections.Concurrent.ConcurrentDictionary<string, byte>();
 
         public StubServer(string root, int port)
         {
@@ -81,7 +85,8 @@ namespace Server
             return new JObject { ["code"] = 0, ["data"] = list };
         }
 
-        // WeChat OAuth: access_token by code, refresh_token, userinfo. Answers are made from what is sent.
+        // WeChat OAuth: access_token by code (good once), refresh_token, userinfo. Answers are made from what is sent.
+        // A refresh token carries its issue time; a refresh answers with the same one and does not renew it.
         JObject WeChat(string path, System.Collections.Specialized.NameValueCollection q)
         {
             if (path == "sns/oauth2/access_token")
@@ -89,15 +94,19 @@ namespace Server
                 string code = q["code"];
                 if (string.IsNullOrEmpty(code) || string.IsNullOrEmpty(q["appid"]))
                     return new JObject { ["errcode"] = 40029, ["errmsg"] = "invalid code" };
-                return Token(code);
+                if (!usedCodes.TryAdd(code, 0))
+                    return new JObject { ["errcode"] = 40163, ["errmsg"] = "code been used" };
+                return Token(code, RefreshToken(code, DateTime.UtcNow));
             }
             if (path == "sns/oauth2/refresh_token")
             {
-                string rt = q["refresh_token"];
-                if (string.IsNullOrEmpty(rt) || !rt.StartsWith("rt-"))
+                string rt = q["refresh_token"] ?? "";
+                int at = rt.LastIndexOf('-');
+                if (!rt.StartsWith("rt-") || at < 4 || !long.TryParse(rt.Substring(at + 1), out long issued))
                     return new JObject { ["errcode"] = 40030, ["errmsg"] = "invalid refresh_token" };
-                var t = Token(rt.Substring(3));
-                t["expires_in"] = 7200;
+                if (DateTimeOffset.UtcNow.ToUnixTimeSeconds() - issued > RefreshTokenLife)
+                    return new JObject { ["errcode"] = 42002, ["errmsg"] = "refresh_token expired" };
+                var t = Token(rt.Substring(3, at - 3), rt);
                 t["scope"] = "snsapi_userinfo";
                 return t;
             }
@@ -117,10 +126,13 @@ namespace Server
             return new JObject { ["errcode"] = 40001, ["errmsg"] = "unknown call " + path };
         }
 
-        static JObject Token(string code) => new JObject
+        // A refresh token as issued for a code at a time: "rt-<code>-<Unix seconds>".
+        public static string RefreshToken(string code, DateTime issued) => "rt-" + code + "-" + new DateTimeOffset(issued).ToUnixTimeSeconds();
+
+        static JObject Token(string code, string refreshToken) => new JObject
         {
             ["access_token"] = "at-" + code, ["openid"] = "openid-" + code,
-            ["refresh_token"] = "rt-" + code, ["unionid"] = "union-" + code, ["expires_in"] = 7200
+            ["refresh_token"] = refreshToken, ["unionid"] = "union-" + code, ["expires_in"] = 7200
         };
 
         void ServeFile(HttpListenerContext ctx, string file)

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using Host;
+using Server;
 using ObdaZa;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -89,18 +90,25 @@ namespace App.Tests
             }
             finally { Application.logMessageReceived -= onLog; }
             var u = Assert.Single(Users());
-            Assert.Equal(("union-c42", "user-c42", 2, "rt-c42"), (u.unionid, u.username, u.type, u.refreshtoken));
+            Assert.Equal(("union-c42", "user-c42", 2), (u.unionid, u.username, u.type));
+            Assert.StartsWith("rt-c42-", u.refreshtoken);
             Assert.InRange(Now - double.Parse(u.lasttime), 0, 60);
             Assert.Equal("chinaunicom", CurrentUser.Privilege[0]);
         }
 
+        // A refresh token as the sign-in service issued it for that code, days ago, stored with that login's time.
+        static void BootWithStoredWeChatUser(string code, int days) =>
+            BootWithStoredUser("union-" + code, 2, StubServer.RefreshToken(code, DateTime.UtcNow.AddDays(-days)), (Now - days * 86400).ToString("R"));
+
         [Fact]
         public void AStoredWeChatUserLogsInByItselfAndRefreshesItsToken()
         {
-            BootWithStoredUser("union-c5", 2, "rt-c5", (Now - 100).ToString("R"));
+            BootWithStoredWeChatUser("c5", 29);
+            string token = Users().Single().refreshtoken;
             Assert.True(TestApp.RunUntil(() => InScene("BrowserSceneugui") && Users().Single().username == "user-c5"));
             Assert.Equal(0, CurrentUser.tokenexpired);
             Assert.InRange(Now - double.Parse(Users().Single().lasttime), 0, 60);
+            Assert.Equal(token, Users().Single().refreshtoken);
         }
 
         [Fact]
@@ -165,7 +173,7 @@ namespace App.Tests
         [Fact]
         public void AnExpiredWeChatUserIsAskedToLogInAgain()
         {
-            BootWithStoredUser("union-old", 2, "revoked", (Now - ExtConfig.TOKEN_EXPIRED_TIME - 3600).ToString());
+            BootWithStoredWeChatUser("old", 31);
             Assert.True(TestApp.RunUntil(() => InScene("BrowserSceneugui") && GameObject.Find("MenuUI/title/username") != null));
             TestApp.Frames(30);
             Assert.Equal(1, CurrentUser.tokenexpired);
@@ -183,7 +191,7 @@ namespace App.Tests
         public void TokenExpiryBoundary(int? overBy, int expired)
         {
             string lasttime = overBy == null ? "not-a-time" : (Now - ExtConfig.TOKEN_EXPIRED_TIME - overBy.Value).ToString("R");
-            BootWithStoredUser("union-b", 2, "revoked", lasttime);
+            BootWithStoredUser("union-b", 2, StubServer.RefreshToken("b", DateTime.UtcNow.AddSeconds(-ExtConfig.TOKEN_EXPIRED_TIME - (overBy ?? 0))), lasttime);
             Assert.True(TestApp.RunUntil(() => CurrentUser != null));
             Assert.Equal(expired, CurrentUser.tokenexpired);
         }

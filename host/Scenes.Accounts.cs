@@ -39,7 +39,7 @@ namespace Host
             SceneManager.RegisterScene("mainSceneugui", scene => MainScene());
         }
 
-        // The login menu: the scene controller, and MainLayerUI with its carousel and login buttons.
+        // The login menu: the scene controller, MainLayerUI with its carousel and login buttons, and the dialog.
         static void MainScene()
         {
             new GameObject(nameof(MainSceneController)).AddComponent<MainSceneController>();
@@ -52,6 +52,8 @@ namespace Host
             for (int i = 0; i < 4; i++) Node(pages.transform, "Page" + i, null, typeof(Image));
             Hidden(Node(panel.transform, "WXLoginButton", "MainLayerUI/Panel/WXLoginButton", typeof(Image), typeof(Button)));
             Hidden(Node(panel.transform, "GuestLoginButton", "MainLayerUI/Panel/GuestLoginButton", typeof(Image), typeof(Button)));
+            // The login-failure dialog, named apart from the shelf's DialogTipUI so their view ids don't clash while the scenes change.
+            DialogView(canvas.transform, "Login" + nameof(DialogTipUI));
         }
 
         // MenuUI's account page (name, avatar, logout/help/Q&A buttons, version with its update tip), under parent.

@@ -81,11 +81,7 @@ namespace Host
             var update = Panel(canvas, nameof(UpdatePanelUI), typeof(UpdatePanelUI));
             View(update, "content/insScrollView/Viewport/intruduction", typeof(Text));
             Label(View(update, "bottom/UpdateButton", typeof(Image), typeof(Button)), "更新");
-            var dialog = Panel(canvas, nameof(DialogTipUI), typeof(DialogTipUI));
-            Label(View(dialog, "div/YesButton", typeof(Image), typeof(Button)), "");
-            Label(View(dialog, "div/NoButton", typeof(Image), typeof(Button)), "");
-            View(dialog, "div/errortitle", typeof(Text));
-            View(dialog, "div/errormsg", typeof(Text));
+            DialogView(canvas, nameof(DialogTipUI));
             var notify = Panel(canvas, nameof(NotifyTipsUI), typeof(NotifyTipsUI));
             Node(Node(notify.transform, "Button", null, typeof(Image), typeof(Button)).transform, "errormsg", null, typeof(Text));
             foreach (var id in new[] { UITip.Id.CUSTOM_TIP_2, UITip.Id.CUSTOM_TIP_NETWORKTIP })
@@ -140,6 +136,16 @@ namespace Host
 
             var menu = MenuUIView(main.transform);
             SwitchView(menu.transform.Find("content/userdomain"), "OnlyWiFiSwitch", "OnlyWiFiDown", 0);
+        }
+
+        // DialogTipUI's view (yes/no buttons, title, message) under the canvas; its view ids start with name.
+        internal static void DialogView(Transform canvas, string name)
+        {
+            var dialog = Panel(canvas, name, typeof(DialogTipUI));
+            Label(View(dialog, "div/YesButton", typeof(Image), typeof(Button)), "");
+            Label(View(dialog, "div/NoButton", typeof(Image), typeof(Button)), "");
+            View(dialog, "div/errortitle", typeof(Text));
+            View(dialog, "div/errormsg", typeof(Text));
         }
 
         // The detail panel of one sub-app (ObdaZa.SubAppPanelCtrl): header texts and icon, introduction, buttons.

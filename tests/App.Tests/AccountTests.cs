@@ -123,17 +123,26 @@ namespace App.Tests
             Assert.True(Loaded("mainSceneugui"));
         }
 
+        // The login scene's dialog shows the tip: 重试 asks the sign-in service again (refused again), 取消 sends its message.
         [Fact]
-        public void ACodeTheSignInServiceRejectsTakesTheErrorPath()
+        public void ACodeTheSignInServiceRejectsShowsTheLoginFailureDialog()
         {
-            string appid = ExtConfig.WX_APPID;
+            string appid = ExtConfig.WX_APPID, dialog = "Canvas/LoginDialogTipUI/div/";
             try
             {
                 BootToMenu(TestApp.ExtConfig("\"channelid\"", "\"WX_APPID\": \"\", \"channelid\""));
                 TestApp.Command("sendmessage UserInfoController receiveWXCode INSTALL");
                 TestApp.Command("click MainLayerUI/Panel/WXLoginButton");
                 TestApp.Command("sendmessage UserInfoController receiveWXCode c1");
-                TestApp.Frames(90);
+                Assert.True(TestApp.RunUntil(() => GameObject.Find("Canvas/LoginDialogTipUI").GetComponent<CanvasGroup>().alpha == 1));
+                Assert.Equal(new[] { "登陆失败", TipString.errors.LOGIN_ERROR, "重试", "取消" },
+                    new[] { "errortitle", "errormsg", "YesButton/Text", "NoButton/Text" }.Select(p => GameObject.Find(dialog + p).GetComponent<Text>().text));
+                var l = new Listener();
+                Singleton<ErrorManager>.Instance.RegisterMessage(l, (ushort)C2C.Error_NetError, (ushort)C2C.Check_Config_Net_AsynCheckNetState);
+                TestApp.Run("click " + dialog + "YesButton");
+                Assert.True(TestApp.RunUntil(() => l.got.Contains((ushort)C2C.Error_NetError)));
+                TestApp.Run("click " + dialog + "NoButton");
+                Assert.Equal((ushort)C2C.Check_Config_Net_AsynCheckNetState, l.got.Last());
             }
             finally { ExtConfig.WX_APPID = appid; }
             Assert.Empty(Users());

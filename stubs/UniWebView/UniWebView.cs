@@ -1,6 +1,9 @@
-// Stand-in for the UniWebView plug-in: no browser; Load records the url, reports the page started, and finished on the next frame, with a back history.
+// Stand-in for the UniWebView plug-in: no browser; Load records the url, reports the page started, then loads it for real
+// (HTTP GET, or a file: url read) and reports it finished with its status code, or an error when it can't be reached; with a back history.
 using System.Collections;
 using System.Collections.Generic;
+using System.Net.Http;
+using System.Threading.Tasks;
 using UnityEngine;
 
 public class UniWebViewMessage
@@ -58,10 +61,24 @@ public class UniWebView : MonoBehaviour
         StartCoroutine(Finish(url));
     }
 
+    static readonly HttpClient client = new HttpClient();
+
     IEnumerator Finish(string url)
     {
-        yield return null;
-        OnPageFinished?.Invoke(this, 200, url);
+        var page = Fetch(url);
+        yield return new WaitUntil(() => page.IsCompleted);
+        string error = page.IsCompletedSuccessfully ? null : page.Exception?.GetBaseException().Message ?? "timed out";
+        Debug.Log("UniWebView: " + (error == null ? "finished " + page.Result : "error " + error) + " " + url);
+        if (error == null) OnPageFinished?.Invoke(this, page.Result, url);
+        else OnPageErrorReceived?.Invoke(this, -1, error);
+    }
+
+    // The page's status code: a file: url is read (200), any other is fetched.
+    static async Task<int> Fetch(string url)
+    {
+        var uri = new System.Uri(url);
+        if (uri.IsFile) { await System.IO.File.ReadAllBytesAsync(uri.LocalPath); return 200; }
+        using (var res = await client.GetAsync(uri)) return (int)res.StatusCode;
     }
 
     public void GoBack()

@@ -225,6 +225,22 @@ namespace App.Tests
             Assert.True(TestApp.RunUntil(() => !Shown("Canvas/HelpPanelUI")));
         }
 
+        // The shop page can't be reached while the server is down: the error view shows, and its button loads the page again.
+        [Fact]
+        public void TheShopsErrorViewShowsWhenThePageCantBeReachedAndItsButtonLoadsAgain()
+        {
+            BootShelf(true);
+            AppHost.Server.Stop();
+            TestApp.Run("click Canvas/BrowserMainPanelUI/bottomPanel/ShopButton");
+            Assert.True(TestApp.RunUntil(() => Shown("Canvas/BrowserMainPanelUI/UniWebViewUI/error")));
+            var view = GameObject.Find("Canvas/BrowserMainPanelUI/UniWebViewUI").GetComponent<UniWebView>();
+            Assert.False(view.Visible);
+            AppHost.Server.Start();
+            TestApp.Run("click Canvas/BrowserMainPanelUI/UniWebViewUI/error/Button");
+            Assert.True(TestApp.RunUntil(() => view.Visible));
+            Assert.False(Shown("Canvas/BrowserMainPanelUI/UniWebViewUI/error"));
+        }
+
         [Fact]
         public void AGuestHasNoShopTabAndKeepsItsLoadedAvatar()
         {

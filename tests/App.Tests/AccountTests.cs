@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using Host;
+using Server;
 using ObdaZa;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -89,18 +90,25 @@ namespace App.Tests
             }
             finally { Application.logMessageReceived -= onLog; }
             var u = Assert.Single(Users());
-            Assert.Equal(("union-c42", "user-c42", 2, "rt-c42"), (u.unionid, u.username, u.type, u.refreshtoken));
+            Assert.Equal(("union-c42", "user-c42", 2), (u.unionid, u.username, u.type));
+            Assert.StartsWith("rt-c42-", u.refreshtoken);
             Assert.InRange(Now - double.Parse(u.lasttime), 0, 60);
             Assert.Equal("chinaunicom", CurrentUser.Privilege[0]);
         }
 
+        // A refresh token as the sign-in service issued it for that code, days ago, stored with that login's time.
+        static void BootWithStoredWeChatUser(string code, int days) =>
+            BootWithStoredUser("union-" + code, 2, StubServer.RefreshToken(code, DateTime.UtcNow.AddDays(-days)), (Now - days * 86400).ToString("R"));
+
         [Fact]
         public void AStoredWeChatUserLogsInByItselfAndRefreshesItsToken()
         {
-            BootWithStoredUser("union-c5", 2, "rt-c5", (Now - 100).ToString("R"));
+            BootWithStoredWeChatUser("c5", 29);
+            string token = Users().Single().refreshtoken;
             Assert.True(TestApp.RunUntil(() => InScene("BrowserSceneugui") && Users().Single().username == "user-c5"));
             Assert.Equal(0, CurrentUser.tokenexpired);
             Assert.InRange(Now - double.Parse(Users().Single().lasttime), 0, 60);
+            Assert.Equal(token, Users().Single().refreshtoken);
         }
 
         [Fact]
@@ -115,17 +123,26 @@ namespace App.Tests
             Assert.True(Loaded("mainSceneugui"));
         }
 
+        // The login scene's dialog shows the tip: 重试 asks the sign-in service again (refused again), 取消 sends its message.
         [Fact]
-        public void ACodeTheSignInServiceRejectsTakesTheErrorPath()
+        public void ACodeTheSignInServiceRejectsShowsTheLoginFailureDialog()
         {
-            string appid = ExtConfig.WX_APPID;
+            string appid = ExtConfig.WX_APPID, dialog = "Canvas/LoginDialogTipUI/div/";
             try
             {
                 BootToMenu(TestApp.ExtConfig("\"channelid\"", "\"WX_APPID\": \"\", \"channelid\""));
                 TestApp.Command("sendmessage UserInfoController receiveWXCode INSTALL");
                 TestApp.Command("click MainLayerUI/Panel/WXLoginButton");
                 TestApp.Command("sendmessage UserInfoController receiveWXCode c1");
-                TestApp.Frames(90);
+                Assert.True(TestApp.RunUntil(() => GameObject.Find("Canvas/LoginDialogTipUI").GetComponent<CanvasGroup>().alpha == 1));
+                Assert.Equal(new[] { "登陆失败", TipString.errors.LOGIN_ERROR, "重试", "取消" },
+                    new[] { "errortitle", "errormsg", "YesButton/Text", "NoButton/Text" }.Select(p => GameObject.Find(dialog + p).GetComponent<Text>().text));
+                var l = new Listener();
+                Singleton<ErrorManager>.Instance.RegisterMessage(l, (ushort)C2C.Error_NetError, (ushort)C2C.Check_Config_Net_AsynCheckNetState);
+                TestApp.Run("click " + dialog + "YesButton");
+                Assert.True(TestApp.RunUntil(() => l.got.Contains((ushort)C2C.Error_NetError)));
+                TestApp.Run("click " + dialog + "NoButton");
+                Assert.Equal((ushort)C2C.Check_Config_Net_AsynCheckNetState, l.got.Last());
             }
             finally { ExtConfig.WX_APPID = appid; }
             Assert.Empty(Users());
@@ -165,7 +182,7 @@ namespace App.Tests
         [Fact]
         public void AnExpiredWeChatUserIsAskedToLogInAgain()
         {
-            BootWithStoredUser("union-old", 2, "revoked", (Now - ExtConfig.TOKEN_EXPIRED_TIME - 3600).ToString());
+            BootWithStoredWeChatUser("old", 31);
             Assert.True(TestApp.RunUntil(() => InScene("BrowserSceneugui") && GameObject.Find("MenuUI/title/username") != null));
             TestApp.Frames(30);
             Assert.Equal(1, CurrentUser.tokenexpired);
@@ -183,7 +200,7 @@ namespace App.Tests
         public void TokenExpiryBoundary(int? overBy, int expired)
         {
             string lasttime = overBy == null ? "not-a-time" : (Now - ExtConfig.TOKEN_EXPIRED_TIME - overBy.Value).ToString("R");
-            BootWithStoredUser("union-b", 2, "revoked", lasttime);
+            BootWithStoredUser("union-b", 2, StubServer.RefreshToken("b", DateTime.UtcNow.AddSeconds(-ExtConfig.TOKEN_EXPIRED_TIME - (overBy ?? 0))), lasttime);
             Assert.True(TestApp.RunUntil(() => CurrentUser != null));
             Assert.Equal(expired, CurrentUser.tokenexpired);
         }

@@ -41,16 +41,19 @@ namespace Host
         // A scene of a sub-app's scene.unity3d: its root "<scene>MainController" (off until the app activates it)
         // runs the Lua scripts the scene file names, one a line (their text comes from the sub-app's xlua.bundle),
         // and holds an image target whose content the tracking handler shows; beside it the "Main Storyboard".
+        // A scene the host builds (SubScenePages, IVScene, planets) keeps its objects: the scripts go on its *MainController root.
         static void BundleScene(Scene scene, string sceneFile)
         {
-            var main = new GameObject(scene.name + "MainController");
-            main.SetActive(false);
+            bool built = scene.rootCount > 0;
+            var main = scene.GetRootGameObjects().FirstOrDefault(g => g.name.Contains("MainController"));
+            if (main == null) { main = new GameObject(scene.name + "MainController"); main.SetActive(false); }
             foreach (var script in sceneFile.Split('\n').Select(l => l.Trim()).Where(l => l.Length > 0))
             {
                 var lua = main.AddComponent<XLuaBehaviour>();
                 lua.luaScript = new TextAsset("") { name = script };
                 lua.injections = new InjectionParam[0];
             }
+            if (built) return;
             var target = new GameObject("ImageTarget", typeof(TrackableBehaviour), typeof(CustomTrackableEventHandler));
             target.transform.SetParent(main.transform, false);
             target.GetComponent<TrackableBehaviour>().TrackableName = scene.name;

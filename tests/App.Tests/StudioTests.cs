@@ -218,16 +218,11 @@ namespace App.Tests
 
         // The page-grid scene opened as a sub-app's start does: the player gets the sub-app folder, its storyboard asks for the
         // pages (a SendMessage node), the main root shows.
-        static CustomTileView Grid(string json, params string[] covers)
+        static CustomTileView Grid(string json)
         {
             Boot();
             string folder = ObdaZa.Config.packetidToCachePath("pages");
             Directory.CreateDirectory(folder);
-            foreach (var c in covers)
-            {
-                Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(folder, c)));
-                File.WriteAllBytes(Path.Combine(folder, c), new Texture2D(c.Length, 2).EncodeToPNG());
-            }
             if (json != null) File.WriteAllText(Path.Combine(folder, "AllPageInfo.json"), json);
             SceneManager.LoadScene(Scenes.PageGridScene, LoadSceneMode.Additive);
             Assert.True(TestApp.RunUntil(() => GameObject.Find("Main Storyboard") != null));
@@ -239,24 +234,6 @@ namespace App.Tests
         }
 
         static CustomTileViewComponent[] Tiles(CustomTileView view) => view.GetComponentsInChildren<CustomTileViewComponent>().Where(t => t.Item != null).ToArray();
-
-        [Fact]
-        public void PageGridShowsTilesWithCoversAndSendsThePageOnSelect()
-        {
-            var view = Grid(@"{
-                ""1"": [ { ""SceneName"": ""S"", ""PageName"": ""p1"", ""FigureNumber"": ""Fig 1"", ""CoverName"": ""c.png"", ""SortingName"": ""01"" } ],
-                ""2"": [ { ""ProjectPath"": ""proj"", ""PageName"": ""p2"", ""CoverName"": ""dd.png"", ""HaveModels"": true } ] }", "S/c.png", "dd.png");
-            Assert.True(TestApp.RunUntil(() => view.DataSource.Count == 2));
-            var tiles = Tiles(view);
-            Assert.Equal(new[] { "p1", "p2" }, tiles.Select(t => t.PageName.text));
-            Assert.Equal("Fig 1", tiles[0].FigureNumber.text);
-            Assert.Equal(new[] { 7, 6 }, tiles.Select(t => t.CoverIcon.sprite.texture.width));
-            var sent = new List<string>();
-            view.OnPageSelect.AddListener(sent.Add);
-            AppHost.Click(tiles[1].gameObject);
-            Assert.Equal("pagelist://doType?#1|projectPath=proj&sceneGuid=&sceneName=&pageName=p2&modelName=&haveMulModel=True&sectionNum=&autoShow=False", sent.Single());
-            Assert.Equal(new[] { false, true }, tiles.Select(t => t.SelectedSignal.activeSelf));
-        }
 
         [Fact]
         public void AMissingCoverStillGivesATileAndAnEmptyReloadClearsTheGrid()

@@ -22,20 +22,57 @@ function back() CS.XLuaLoader.Instance:Back() end";
 
         readonly List<string> log = new List<string>();
 
-        // Boots with the log kept on, waits for the login scene, and installs a sub-app (files the install
-        // pipeline leaves in vercache/<appid>_android/), optionally without its scene bundle.
-        PacketResConfig Start(string appid, bool withScene = true)
+        // Boots with the log kept on and waits for the login scene.
+        void Boot()
         {
             TestApp.Boot(TestApp.ExtConfig("\"open_reporter\": 0", "\"open_reporter\": 1"));
             Application.logMessageReceived += (m, s, t) => log.Add(m);
             Assert.True(TestApp.RunUntil(() => Ctrl != null && Ctrl.curScene?.name == "mainSceneugui"));
-            string dir = Config.packetidToCachePath(appid);
-            Directory.CreateDirectory(dir);
-            File.WriteAllText(dir + "subapp_config.json", "{\"appid\":\"" + appid + "\",\"appname\":\"Book\",\"template\":\"bookscene\",\"icon\":\"\",\"maxver\":3,\"minver\":1}");
-            if (withScene) Zip(dir + "scene.unity3d", ("bookscene.unity", "main.lua\n"));
-            Zip(dir + "xlua.bundle", ("main.lua.txt", Lua));
+        }
+
+        // Boots and installs a sub-app (files the install pipeline leaves in vercache/<appid>_android/), optionally without its scene bundle.
+        PacketResConfig Start(string appid, bool withScene = true)
+        {
+            Boot();
+            Files(Config.packetidToCachePath(appid), appid, "bookscene", Lua, withScene);
             VideoBackgroundManager.Instance.SetVideoBackgroundEnabled(false);
             return new PacketResConfig { packetid = appid, scenetemplate = "bookscene" };
+        }
+
+        // A sub-app's files in dir: its config naming the scene, the scene bundle whose scene runs main.lua, and the Lua bundle.
+        static string Files(string dir, string appid, string template, string lua, bool withScene = true)
+        {
+            Directory.CreateDirectory(dir);
+            File.WriteAllText(dir + "subapp_config.json", "{\"appid\":\"" + appid + "\",\"appname\":\"Book\",\"template\":\"" + template + "\",\"icon\":\"\",\"maxver\":3,\"minver\":1}");
+            if (withScene) Zip(dir + "scene.unity3d", (template + ".unity", "main.lua\n"));
+            Zip(dir + "xlua.bundle", ("main.lua.txt", lua));
+            return dir;
+        }
+
+        // The sub-app's folder on the server stand-in.
+        static string Served(string appid) => Path.Combine(TestApp.ServerRoot, "vercache_3", appid + "_android") + "/";
+
+        // Serves the sub-app whose files are in its server folder (free list, info files, version file), then, logged in as
+        // a guest, downloads it from its shelf panel and starts it.
+        static void Download(string appid)
+        {
+            string url = "http://127.0.0.1:" + TestApp.Port + "/vercache_3", root = Path.Combine(TestApp.ServerRoot, "vercache_3");
+            Directory.CreateDirectory(Path.Combine(TestApp.ServerRoot, "api"));
+            File.WriteAllText(Path.Combine(TestApp.ServerRoot, "api", "apps.json"), "{\"free\":{\"ganzhi\":[{\"mid\":\"ganzhi\",\"cid\":\"" + appid + "\",\"cName\":\"Book\",\"url\":\"" + url + "\"}]}}");
+            Directory.CreateDirectory(Path.Combine(root, appid + "_config"));
+            File.WriteAllText(Path.Combine(root, appid + "_config", "appinfo.txt"), "appname:Book\nappver:1\nappsize:1MB\n");
+            File.WriteAllText(Path.Combine(root, appid + "_config", "releaseinfo.txt"), "authorname:Ann\nreleasedata:2020-01-02\nreleaseid:ISBN-6\n");
+            var files = Directory.GetFiles(Served(appid), "*", SearchOption.AllDirectories);
+            File.WriteAllText(Path.Combine(root, appid + "_android.ver.txt"), "Ver:1|FileCount:" + files.Length + "\n"
+                + string.Concat(files.Select(f => Path.GetRelativePath(Served(appid), f).Replace('\\', '/') + "|" + new FileInfo(f).Length + "\n")));
+            TestApp.Run("click Canvas/MainLayerUI/Panel/GuestLoginButton");
+            Assert.True(TestApp.RunUntil(() => Object.FindObjectsOfType<SubAppMsgUI>().Any(t => t.data?.appid == appid && t.data.releaseid == "ISBN-6"), 900));
+            TestApp.Run("tile " + appid + " click");
+            var panel = Object.FindObjectOfType<SubAppPanelCtrl>();
+            Assert.True(TestApp.RunUntil(() => panel.getCurState() == (ushort)SubAppPanelTranID.cloud));
+            TestApp.Run("click Canvas/SubAppPanelCtrl/bottom/DownButton");
+            Assert.True(TestApp.RunUntil(() => panel.getCurState() == (ushort)SubAppPanelTranID.local, 3000));
+            TestApp.Run("click Canvas/SubAppPanelCtrl/bottom/StartButton");
         }
 
         static void Zip(string file, params (string name, string text)[] entries)
@@ -58,34 +95,41 @@ function back() CS.XLuaLoader.Instance:Back() end";
         [Fact]
         public void StartButtonOpensTheDownloadedSubApp()
         {
-            Start("book0");
-            string url = "http://127.0.0.1:" + TestApp.Port + "/vercache_3", root = Path.Combine(TestApp.ServerRoot, "vercache_3");
-            Directory.CreateDirectory(Path.Combine(TestApp.ServerRoot, "api"));
-            File.WriteAllText(Path.Combine(TestApp.ServerRoot, "api", "apps.json"), "{\"free\":{\"ganzhi\":[{\"mid\":\"ganzhi\",\"cid\":\"book6\",\"cName\":\"Book\",\"url\":\"" + url + "\"}]}}");
-            Directory.CreateDirectory(Path.Combine(root, "book6_config"));
-            File.WriteAllText(Path.Combine(root, "book6_config", "appinfo.txt"), "appname:Book\nappver:1\nappsize:1MB\n");
-            File.WriteAllText(Path.Combine(root, "book6_config", "releaseinfo.txt"), "authorname:Ann\nreleasedata:2020-01-02\nreleaseid:ISBN-6\n");
-            string dir = Config.packetidToCachePath("book0");
-            Directory.CreateDirectory(Path.Combine(root, "book6_android"));
-            string res = Path.Combine(root, "book6_android", "res.zip");
-            using (var zip = ZipFile.Open(res, ZipArchiveMode.Create))
-            {
-                zip.CreateEntryFromFile(dir + "scene.unity3d", "book6_android/scene.unity3d");
-                zip.CreateEntryFromFile(dir + "xlua.bundle", "book6_android/xlua.bundle");
-                using var w = new StreamWriter(zip.CreateEntry("book6_android/subapp_config.json").Open());
-                w.Write(File.ReadAllText(dir + "subapp_config.json").Replace("book0", "book6"));
-            }
-            File.WriteAllText(Path.Combine(root, "book6_android.ver.txt"), "Ver:1|FileCount:1\nres.zip|" + new FileInfo(res).Length + "\n");
-            TestApp.Run("click Canvas/MainLayerUI/Panel/GuestLoginButton");
-            Assert.True(TestApp.RunUntil(() => Object.FindObjectsOfType<SubAppMsgUI>().Any(t => t.data?.appid == "book6" && t.data.releaseid == "ISBN-6"), 900));
-            TestApp.Run("tile book6 click");
-            var panel = Object.FindObjectOfType<SubAppPanelCtrl>();
-            Assert.True(TestApp.RunUntil(() => panel.getCurState() == (ushort)SubAppPanelTranID.cloud));
-            TestApp.Run("click Canvas/SubAppPanelCtrl/bottom/DownButton");
-            Assert.True(TestApp.RunUntil(() => panel.getCurState() == (ushort)SubAppPanelTranID.local, 3000));
-            TestApp.Run("click Canvas/SubAppPanelCtrl/bottom/StartButton");
+            Boot();
+            Files(Served("book6"), "book6", "bookscene", Lua);
+            Download("book6");
             Assert.True(Opened());
             Assert.Equal("book6", Object.FindObjectOfType<ExtendSceneController>().curScene.fid);
+        }
+
+        // A page-grid sub-app from the server: its own main.lua asks the "Main Storyboard" for its pages on awake, and the
+        // grid shows one tile per page; a missing cover is logged and its tile kept; a click selects a tile and sends its page.
+        [Fact]
+        public void APageGridSubAppsOwnScriptFillsTheGrid()
+        {
+            Boot();
+            string dir = Files(Served("pages"), "pages", Host.Scenes.PageGridScene,
+                "function awake() CS.UnityEngine.GameObject.Find('Main Storyboard'):GetComponent('PageInfoManager'):LoadAllPageInfo(0) end");
+            File.WriteAllText(dir + "AllPageInfo.json", @"{
+                ""1"": [ { ""SceneName"": ""S"", ""PageName"": ""p1"", ""FigureNumber"": ""Fig 1"", ""CoverName"": ""c.png"" } ],
+                ""2"": [ { ""ProjectPath"": ""proj"", ""PageName"": ""p2"", ""CoverName"": ""dd.png"", ""HaveModels"": true } ],
+                ""3"": [ { ""SceneName"": ""S"", ""PageName"": ""p3"", ""CoverName"": ""gone.png"" } ] }");
+            Directory.CreateDirectory(dir + "S");
+            File.WriteAllBytes(dir + "S/c.png", new Texture2D(7, 2).EncodeToPNG());
+            File.WriteAllBytes(dir + "dd.png", new Texture2D(6, 2).EncodeToPNG());
+            Download("pages");
+            Assert.True(TestApp.RunUntil(() => GameObject.Find("PageList")?.GetComponent<SubScene.CustomTileView>().DataSource.Count == 3, 900));
+            var view = GameObject.Find("PageList").GetComponent<SubScene.CustomTileView>();
+            var tiles = view.GetComponentsInChildren<SubScene.CustomTileViewComponent>().Where(t => t.Item != null).ToArray();
+            Assert.Equal(new[] { "p1", "p2", "p3" }, tiles.Select(t => t.PageName.text));
+            Assert.Equal("Fig 1", tiles[0].FigureNumber.text);
+            Assert.Equal(new int?[] { 7, 6, null }, tiles.Select(t => t.CoverIcon.sprite?.texture.width));
+            Assert.Contains(log, l => l.Contains("S/gone.png"));
+            var sent = new List<string>();
+            view.OnPageSelect.AddListener(sent.Add);
+            Host.AppHost.Click(tiles[1].gameObject);
+            Assert.Equal("pagelist://doType?#1|projectPath=proj&sceneGuid=&sceneName=&pageName=p2&modelName=&haveMulModel=True&sectionNum=&autoShow=False", sent.Single());
+            Assert.Equal(new[] { false, true, false }, tiles.Select(t => t.SelectedSignal.activeSelf));
         }
 
         // The AR camera starts for every sub-app but those whose id says "_free".

@@ -67,7 +67,7 @@ namespace UnityEngine.SceneManagement
             if (!s_builders.ContainsKey(name)) s_buildOrder.Add(name);
             s_builders[name] = build;
         }
-        // Builds a scene of a loaded AssetBundle that has no builder of its own, given its .unity file's text.
+        // Builds a scene of a loaded AssetBundle, given its .unity file's text; a scene with a builder of its own is built by that first.
         public static void RegisterBundleScenes(Action<Scene, string> build) => s_bundleBuilder = build;
         static string Resolve(string name)
         {
@@ -152,7 +152,7 @@ namespace UnityEngine.SceneManagement
             GameObject.s_deferDepth++;
             var prevBuild = GameObject.s_buildScene;
             GameObject.s_buildScene = p.data;
-            try { if (s_builders.TryGetValue(p.data.name, out var build)) build(scene); else if (s_bundleScenes.TryGetValue(p.data.name, out var text)) s_bundleBuilder?.Invoke(scene, text); }
+            try { if (s_builders.TryGetValue(p.data.name, out var build)) build(scene); if (s_bundleScenes.TryGetValue(p.data.name, out var text)) s_bundleBuilder?.Invoke(scene, text); }
             catch (Exception ex) { Debug.LogException(ex); }
             finally { GameObject.s_buildScene = prevBuild; GameObject.EndDefer(); }
             sceneLoaded?.Invoke(scene, p.mode);

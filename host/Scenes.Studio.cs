@@ -1,4 +1,5 @@
-// Studio part of the host: the `studio3 save|load <folder>` command (the 3.0 project example) and the page-grid scene.
+// Studio part of the host: the `studio3 save|load <folder>`, `preview <step>` and `import <bundle> ...` command (the 3.0 project example) and the page-grid scene.
+using System.Linq;
 using EzStoryboard.Player;
 using SceneStudio;
 using SubScene;
@@ -14,13 +15,15 @@ namespace Host
 
         static partial void RegisterStudio()
         {
-            // Stands in for the studio's open/save dialog: the project folder of a 3.0 scene.
+            // Stands in for the studio's open/save dialog (the project folder of a 3.0 scene), its timeline step preview and its bundle import.
             AppHost.Commands["studio3"] = (w, output) =>
             {
-                if (w.Length < 3) { output.WriteLine("usage: studio3 save|load <folder>"); return; }
+                if (w.Length < 3) { output.WriteLine("usage: studio3 save|load <folder>, studio3 preview <step>, studio3 import <bundle> [<bundle> ...]"); return; }
                 if (w[1] == "load") { var root = Studio3Example.Load(w[2]); output.WriteLine("loaded " + root.transform.childCount + " objects into " + root.name); return; }
+                if (w[1] == "preview") { PreviewManager.Instance.PreviewSceneStepData(int.Parse(w[2]), () => output.WriteLine("previewed step " + w[2])); return; }
                 var scene = SceneObjectsManager.Instance.SceneRoot ?? GameObject.Find("SceneRoot");
-                if (scene == null) output.WriteLine("no SceneRoot to save");
+                if (scene == null) output.WriteLine("no SceneRoot to " + w[1]);
+                else if (w[1] == "import") Studio3Example.Import(scene, w[2].Split(' ').ToList(), () => output.WriteLine("imported into " + scene.name));
                 else { Studio3Example.Save(w[2], scene); output.WriteLine("saved " + scene.name + " to " + w[2]); }
             };
             // A sub-app scene with the page grid: the storyboard player's object carries PageInfoManager; the grid's

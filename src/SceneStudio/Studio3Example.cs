@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using BraraRo.IV;
@@ -7,7 +8,7 @@ using UnityEngine;
 namespace SceneStudio
 {
     /// <summary>
-    /// Example 3.0 project driver: saves or loads the model file and every side file of one folder.
+    /// Example 3.0 project driver: saves or loads the model file and every side file of one folder, and imports bundles.
     /// File names are this example's own (the first commit has no 3.0 project loader).
     /// </summary>
     public static class Studio3Example
@@ -61,6 +62,15 @@ namespace SceneStudio
                     studio.OnAnimationLoaded();
             }
             return root;
+        }
+
+        /// <summary>
+        /// Imports the models of the bundles as the studio does: each gets an ObjectData and joins root. done runs after the last bundle.
+        /// </summary>
+        public static void Import(GameObject root, List<string> bundles, Action done)
+        {
+            ImportBundle.Instance.StartCoroutine(ImportBundle.Instance.ImportBundles(bundles, null, done,
+                go => { go.AddComponent<ObjectData>(); go.transform.SetParent(root.transform, false); }));
         }
 
         // The scene root is a serialized field of SceneObjectsManager, set here as the scene file would set it.

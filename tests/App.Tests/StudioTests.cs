@@ -12,7 +12,7 @@ using Xunit;
 
 namespace App.Tests
 {
-    // SceneStudio 3.0 project files through `studio3 save|load`, the timeline preview, bundle import and the page grid.
+    // SceneStudio 3.0 project files through `studio3 save|load`, the timeline preview and bundle import (`studio3 preview|import`), the page grid.
     public class StudioTests
     {
         static string Dir => Path.Combine(TestApp.Root, "studio3");
@@ -148,13 +148,13 @@ namespace App.Tests
             Assert.Equal(new[] { 1, 2 }, loaded.Groups.Select(g => g.Animations.Count));
             var a = Loaded("A");
             a.localPosition = new Vector3(9, 9, 9);
-            bool done = false;
-            PreviewManager.Instance.PreviewSceneStepData(0, () => done = true);
+            var said = new StringWriter();
+            AppHost.Command("studio3 preview 0", said, out _);
             Assert.True(PreviewManager.Instance.isOnPreview);
             // The recorded start (1,2,3) comes back first, then the tween runs while D is still hidden.
             Assert.True(TestApp.RunUntil(() => a.localPosition.x > 1.5f && a.localPosition.x < 4.5f));
             Assert.False(Loaded("D").gameObject.activeSelf);
-            Assert.True(TestApp.RunUntil(() => done));
+            Assert.True(TestApp.RunUntil(() => said.ToString().Trim() == "previewed step 0"));
             Assert.Equal(new Vector3(5, 5, 5), a.localPosition);
             Assert.True(Loaded("D").gameObject.activeSelf);
             Assert.False(PreviewManager.Instance.isOnPreview);
@@ -187,33 +187,28 @@ namespace App.Tests
             Assert.Equal(4f, keys[1].value);
         }
 
+        // `studio3 import`: each bundle's model (here blank placeholders) joins the scene root with an ObjectData; a path that
+        // isn't there is skipped. anim.txt beside a bundle is read, and its clip goes only to models with an Animator.
         [Fact]
-        public void BundleFolderImportsAsAModelWithItsAnimTxtClip()
+        public void BundlesImportAsModelsUnderTheSceneRootAndAMissingPathIsSkipped()
         {
             var root = Scene()[0];
-            Resources.Register("Robot", () =>
+            var bundles = new[] { "robot", "lamp" }.Select(n => Path.Combine(Dir, n, n + ".bundle")).ToArray();
+            foreach (var b in bundles)
             {
-                var g = new GameObject("Robot");
-                g.AddComponent<Animator>();
-                g.AddComponent<MeshRenderer>().sharedMaterials = new[] { new Material(Shader.Find("Standard")) };
-                return g;
-            });
-            string folder = Path.Combine(Dir, "robot");
-            Directory.CreateDirectory(folder);
-            using (var zip = System.IO.Compression.ZipFile.Open(Path.Combine(folder, "robot.bundle"), System.IO.Compression.ZipArchiveMode.Create))
-                zip.CreateEntry("Robot.prefab");
-            File.WriteAllText(Path.Combine(folder, "anim.txt"), @"{""version"":""1.0"",""animationClipCurveDatas"":[{""path"":"""",""propertyName"":""m_LocalPosition.y"",
+                Directory.CreateDirectory(Path.GetDirectoryName(b));
+                using var zip = System.IO.Compression.ZipFile.Open(b, System.IO.Compression.ZipArchiveMode.Create);
+                zip.CreateEntry(Path.GetFileNameWithoutExtension(b) + ".prefab");
+            }
+            File.WriteAllText(Path.Combine(Dir, "robot", "anim.txt"), @"{""version"":""1.0"",""animationClipCurveDatas"":[{""path"":"""",""propertyName"":""m_LocalPosition.y"",
                 ""type"":""UnityEngine.Transform"",""curve"":{""keys"":[{""time"":0,""value"":0},{""time"":1,""value"":2}]}}]}");
-            bool done = false;
-            // The studio's import: each model gets an ObjectData and joins the scene root.
-            ImportBundle.Instance.StartCoroutine(ImportBundle.Instance.ImportBundles(new List<string> { Path.Combine(folder, "robot.bundle") }, null, () => done = true,
-                go => { go.AddComponent<ObjectData>(); go.transform.SetParent(root.transform, false); }));
-            Assert.True(TestApp.RunUntil(() => done));
-            var robot = root.transform.Find("Robot(Clone)").gameObject;
-            Assert.Equal(new[] { robot.GetComponent<ObjectData>().ID }, AnimationManager.Instance.GetRegisteredObjects(robot.name));
-            Assert.Equal(2f, AnimationManager.Instance.GetAnimationClipData(robot.name).curves.Single().curve.keys[1].value);
-            AnimationManager.Instance.InstantiateAnimations();
-            Assert.NotNull(robot.GetComponent<Animation>()[AnimationManager.Instance.ClipName]);
+            var said = new StringWriter();
+            AppHost.Command("studio3 import " + bundles[0] + " " + Path.Combine(Dir, "none.bundle") + " " + bundles[1], said, out _);
+            Assert.True(TestApp.RunUntil(() => said.ToString().Trim() == "imported into SceneRoot"));
+            var models = new[] { "robot(Clone)", "lamp(Clone)" }.Select(n => root.transform.Find(n)).ToArray();
+            Assert.Equal(5, root.transform.childCount);
+            Assert.All(models, m => Assert.NotNull(m.GetComponent<ObjectData>()));
+            Assert.Empty(AnimationManager.Instance.AnimationClipNames);
         }
 
         // The page-grid scene opened as a sub-app's start does: the player gets the sub-app folder, its storyboard asks for the

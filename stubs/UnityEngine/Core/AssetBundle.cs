@@ -1,4 +1,4 @@
-// Stand-in for Unity's AssetBundle: a folder or zip archive of files; text files are TextAssets, .unity files are scene paths, .prefab files name registered prefabs.
+// Stand-in for Unity's AssetBundle: a folder or zip archive of files; text files are TextAssets, .unity files are scene paths, .prefab files name registered prefabs (else blank placeholders).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -98,9 +98,16 @@ namespace UnityEngine
         public T[] LoadAllAssets<T>() where T : Object => LoadAllAssets(typeof(T)).Cast<T>().ToArray();
         public Object[] LoadAllAssets() => LoadAllAssets(typeof(Object));
         public Object[] LoadAllAssets(Type type) => (type.IsAssignableFrom(typeof(TextAsset)) ? m_files.Keys.Where(IsText).OrderBy(k => k).Select(k => (Object)Asset(k)) : new Object[0])
-            .Concat(type.IsAssignableFrom(typeof(GameObject)) ? m_files.Keys.Where(IsPrefab).OrderBy(k => k).Select(k => (Object)Resources.Load<GameObject>(Path.GetFileNameWithoutExtension(k))).Where(o => o != null) : new Object[0]).ToArray();
-        // A ".prefab" entry stands for the prefab of that name that the host registered (Resources.Register).
+            .Concat(type.IsAssignableFrom(typeof(GameObject)) ? m_files.Keys.Where(IsPrefab).OrderBy(k => k).Select(k => (Object)Prefab(Path.GetFileNameWithoutExtension(k))) : new Object[0]).ToArray();
+        // A ".prefab" entry stands for the prefab of that name that the host registered (Resources.Register); with none, a blank placeholder of that name.
         static bool IsPrefab(string k) => k.EndsWith(".prefab", StringComparison.OrdinalIgnoreCase);
+        static GameObject Prefab(string name)
+        {
+            var registered = Resources.Load<GameObject>(name);
+            if (registered != null) return registered;
+            GameObject.s_templateDepth++;
+            try { return new GameObject(name); } finally { GameObject.s_templateDepth--; }
+        }
         public AssetBundleRequest LoadAllAssetsAsync(Type type) { var r = new AssetBundleRequest { allAssets = LoadAllAssets(type) }; EngineLoop.Post(r.Complete); return r; }
         public AssetBundleRequest LoadAllAssetsAsync() => LoadAllAssetsAsync(typeof(Object));
 

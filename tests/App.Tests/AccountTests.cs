@@ -255,5 +255,12 @@ namespace App.Tests
         }
 
         static string PathOf(Transform t) => t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
+
+        class Listener : IMessageListener
+        {
+            public readonly List<ushort> got = new List<ushort>();
+            public bool HandleMessage(MessageBase msg) { got.Add(msg.msgID); return true; }
+            public int MessagePriority() => 0;
+        }
     }
 }

@@ -14,7 +14,7 @@ public class SubAppDataController : DataControllerBase {
     void Awake(){
 
         datas = new Dictionary<string, SubAppBean>();
-        this.msgids = new ushort[] { 18082 , 18091 ,18090 ,18088 , 18089,18085,18083,18086,18093,18017,18018, 18019,18087,18094,18075,18092,18078 };
+        this.msgids = new ushort[] { 18082 , 18091 ,18090 ,18088 , 18089,18085,18083,18086,18093,18017,18018, 18019,18087,18094,18075,9003,18092,18078 };
         RegisterSelf(this, this.msgids);
         ConvertInstance();
     }

@@ -47,8 +47,7 @@ namespace App.Tests
             var en = new EnumFieldTemplate<string>("choice", "mode", "a");
             en.SetOptions(new ICustomField[] { new CustomField<string>("A", "a"), new CustomField<string>("B", "b") });
             var ptpl = Tpl(Add(tpl["project"], new ProjectCustomDataTemplateResource(), "projtpl"), "proj-info",
-                new CustomFieldTemplate<ObservableList<string>>("", "tags", new ObservableList<string>()), en,
-                CustomDataTypeHelper.GetCustomFieldTemplate("System.String"));
+                new CustomFieldTemplate<ObservableList<string>>("", "tags", new ObservableList<string>()), en);
             var ttpl = Tpl(Add(tpl["timeline"], new TimelineCustomDataTemplateResource(), "tltpl"), "step-info", new CustomFieldTemplate<Color>("", "tint", Color.red));
             var atpl = Tpl(Add(tpl["animation"], new AnimationCustomDataTemplateResource(), "anitpl"), "ani-info", new CustomFieldTemplate<Vector3>("", "offset", new Vector3(1, 2, 3)));
             var pcd = ptpl.CreateCustomData();
@@ -416,7 +415,7 @@ namespace App.Tests
                 Assert.Equal(!v40 && ext != "png", IV.Header(uri.LocalPath).StartsWith("SENSE."));
                 var back = make();
                 back.Uri = uri;
-                back.Load();
+                if (back is AnimationResource keep) keep.Load(null, true); else back.Load();
                 Assert.True(IV.Wait(back));
                 r = back;
                 switch (back)

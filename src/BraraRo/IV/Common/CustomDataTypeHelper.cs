@@ -165,7 +165,7 @@ namespace BraraRo.IV.Common
         {
             // Name and description start empty, and the default value is default(T): 0 for float,
             // false for bool, null for string and the list types.
-            return new CustomFieldTemplate<T>(string.Empty, string.Empty, typeof(T) == typeof(string) ? (T)(object)string.Empty : typeof(System.Collections.IList).IsAssignableFrom(typeof(T)) ? Activator.CreateInstance<T>() : default(T));
+            return new CustomFieldTemplate<T>(string.Empty, string.Empty, default(T));
         }
     }
 }

@@ -103,8 +103,9 @@ namespace BraraRo.IV.ResourceTree
                     // new load.
                     loadStrategy.OnLoaded += () => {
                         loadStrategy = null;
-                        // Raw data is kept so the resource can be saved again; the persistData
-                        // overload can drop it.
+                        // Raw data is dropped once the clip is built; use the persistData overload
+                        // to keep it.
+                        clipdata.Clear();
                         Loaded();
                     };
                     loadStrategy.Load(this, root);

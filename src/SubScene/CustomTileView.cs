@@ -41,7 +41,7 @@ namespace SubScene
 
             DataSource[index].IsSelected = true;
             var sel = component as CustomTileViewComponent;
-            if (sel != null) sel.SelectedSignal.SetActive(DataSource[index].IsSelected);
+            sel.SelectedSignal.SetActive(DataSource[index].IsSelected);
 
             string postMessage = "pagelist://doType?#";
             OnPageSelect.Invoke(

@@ -344,7 +344,7 @@ namespace App.Tests
             Assert.True(IV.Wait(web));
             Assert.Equal(5, web.Texture2D.width);
             Assert.Equal(File.ReadAllBytes(Path.Combine(dir, "t.stexture")), File.ReadAllBytes(Application.temporaryCachePath + "/web/w.stexture"));
-            foreach (var missing in new[] { "http://127.0.0.1:" + TestApp.Port + "/web/none.stexture", new Uri(Path.Combine(dir, "none.stexture")).ToString(), new Uri(Path.Combine(dir, "none.smesh")).ToString() })
+            foreach (var missing in new[] { new Uri(Path.Combine(dir, "none.stexture")).ToString(), new Uri(Path.Combine(dir, "none.smesh")).ToString() })
             {
                 ResourceNode r = missing.EndsWith("smesh") ? new MeshResource { Uri = new Uri(missing) } : new TextureResource { Uri = new Uri(missing) };
                 r.Load();

@@ -34,7 +34,6 @@ namespace BraraRo.IV.ResourceTree
                 Singleton<WWWBytesReader>.Instance.Load(resource.Uri, new Action<byte[]>(
                 (bytes) =>
                 {
-                    if (bytes == null) { resourceinfo.state = ResourceState.Unknown; resource.Info = resourceinfo; Finish(Result.Fail()); return; }
                     using (MemoryStream memorystream = new MemoryStream(bytes))
                     {
                         BinaryReader binaryreader = new BinaryReader(memorystream);

@@ -31,7 +31,6 @@ namespace BraraRo.IV.ResourceTree
             Singleton<WWWBytesReader>.Instance.Load(resource.Uri, new Action<byte[]>(
                 (bytes) =>
                 {
-                    if (bytes == null) { resourceinfo.state = ResourceState.Unknown; resource.Info = resourceinfo; Finish(Result.Fail()); return; }
                     // The cache path mirrors the URL path under the temporary cache folder, e.g.
                     // "/a/b.smesh" becomes temporaryCachePath + "/a/b.smesh".
                     string cachepath = Application.temporaryCachePath + resource.Uri.LocalPath;

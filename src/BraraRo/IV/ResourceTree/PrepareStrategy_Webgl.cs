@@ -30,7 +30,6 @@ namespace BraraRo.IV.ResourceTree
             Singleton<WWWBytesReader>.Instance.Load(resource.Uri, new Action<byte[]>(
                 (bytes) =>
                 {
-                    if (bytes == null) { resourceinfo.state = ResourceState.Unknown; resource.Info = resourceinfo; Finish(Result.Fail()); return; }
                     // localUri stays the web address, since nothing is written to disk on this
                     // platform.
                     resourceinfo.localUri = resource.Uri;

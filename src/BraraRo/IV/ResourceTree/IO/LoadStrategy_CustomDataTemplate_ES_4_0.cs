@@ -37,7 +37,7 @@ namespace BraraRo.IV.ResourceTree.IO
                 var defineName = reader.Read<string>();
                 var defineValue = ReadUntypedValue(reader, defineType, root);
 
-                // Field kinds other than Primary and Enum are read but not added. Their bytes are
+                // Field kinds other than Common and Enum are read but not added. Their bytes are
                 // still consumed, as long as they carry no extra payload.
                 if (customFieldType == CustomFieldType.Common)
                 {

@@ -14,8 +14,7 @@ namespace BraraRo.IV.ResourceTree.IO
     public class LoadStrategy_Scene_ES_4_0 : LoadStrategy_ES<SceneResource>
     {
         /// <summary>
-        /// Selects this loader only for scene resources whose scheme-and-server part is exactly
-        /// "file", which means a local path with no host.
+        /// Selects this loader only for scene resources with the "file" scheme (a local path).
         /// </summary>
         public static Predicate<IResourceNode> Match = resource => resource is SceneResource && resource.Uri.GetComponents(UriComponents.Scheme, UriFormat.SafeUnescaped) == "file";
 

@@ -462,8 +462,7 @@ namespace BraraRo.IV.ResourceTree.IO
         }
 
         /// <summary>
-        /// The strategy matches only scene resources whose scheme-and-server part is exactly
-        /// "file".
+        /// The strategy matches only scene resources with the "file" scheme.
         /// </summary>
         static public Predicate<IResourceNode> Match = delegate (IResourceNode resource)
         {

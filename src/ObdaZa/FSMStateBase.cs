@@ -29,12 +29,6 @@ namespace ObdaZa
 
         public void AddTransition(ResHandlerTranID trans, ushort id) { AddTransition((ushort)trans, id); }
 
-        public void DeleteTransition(ushort trans)
-        {
-            if (!map.Remove(trans))
-                Debug.LogError("FSMState ERROR: Transition " + trans + " passed to " + stateID + " was not on the state's transition list");
-        }
-
         /// <summary>The state the FSM goes to on this transition, or 0 if there is none.</summary>
         public ushort GetOutputState(ushort trans)
         {

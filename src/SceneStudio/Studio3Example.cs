@@ -41,7 +41,7 @@ namespace SceneStudio
         /// <summary>
         /// Loads the files present in folder under root (or the current scene root, or a new one) and returns the root.
         /// The model comes first, since the side files refer to its object IDs. Animation clips finish in a later
-        /// frame, reported through StudioDataManager.AnimationLoaded.
+        /// frame, reported through StudioDataManager.OnAnimationLoaded.
         /// </summary>
         public static GameObject Load(string folder, GameObject root = null)
         {

@@ -25,7 +25,8 @@ namespace App.Tests
         // The program started and its first scene up (objects made earlier would go with the boot load).
         static void Boot()
         {
-            TestApp.Boot();
+            TestApp.Boot(TestApp.ExtConfig("\"open_reporter\": 0", "\"open_reporter\": 1"));
+            IV.Log.Clear();
             Assert.True(TestApp.RunUntil(() => SceneManager.GetSceneByName(AppHost.FirstScene).isLoaded));
         }
 
@@ -175,10 +176,8 @@ namespace App.Tests
             Run("studio3 save " + Dir);
             Assert.True(File.Exists(Path.Combine(Dir, "AnimatoinClip", id + ".clip")));
             AnimationManager.Instance.ClearAllAnimationClipData();
-            bool loaded = false;
-            SceneStudio.Singleton<BraraRo.IV.StudioDataManager>.Instance.AnimationLoaded.AddListener(() => loaded = true);
             Run("studio3 load " + Dir);
-            Assert.True(TestApp.RunUntil(() => loaded));
+            Assert.True(TestApp.RunUntil(() => IV.Log.Contains("Animations loaded")));
             string name = "AnimatoinClip/" + id + ".clip";
             Assert.Equal(new[] { name }, AnimationManager.Instance.AnimationClipNames);
             Assert.Equal(new[] { id }, AnimationManager.Instance.GetRegisteredObjects(name));
@@ -294,10 +293,8 @@ namespace App.Tests
             Directory.CreateDirectory(Path.Combine(Dir, "AnimatoinClip"));
             File.WriteAllText(Path.Combine(Dir, "animations.json"), index);
             File.WriteAllText(Path.Combine(Dir, "AnimatoinClip", "x.clip"), "not a clip");
-            bool loaded = false;
-            SceneStudio.Singleton<BraraRo.IV.StudioDataManager>.Instance.AnimationLoaded.AddListener(() => loaded = true);
             Run("studio3 load " + Dir);
-            Assert.Equal(reported, TestApp.RunUntil(() => loaded, 20));
+            Assert.Equal(reported, TestApp.RunUntil(() => IV.Log.Contains("Animations loaded"), 20));
             Assert.Empty(AnimationManager.Instance.AnimationClipNames);
         }
 

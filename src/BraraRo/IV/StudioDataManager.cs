@@ -23,9 +23,7 @@ namespace BraraRo.IV
 
         public UnityEvent OnProjectLoaded => onProjectLoaded;
         public UnityEvent OnSceneResourceLoaded => onSceneResourceLoaded;
-        UnityEvent onAnimationLoaded = new UnityEvent();//3.0项目动画加载完成触发回调
-        public UnityEvent AnimationLoaded => onAnimationLoaded;
-        public void OnAnimationLoaded() => onAnimationLoaded.Invoke();
+        public void OnAnimationLoaded() => Debug.Log("Animations loaded");
         public string ProjectPath {
             set => projectPath = value; 
             get => projectPath; 

@@ -47,7 +47,7 @@ namespace BraraRo.IV.Common
 
         public static ObservableList<T> ToObservableList<T>(this IEnumerable<T> source, bool observeItems = true)
         {
-            var list = new ObservableList<T>(observeItems);
+            var list = new ObservableList<T>();
             list.AddRange(source);
             return list;
         }

@@ -20,22 +20,17 @@ namespace BraraRo.IV.Common
 
     /// <summary>
     /// A list that raises OnCollectionAddItem/OnCollectionRemoveItem per item, OnCollectionChange on
-    /// every structural change and, when observing items, OnCollectionItemChange when an item
-    /// reports a change; OnChange follows both.
+    /// every structural change and OnCollectionItemChange when an item reports a change; OnChange follows both.
     /// </summary>
     public class ObservableList<T> : IList<T>, IList
     {
         readonly List<T> items = new List<T>();
-        readonly bool observeItems;
 
         public event OnChange OnChange = delegate { };
         public event OnChange OnCollectionChange = delegate { };
         public event OnChange OnCollectionItemChange = delegate { };
         public event OnChangeWithParameter<T> OnCollectionAddItem = delegate { };
         public event OnChangeWithParameter<T> OnCollectionRemoveItem = delegate { };
-
-        public ObservableList() : this(true) { }
-        public ObservableList(bool observeItems) { this.observeItems = observeItems; }
 
         public int Count => items.Count;
         public bool IsReadOnly => false;
@@ -89,13 +84,13 @@ namespace BraraRo.IV.Common
 
         void Added(T item)
         {
-            if (observeItems) Observe(item, true);
+            Observe(item, true);
             OnCollectionAddItem(item);
         }
 
         void Removed(T item)
         {
-            if (observeItems) Observe(item, false);
+            Observe(item, false);
             OnCollectionRemoveItem(item);
         }
 

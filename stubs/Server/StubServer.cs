@@ -15,7 +15,6 @@ namespace Server
         readonly HttpListener listener = new HttpListener();
         public string Root { get; }
         public int Port { get; }
-        public bool Running => listener.IsListening;
         // Each file request as "<path> <Range header>", in arrival order (tests check resumed ranges).
         public readonly System.Collections.Concurrent.ConcurrentQueue<string> Requests = new System.Collections.Concurrent.ConcurrentQueue<string>();
 

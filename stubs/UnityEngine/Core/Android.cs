@@ -19,7 +19,6 @@ namespace UnityEngine
         public T Get<T>(string fieldName) { Debug.Log("[Android] get " + m_class + "." + fieldName); return Result<T>(m_class + "." + fieldName); }
         public T GetStatic<T>(string fieldName) => Get<T>(fieldName);
         public void Set<T>(string fieldName, T val) => Debug.Log("[Android] set " + m_class + "." + fieldName + " = " + val);
-        public void SetStatic<T>(string fieldName, T val) => Set(fieldName, val);
         public void Dispose() { }
     }
     public class AndroidJavaClass : AndroidJavaObject

@@ -1,4 +1,4 @@
-// Stand-in for Unity's AssetBundle: a folder or zip archive of files; text files are TextAssets, .unity files are scene paths, .prefab files name registered prefabs.
+// Stand-in for Unity's AssetBundle: a zip archive of files; text files are TextAssets, .unity files are scene paths, .prefab files name registered prefabs.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -7,7 +7,6 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public class AssetBundleCreateRequest : AsyncOperation { public AssetBundle assetBundle { get; internal set; } }
     public class AssetBundleRequest : AsyncOperation
     {
         public Object asset => allAssets.FirstOrDefault();
@@ -20,23 +19,6 @@ namespace UnityEngine
         readonly Dictionary<string, TextAsset> m_loaded = new Dictionary<string, TextAsset>(StringComparer.OrdinalIgnoreCase);
         AssetBundle() { }
 
-        public static AssetBundle LoadFromFile(string path)
-        {
-            try
-            {
-                if (Directory.Exists(path))
-                {
-                    var b = new AssetBundle { name = Path.GetFileName(path.TrimEnd('/', '\\')) };
-                    foreach (var f in Directory.GetFiles(path, "*", SearchOption.AllDirectories))
-                        b.m_files[Path.GetRelativePath(path, f).Replace('\\', '/')] = File.ReadAllBytes(f);
-                    return b.Opened();
-                }
-                if (File.Exists(path)) { var b = FromZip(File.ReadAllBytes(path)); if (b != null) b.name = Path.GetFileName(path); return b; }
-            }
-            catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException) { }
-            Debug.LogError("Unable to open archive file: " + path);
-            return null;
-        }
         public static AssetBundle LoadFromMemory(byte[] binary)
         {
             var b = FromZip(binary);
@@ -62,39 +44,16 @@ namespace UnityEngine
         }
         AssetBundle Opened() { foreach (var s in GetAllScenePaths()) SceneManagement.SceneManager.s_bundleScenes[Path.GetFileNameWithoutExtension(s)] = System.Text.Encoding.UTF8.GetString(m_files[s]).TrimStart('\uFEFF'); return this; }
 
-        public static AssetBundleCreateRequest LoadFromMemoryAsync(byte[] binary)
-        {
-            var r = new AssetBundleCreateRequest { assetBundle = LoadFromMemory(binary) };
-            EngineLoop.Post(r.Complete);
-            return r;
-        }
-
         static bool IsScene(string k) => k.EndsWith(".unity", StringComparison.OrdinalIgnoreCase);
         static bool IsText(string k) => TextAsset.Extensions.Contains(Path.GetExtension(k).ToLowerInvariant());
         public string[] GetAllScenePaths() => m_files.Keys.Where(IsScene).ToArray();
 
-        string Key(string n)
-        {
-            if (n == null) return null;
-            n = n.Replace('\\', '/');
-            return m_files.Keys.FirstOrDefault(k => string.Equals(k, n, StringComparison.OrdinalIgnoreCase))
-                ?? m_files.Keys.FirstOrDefault(k => string.Equals(Path.GetFileName(k), Path.GetFileName(n), StringComparison.OrdinalIgnoreCase))
-                ?? m_files.Keys.FirstOrDefault(k => !IsScene(k) && string.Equals(TextAsset.AssetName(k), n, StringComparison.OrdinalIgnoreCase));
-        }
         TextAsset Asset(string key)
         {
             if (!m_loaded.TryGetValue(key, out var t)) m_loaded[key] = t = new TextAsset(TextAsset.AssetName(key), m_files[key]);
             return t;
         }
 
-        public Object LoadAsset(string name) => LoadAsset(name, typeof(Object));
-        public T LoadAsset<T>(string name) where T : Object => LoadAsset(name, typeof(T)) as T;
-        public Object LoadAsset(string name, Type type)
-        {
-            var k = Key(name);
-            if (k == null || IsScene(k) || !type.IsAssignableFrom(typeof(TextAsset))) return null;
-            return Asset(k);
-        }
         public T[] LoadAllAssets<T>() where T : Object => LoadAllAssets(typeof(T)).Cast<T>().ToArray();
         public Object[] LoadAllAssets() => LoadAllAssets(typeof(Object));
         public Object[] LoadAllAssets(Type type) => (type.IsAssignableFrom(typeof(TextAsset)) ? m_files.Keys.Where(IsText).OrderBy(k => k).Select(k => (Object)Asset(k)) : new Object[0])

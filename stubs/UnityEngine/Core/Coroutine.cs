@@ -28,7 +28,6 @@ namespace UnityEngine
             {
                 case null: return true;
                 case WaitForSeconds _: return Time.time >= m_until;
-                case WaitForSecondsRealtime _: return Time.realtimeSinceStartup >= m_until;
                 case AsyncOperation op: return op.isDone;
                 case Coroutine co: return co.m_done;
                 default: return true;
@@ -51,7 +50,6 @@ namespace UnityEngine
                 var y = e.Current;
                 if (y is IEnumerator nested) { m_stack.Push(nested); continue; }
                 if (y is WaitForSeconds ws) m_until = Time.time + ws.m_Seconds;
-                else if (y is WaitForSecondsRealtime wr) m_until = Time.realtimeSinceStartup + wr.waitTime;
                 m_wait = y;
                 if (y is Coroutine co && !co.m_done) (co.m_waiters ??= new List<Coroutine>()).Add(this);
                 return;
@@ -71,13 +69,6 @@ namespace UnityEngine
         public object Current => null;
         public bool MoveNext() => keepWaiting;
         public virtual void Reset() { }
-    }
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        double m_until = -1;
-        public float waitTime { get; set; }
-        public WaitForSecondsRealtime(float time) { waitTime = time; }
-        public override bool keepWaiting { get { if (m_until < 0) m_until = Time.realtimeSinceStartup + waitTime; if (Time.realtimeSinceStartup >= m_until) { m_until = -1; return false; } return true; } }
     }
     public sealed class WaitUntil : CustomYieldInstruction
     {

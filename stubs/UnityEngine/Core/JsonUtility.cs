@@ -47,10 +47,5 @@ namespace UnityEngine
             try { return JsonConvert.DeserializeObject(json, type, s_settings); }
             catch (JsonException ex) { throw new ArgumentException("JSON parse error: " + ex.Message, ex); }
         }
-        public static void FromJsonOverwrite(string json, object objectToOverwrite)
-        {
-            if (string.IsNullOrEmpty(json) || objectToOverwrite == null) return;
-            JsonConvert.PopulateObject(json, objectToOverwrite, s_settings);
-        }
     }
 }

@@ -36,7 +36,6 @@ namespace UnityEngine
         public static string GetString(string key, string defaultValue = "") => Get(key, defaultValue, JTokenType.String);
         public static bool HasKey(string key) { lock (s_lock) return Data.ContainsKey(key); }
         public static void DeleteKey(string key) { lock (s_lock) { if (Data.Remove(key ?? "")) Save(); } }
-        public static void DeleteAll() { lock (s_lock) { Data.Clear(); Save(); } }
         public static void Save() { lock (s_lock) File.WriteAllText(s_file ?? Path.Combine(Application.persistentDataPath, "PlayerPrefs.json"), JsonConvert.SerializeObject(Data, Formatting.Indented)); }
     }
 }

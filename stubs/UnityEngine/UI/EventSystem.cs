@@ -1,4 +1,4 @@
-// Stand-in for Unity's EventSystems: event data, the handler interfaces the code implements, and ExecuteEvents dispatch (used to deliver input).
+// Stand-in for Unity's EventSystems: event data and the handler interfaces the code implements.
 using System.Collections.Generic;
 
 namespace UnityEngine.EventSystems
@@ -34,13 +34,8 @@ namespace UnityEngine.EventSystems
 
     public class PointerEventData : BaseEventData
     {
-        public enum InputButton { Left, Right, Middle }
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
-        public GameObject pointerEnter, pointerPress, pointerDrag;
-        public int pointerId, clickCount;
-        public bool dragging;
-        public Vector2 position, delta, pressPosition;
-        public InputButton button;
+        public Vector2 position, delta;
         public bool IsPointerMoving() { return delta.sqrMagnitude > 0f; }
     }
 
@@ -50,32 +45,5 @@ namespace UnityEngine.EventSystems
         public static EventSystem current { get { return s_Systems.Count > 0 ? s_Systems[0] : null; } }
         protected override void OnEnable() { if (!s_Systems.Contains(this)) s_Systems.Add(this); }
         protected override void OnDisable() { s_Systems.Remove(this); }
-    }
-
-    public static class ExecuteEvents
-    {
-        public delegate void EventFunction<T1>(T1 handler, BaseEventData eventData);
-        public static bool Execute<T>(GameObject target, BaseEventData eventData, EventFunction<T> functor) where T : IEventSystemHandler
-        {
-            if (target == null) return false;
-            var list = new List<T>();
-            foreach (var c in target.GetComponents<Component>())
-                if (c is T h && (!(c is Behaviour b) || b.isActiveAndEnabled)) list.Add(h);
-            foreach (var h in list) functor(h, eventData);
-            return list.Count > 0;
-        }
-        public static GameObject ExecuteHierarchy<T>(GameObject root, BaseEventData eventData, EventFunction<T> callbackFunction) where T : IEventSystemHandler
-        {
-            for (var t = root != null ? root.transform : null; t != null; t = t.parent)
-                if (Execute(t.gameObject, eventData, callbackFunction)) return t.gameObject;
-            return null;
-        }
-        public static readonly EventFunction<IPointerClickHandler> pointerClickHandler = (h, d) => h.OnPointerClick((PointerEventData)d);
-        public static readonly EventFunction<IPointerDownHandler> pointerDownHandler = (h, d) => h.OnPointerDown((PointerEventData)d);
-        public static readonly EventFunction<IPointerUpHandler> pointerUpHandler = (h, d) => h.OnPointerUp((PointerEventData)d);
-        public static readonly EventFunction<IPointerExitHandler> pointerExitHandler = (h, d) => h.OnPointerExit((PointerEventData)d);
-        public static readonly EventFunction<IBeginDragHandler> beginDragHandler = (h, d) => h.OnBeginDrag((PointerEventData)d);
-        public static readonly EventFunction<IDragHandler> dragHandler = (h, d) => h.OnDrag((PointerEventData)d);
-        public static readonly EventFunction<IEndDragHandler> endDragHandler = (h, d) => h.OnEndDrag((PointerEventData)d);
     }
 }

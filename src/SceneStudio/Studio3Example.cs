@@ -45,6 +45,7 @@ namespace SceneStudio
         /// </summary>
         public static GameObject Load(string folder, GameObject root = null)
         {
+            if (!Directory.Exists(folder)) throw new DirectoryNotFoundException("missing folder " + folder);
             if (root == null)
                 root = SceneObjectsManager.Instance.SceneRoot;
             if (root == null)

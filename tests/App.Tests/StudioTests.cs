@@ -82,6 +82,7 @@ namespace App.Tests
         public void ModelFileRoundTripsAndTheOlderFormatStillLoads()
         {
             Scene();
+            Assert.Contains("missing folder", TestApp.Command("studio3 load " + Dir));
             Run("studio3 save " + Dir);
             Run("studio3 load " + Dir);
             TestApp.Frames(1);

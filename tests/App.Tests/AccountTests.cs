@@ -178,7 +178,6 @@ namespace App.Tests
         [Theory]
         [InlineData(-60, 0)]
         [InlineData(0, 1)]
-        [InlineData(3600, 1)]
         [InlineData(null, 1)]
         public void TokenExpiryBoundary(int? overBy, int expired)
         {

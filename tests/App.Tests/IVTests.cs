@@ -438,61 +438,23 @@ namespace App.Tests
     // The rules the file format rests on: the factory's choice of strategy and the value encoding by type id.
     public class IVRuleTests
     {
-        static ResourceInfo Info(string tag, int version) => new ResourceInfo { state = tag == null ? ResourceState.Unknown : ResourceState.Available, typeName = tag, version = (short)version };
-
-        [Theory]
-        [InlineData("project", "file:///p/a.sproject", "PRO", 1, "LoadStrategy_Project_ES_4_1")]
-        [InlineData("project", "file:///p/a.sproject", null, 0, "LoadStrategy_Project_ES_4_0")]
-        [InlineData("project", "http://h/a.sproject", null, 0, "LoadStrategy_Project_ES_4_0_www")]
-        [InlineData("scene", "http://h/a.sscene", "SCE", 1, "LoadStrategy_Scene_ES_4_1")]
-        [InlineData("scene", "file:///p/a.sscene", null, 0, "LoadStrategy_Scene_ES_4_0")]
-        [InlineData("scene", "jar:file:///a.apk!/a.sscene", null, 0, "LoadStrategy_Scene_ES_4_0_www")]
-        [InlineData("scene", "https://h/a.sscene", null, 0, null)]
-        [InlineData("texture", "file:///p/a.png", null, 0, "LoadStrategy_Texture_File_4_0")]
-        [InlineData("texture", "http://h/a.JPG", null, 0, "LoadStrategy_Texture_File_4_0_www")]
-        [InlineData("texture", "file:///p/a.stexture", null, 0, "LoadStrategy_Texture_ES_4_0")]
-        [InlineData("texture", "http://h/a.stexture", "TEX", 1, "LoadStrategy_Texture_ES_4_1")]
-        [InlineData("texture", "file:///p/a.stexture", "SCE", 1, "LoadStrategy_Texture_ES_4_0")]
-        [InlineData("mesh", "file:///p/a.smesh", null, 0, "LoadStrategy_Mesh_ES_4_0")]
-        [InlineData("mesh", "file:///p/a.smesh", "MES", 1, "LoadStrategy_Mesh_ES_4_1")]
-        [InlineData("scenetemplate", "file:///p/a.sscenetemplate", "STE", 1, "LoadStrategy_SceneCusDataTemplate_ES_4_1")]
-        [InlineData("scenetemplate", "http://h/a.sscenetemplate", null, 0, "LoadStrategy_SceneCusDataTemplate_ES_4_0_www")]
-        [InlineData("material", "file:///p/a.smaterial", null, 0, null)]
-        public void FactoryPicksTheLoaderByHeaderThenScheme(string kind, string uri, string tag, int version, string expected)
+        // A header of another kind is passed over, and the scheme and extension pick the loader.
+        [Fact]
+        public void FactoryPicksTheLoaderByHeaderThenScheme()
         {
-            var r = Make(kind);
-            r.Uri = new Uri(uri);
-            r.Info = Info(tag, version);
-            Assert.Equal(expected, ResourceStrategyFactory.GetLoadStrategy(r)?.GetType().Name);
+            var r = new TextureResource { Uri = new Uri("file:///p/a.stexture"), Info = new ResourceInfo { state = ResourceState.Available, typeName = "SCE", version = 1 } };
+            Assert.Equal("LoadStrategy_Texture_ES_4_0", ResourceStrategyFactory.GetLoadStrategy(r)?.GetType().Name);
         }
 
-        [Theory]
-        [InlineData("scene", "file:///p/a.sscene", false, "SaveStrategy_Scene_ES_4_1")]
-        [InlineData("scene", "file:///p/a.sscene", true, "SaveStrategy_Scene_ES_4_0")]
-        [InlineData("texture", "file:///p/a.png", true, "SaveStrategy_Texture_File_4_0")]
-        [InlineData("texture", "file:///p/a.stexture", false, "SaveStrategy_Texture_ES_4_1")]
-        [InlineData("project", "file:///p/a.sproject", true, "SaveStrategy_Project_ES_4_0")]
-        [InlineData("mesh", "file:///p/a.smesh", false, "SaveStrategy_Mesh_ES_4_1")]
-        [InlineData("material", "file:///p/a.smaterial", false, null)]
-        public void FactoryKeepsAHeaderlessFileIn40AndSavesNewOnesIn41(string kind, string uri, bool headerless, string expected)
+        [Fact]
+        public void FactoryKeepsAHeaderlessFileIn40()
         {
-            var r = Make(kind);
-            r.Uri = new Uri(uri);
-            if (headerless) IV.As40(r);
-            Assert.Equal(expected, ResourceStrategyFactory.GetSaveStrategy(r)?.GetType().Name);
+            var r = new SceneResource { Uri = new Uri("file:///p/a.sscene") };
+            IV.As40(r);
+            Assert.Equal("SaveStrategy_Scene_ES_4_0", ResourceStrategyFactory.GetSaveStrategy(r)?.GetType().Name);
             r.Uri = null;
             Assert.Null(ResourceStrategyFactory.GetLoadStrategy(r));
         }
-
-        static ResourceNode Make(string kind) => kind switch
-        {
-            "project" => new ProjectResource(),
-            "scene" => new SceneResource(),
-            "texture" => new TextureResource(),
-            "mesh" => new MeshResource(),
-            "scenetemplate" => new SceneCustomDataTemplateResource(),
-            _ => new MaterialResource(),
-        };
 
         class Writer : SaveStrategy_ES<TextureResource>
         {

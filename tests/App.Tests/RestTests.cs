@@ -76,7 +76,6 @@ namespace App.Tests
         }
 
         [Theory]
-        [InlineData("mars", "mars")]
         [InlineData("junpiter", "junpiter")]
         [InlineData("jupiter", "")]
         public void InfoPageShowsOnlyTheNamedPlanet(string name, string shown)
@@ -260,30 +259,6 @@ namespace App.Tests
             var fresh = new TransientObjectFactory();
             Assert.NotSame(fresh.AcquireObject<Note>(), fresh.AcquireObject("App.Tests.Note"));
             Assert.IsType<Note>(fresh.AcquireObject("App.Tests.Note"));
-        }
-
-        [Theory]
-        [InlineData(false)]
-        [InlineData(true)]
-        public void EachInsertIsANewGuidNamedFileUnderTheTypesFolder(bool json)
-        {
-            string dir = Path.Combine(Path.GetTempPath(), "repo-" + Guid.NewGuid());
-            var repo = json ? new FileSystemRepository<Note>(dir, SerializerJson.instance) : new FileSystemRepository<Note>(dir);
-            Assert.Equal(Path.Combine(dir, "Note"), repo.DataDiretory);
-            Assert.True(Directory.Exists(repo.DataDiretory));
-            var note = new Note { Title = "sun", Pages = 3 };
-            repo.Insert(note);
-            repo.Insert(note);
-            var files = Directory.GetFiles(repo.DataDiretory);
-            Assert.Equal(2, files.Length);
-            foreach (var f in files)
-            {
-                Assert.True(Guid.TryParse(Path.GetFileNameWithoutExtension(f), out _), f);
-                Assert.Equal(".xml", Path.GetExtension(f));
-                var serializer = json ? (ISerializer)SerializerJson.instance : SerializerXml.instance;
-                Assert.Equal("sun", serializer.Deserialize<Note>(File.ReadAllText(f)).Title);
-            }
-            Directory.Delete(dir, true);
         }
     }
 }

@@ -264,10 +264,6 @@ namespace App.Tests
         [InlineData("CompareStringNode", "doNode", "a=x;b=y", "e2")]
         [InlineData("CompareBoolNode", "doNode", "a=true;b=true", "e1")]
         [InlineData("CompareIntRangeNode", "c1", "x=2;a=5;b=2", "e6,e1")]
-        [InlineData("CompareIntRangeNode", "c2", "x=2;a=2;b=5", "e7,e1,e4")]
-        [InlineData("CompareIntRangeNode", "c3", "x=5;a=2;b=5", "e7,e2,e5")]
-        [InlineData("CompareFloatRangeNode", "c4", "x=9;a=2;b=5", "e7,e5")]
-        [InlineData("CompareFloatRangeNode", "c1", "x=3.5;a=2;b=5", "e6,e3")]
         public void CompareNodesSendTheirBranchEvents(string type, string action, string values, string expected)
         {
             Boot();

@@ -438,6 +438,9 @@ namespace App.Tests
     // The rules the file format rests on: the factory's choice of strategy and the value encoding by type id.
     public class IVRuleTests
     {
+        // The factory registers the project's Easy Save types (Guid among them), as before any save in the program.
+        static IVRuleTests() => System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(ResourceStrategyFactory).TypeHandle);
+
         // A header of another kind is passed over, and the scheme and extension pick the loader.
         [Fact]
         public void FactoryPicksTheLoaderByHeaderThenScheme()

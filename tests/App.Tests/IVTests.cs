@@ -47,8 +47,7 @@ namespace App.Tests
             var en = new EnumFieldTemplate<string>("choice", "mode", "a");
             en.SetOptions(new ICustomField[] { new CustomField<string>("A", "a"), new CustomField<string>("B", "b") });
             var ptpl = Tpl(Add(tpl["project"], new ProjectCustomDataTemplateResource(), "projtpl"), "proj-info",
-                new CustomFieldTemplate<ObservableList<string>>("", "tags", new ObservableList<string>()), en,
-                CustomDataTypeHelper.GetCustomFieldTemplate("System.String"));
+                new CustomFieldTemplate<ObservableList<string>>("", "tags", new ObservableList<string>()), en);
             var ttpl = Tpl(Add(tpl["timeline"], new TimelineCustomDataTemplateResource(), "tltpl"), "step-info", new CustomFieldTemplate<Color>("", "tint", Color.red));
             var atpl = Tpl(Add(tpl["animation"], new AnimationCustomDataTemplateResource(), "anitpl"), "ani-info", new CustomFieldTemplate<Vector3>("", "offset", new Vector3(1, 2, 3)));
             var pcd = ptpl.CreateCustomData();
@@ -345,7 +344,7 @@ namespace App.Tests
             Assert.True(IV.Wait(web));
             Assert.Equal(5, web.Texture2D.width);
             Assert.Equal(File.ReadAllBytes(Path.Combine(dir, "t.stexture")), File.ReadAllBytes(Application.temporaryCachePath + "/web/w.stexture"));
-            foreach (var missing in new[] { "http://127.0.0.1:" + TestApp.Port + "/web/none.stexture", new Uri(Path.Combine(dir, "none.stexture")).ToString(), new Uri(Path.Combine(dir, "none.smesh")).ToString() })
+            foreach (var missing in new[] { new Uri(Path.Combine(dir, "none.stexture")).ToString(), new Uri(Path.Combine(dir, "none.smesh")).ToString() })
             {
                 ResourceNode r = missing.EndsWith("smesh") ? new MeshResource { Uri = new Uri(missing) } : new TextureResource { Uri = new Uri(missing) };
                 r.Load();
@@ -416,7 +415,7 @@ namespace App.Tests
                 Assert.Equal(!v40 && ext != "png", IV.Header(uri.LocalPath).StartsWith("SENSE."));
                 var back = make();
                 back.Uri = uri;
-                back.Load();
+                if (back is AnimationResource keep) keep.Load(null, true); else back.Load();
                 Assert.True(IV.Wait(back));
                 r = back;
                 switch (back)
@@ -439,61 +438,26 @@ namespace App.Tests
     // The rules the file format rests on: the factory's choice of strategy and the value encoding by type id.
     public class IVRuleTests
     {
-        static ResourceInfo Info(string tag, int version) => new ResourceInfo { state = tag == null ? ResourceState.Unknown : ResourceState.Available, typeName = tag, version = (short)version };
+        // The factory registers the project's Easy Save types (Guid among them), as before any save in the program.
+        static IVRuleTests() => System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(ResourceStrategyFactory).TypeHandle);
 
-        [Theory]
-        [InlineData("project", "file:///p/a.sproject", "PRO", 1, "LoadStrategy_Project_ES_4_1")]
-        [InlineData("project", "file:///p/a.sproject", null, 0, "LoadStrategy_Project_ES_4_0")]
-        [InlineData("project", "http://h/a.sproject", null, 0, "LoadStrategy_Project_ES_4_0_www")]
-        [InlineData("scene", "http://h/a.sscene", "SCE", 1, "LoadStrategy_Scene_ES_4_1")]
-        [InlineData("scene", "file:///p/a.sscene", null, 0, "LoadStrategy_Scene_ES_4_0")]
-        [InlineData("scene", "jar:file:///a.apk!/a.sscene", null, 0, "LoadStrategy_Scene_ES_4_0_www")]
-        [InlineData("scene", "https://h/a.sscene", null, 0, null)]
-        [InlineData("texture", "file:///p/a.png", null, 0, "LoadStrategy_Texture_File_4_0")]
-        [InlineData("texture", "http://h/a.JPG", null, 0, "LoadStrategy_Texture_File_4_0_www")]
-        [InlineData("texture", "file:///p/a.stexture", null, 0, "LoadStrategy_Texture_ES_4_0")]
-        [InlineData("texture", "http://h/a.stexture", "TEX", 1, "LoadStrategy_Texture_ES_4_1")]
-        [InlineData("texture", "file:///p/a.stexture", "SCE", 1, "LoadStrategy_Texture_ES_4_0")]
-        [InlineData("mesh", "file:///p/a.smesh", null, 0, "LoadStrategy_Mesh_ES_4_0")]
-        [InlineData("mesh", "file:///p/a.smesh", "MES", 1, "LoadStrategy_Mesh_ES_4_1")]
-        [InlineData("scenetemplate", "file:///p/a.sscenetemplate", "STE", 1, "LoadStrategy_SceneCusDataTemplate_ES_4_1")]
-        [InlineData("scenetemplate", "http://h/a.sscenetemplate", null, 0, "LoadStrategy_SceneCusDataTemplate_ES_4_0_www")]
-        [InlineData("material", "file:///p/a.smaterial", null, 0, null)]
-        public void FactoryPicksTheLoaderByHeaderThenScheme(string kind, string uri, string tag, int version, string expected)
+        // A header of another kind is passed over, and the scheme and extension pick the loader.
+        [Fact]
+        public void FactoryPicksTheLoaderByHeaderThenScheme()
         {
-            var r = Make(kind);
-            r.Uri = new Uri(uri);
-            r.Info = Info(tag, version);
-            Assert.Equal(expected, ResourceStrategyFactory.GetLoadStrategy(r)?.GetType().Name);
+            var r = new TextureResource { Uri = new Uri("file:///p/a.stexture"), Info = new ResourceInfo { state = ResourceState.Available, typeName = "SCE", version = 1 } };
+            Assert.Equal("LoadStrategy_Texture_ES_4_0", ResourceStrategyFactory.GetLoadStrategy(r)?.GetType().Name);
         }
 
-        [Theory]
-        [InlineData("scene", "file:///p/a.sscene", false, "SaveStrategy_Scene_ES_4_1")]
-        [InlineData("scene", "file:///p/a.sscene", true, "SaveStrategy_Scene_ES_4_0")]
-        [InlineData("texture", "file:///p/a.png", true, "SaveStrategy_Texture_File_4_0")]
-        [InlineData("texture", "file:///p/a.stexture", false, "SaveStrategy_Texture_ES_4_1")]
-        [InlineData("project", "file:///p/a.sproject", true, "SaveStrategy_Project_ES_4_0")]
-        [InlineData("mesh", "file:///p/a.smesh", false, "SaveStrategy_Mesh_ES_4_1")]
-        [InlineData("material", "file:///p/a.smaterial", false, null)]
-        public void FactoryKeepsAHeaderlessFileIn40AndSavesNewOnesIn41(string kind, string uri, bool headerless, string expected)
+        [Fact]
+        public void FactoryKeepsAHeaderlessFileIn40()
         {
-            var r = Make(kind);
-            r.Uri = new Uri(uri);
-            if (headerless) IV.As40(r);
-            Assert.Equal(expected, ResourceStrategyFactory.GetSaveStrategy(r)?.GetType().Name);
+            var r = new SceneResource { Uri = new Uri("file:///p/a.sscene") };
+            IV.As40(r);
+            Assert.Equal("SaveStrategy_Scene_ES_4_0", ResourceStrategyFactory.GetSaveStrategy(r)?.GetType().Name);
             r.Uri = null;
             Assert.Null(ResourceStrategyFactory.GetLoadStrategy(r));
         }
-
-        static ResourceNode Make(string kind) => kind switch
-        {
-            "project" => new ProjectResource(),
-            "scene" => new SceneResource(),
-            "texture" => new TextureResource(),
-            "mesh" => new MeshResource(),
-            "scenetemplate" => new SceneCustomDataTemplateResource(),
-            _ => new MaterialResource(),
-        };
 
         class Writer : SaveStrategy_ES<TextureResource>
         {

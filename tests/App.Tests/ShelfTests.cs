@@ -154,6 +154,14 @@ namespace App.Tests
             Assert.True(TestApp.RunUntil(() => DetailPanel.getCurState() != (ushort)SubAppPanelTranID.close && DetailPanel.getCurState() != (ushort)SubAppPanelTranID.open));
         }
 
+        // Opens the sub-app's panel and starts its download; returns once it runs (the pause button shows).
+        static void StartDownload(string appid)
+        {
+            OpenPanel(appid);
+            TestApp.Run("click " + Panel + "bottom/DownButton");
+            Assert.True(TestApp.RunUntil(() => Shown(Panel + "bottom/downmodel/pausedownButton")));
+        }
+
         [Fact]
         public void WifiOnlyOnAMobileNetworkAsksFirstAndContinueDownloads()
         {
@@ -306,9 +314,7 @@ namespace App.Tests
         {
             BootShelf(("bookA", "Book A"));
             Publish("bookA", 30000000);
-            OpenPanel("bookA");
-            TestApp.Run("click " + Panel + "bottom/DownButton");
-            Assert.True(TestApp.RunUntil(() => Shown(Panel + "bottom/downmodel/pausedownButton")));
+            StartDownload("bookA");
             TestApp.Run("click " + Panel + "bottom/downmodel/pausedownButton");
             Assert.True(TestApp.RunUntil(() => DetailPanel.getCurState() == (ushort)SubAppPanelTranID.pendingdown));
             Assert.Equal("等待下载", Text(Panel + "bottom/downmodel/progresssize"));
@@ -379,9 +385,7 @@ namespace App.Tests
         {
             BootShelf(("bookA", "Book A"));
             Publish("bookA", 30000000);
-            OpenPanel("bookA");
-            TestApp.Run("click " + Panel + "bottom/DownButton");
-            Assert.True(TestApp.RunUntil(() => Shown(Panel + "bottom/downmodel/pausedownButton")));
+            StartDownload("bookA");
             TestApp.Run("network " + network);
             TestApp.Run("click Canvas/BrowserMainPanelUI/MenuUI/content/userdomain/OnlyWiFiSwitch");
             Assert.True(TestApp.RunUntil(() => (new DataBase("userbean").Value as UserInfoBean).isonlywifi == 1));
@@ -394,11 +398,9 @@ namespace App.Tests
         {
             BootShelf(("bookA", "Book A"));
             Publish("bookA", 30000000);
+            StartDownload("bookA");
             TestApp.Run("click Canvas/BrowserMainPanelUI/MenuUI/content/userdomain/OnlyWiFiSwitch");
             Assert.True(TestApp.RunUntil(() => (new DataBase("userbean").Value as UserInfoBean).isonlywifi == 1));
-            OpenPanel("bookA");
-            TestApp.Run("click " + Panel + "bottom/DownButton");
-            Assert.True(TestApp.RunUntil(() => Shown(Panel + "bottom/downmodel/pausedownButton")));
             TestApp.Run("network 2");
             TestApp.Run("sendmessage NativeDataController receiveNativeNetWorkState 2");
             Assert.True(TestApp.RunUntil(() => DetailPanel.getCurState() == (ushort)SubAppPanelTranID.pendingdown));

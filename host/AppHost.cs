@@ -99,7 +99,7 @@ namespace Host
             f.onEndEdit.Invoke(text);
         }
 
-        // The loaded scenes with their objects (active ones marked) and the texts they show.
+        // The loaded scenes with their objects (inactive ones and views hidden by their CanvasGroup marked) and the texts they show.
         public static string Tree()
         {
             var sb = new StringBuilder();
@@ -115,7 +115,8 @@ namespace Host
         static void Tree(Transform t, int depth, StringBuilder sb)
         {
             var text = t.GetComponent<Text>();
-            sb.Append(' ', depth * 2).Append(t.gameObject.activeSelf ? "" : "(off) ").Append(t.name);
+            var group = t.GetComponent<CanvasGroup>();
+            sb.Append(' ', depth * 2).Append(t.gameObject.activeSelf ? "" : "(off) ").Append(group != null && group.alpha == 0 ? "(hidden) " : "").Append(t.name);
             if (text != null && !string.IsNullOrEmpty(text.text)) sb.Append(" \"").Append(text.text).Append('"');
             sb.AppendLine();
             foreach (Transform c in t) Tree(c, depth + 1, sb);

@@ -138,12 +138,14 @@ namespace Host
             SwitchView(menu.transform.Find("content/userdomain"), "OnlyWiFiSwitch", "OnlyWiFiDown", 0);
         }
 
-        // DialogTipUI's view (yes/no buttons, title, message) under the canvas; its view ids start with name.
+        // DialogTipUI's view (yes/no buttons that close it, title, message) under the canvas; its view ids start with name.
         internal static void DialogView(Transform canvas, string name)
         {
             var dialog = Panel(canvas, name, typeof(DialogTipUI));
-            Label(View(dialog, "div/YesButton", typeof(Image), typeof(Button)), "");
-            Label(View(dialog, "div/NoButton", typeof(Image), typeof(Button)), "");
+            var ui = dialog.GetComponent<DialogTipUI>();
+            // Each button's scene wiring closes the dialog; DialogTipUI adds the messages at runtime.
+            foreach (var button in new[] { "div/YesButton", "div/NoButton" })
+                Label(View(dialog, button, typeof(Image), typeof(Button)), "").GetComponent<Button>().onClick.AddPersistentListener(() => ui.close());
             View(dialog, "div/errortitle", typeof(Text));
             View(dialog, "div/errormsg", typeof(Text));
         }

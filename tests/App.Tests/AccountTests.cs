@@ -179,6 +179,25 @@ namespace App.Tests
             Assert.True(TestApp.RunUntil(() => InScene("BrowserSceneugui")));
         }
 
+        // The dialog's buttons close it: 取消 hides the logout dialog (tree marks it hidden), the user stays, and the
+        // next logout click opens it again. A click while the body still rises is ignored, so the test waits it out.
+        [Fact]
+        public void CancelClosesTheLogoutDialogAndTheNextLogoutOpensItAgain()
+        {
+            BootToMenu();
+            TestApp.Command("click MainLayerUI/Panel/GuestLoginButton");
+            Assert.True(TestApp.RunUntil(() => InScene("BrowserSceneugui") && GameObject.Find("MenuUI/content/userdomain/LogoutButton") != null));
+            TestApp.Run("click MenuUI/content/userdomain/LogoutButton");
+            Assert.True(TestApp.RunUntil(() => TestApp.Command("tree").Contains("    DialogTipUI\n")));
+            TestApp.Frames(40);
+            TestApp.Run("click Canvas/DialogTipUI/div/NoButton");
+            Assert.True(TestApp.RunUntil(() => TestApp.Command("tree").Contains("(hidden) DialogTipUI\n")));
+            TestApp.Run("click MenuUI/content/userdomain/LogoutButton");
+            Assert.True(TestApp.RunUntil(() => TestApp.Command("tree").Contains("    DialogTipUI\n")));
+            Assert.True(InScene("BrowserSceneugui"));
+            Assert.Equal("guest", CurrentUser.unionid);
+        }
+
         [Fact]
         public void AnExpiredWeChatUserIsAskedToLogInAgain()
         {

@@ -1,6 +1,8 @@
-// Stand-in for Unity's UnityEvent/UnityAction: runtime listener lists invoked in order.
+// Stand-in for Unity's UnityEvent/UnityAction: the calls set in the scene (persistent), then the runtime
+// listeners, invoked in order; RemoveAllListeners removes only the runtime ones.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine.Events
 {
@@ -12,16 +14,20 @@ namespace UnityEngine.Events
     public abstract class UnityEventBase
     {
         readonly List<Delegate> calls = new List<Delegate>();
+        readonly List<Delegate> persistentCalls = new List<Delegate>();
         protected void AddCall(Delegate d) { if (d != null) calls.Add(d); }
+        protected void AddPersistentCall(Delegate d) { persistentCalls.Add(d); }
         protected void RemoveCall(Delegate d) { calls.RemoveAll(c => c.Equals(d)); }
         public void RemoveAllListeners() { calls.Clear(); }
-        protected void InvokeAll(Action<Delegate> call) { foreach (var d in calls.ToArray()) call(d); }
+        protected void InvokeAll(Action<Delegate> call) { foreach (var d in persistentCalls.Concat(calls).ToArray()) call(d); }
     }
 
     [Serializable]
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) { AddCall(call); }
+        // What the scene's own wiring sets on the event (the host's scene builders call it).
+        public void AddPersistentListener(UnityAction call) { AddPersistentCall(call); }
         public void RemoveListener(UnityAction call) { RemoveCall(call); }
         public void Invoke() { InvokeAll(d => ((UnityAction)d)()); }
     }

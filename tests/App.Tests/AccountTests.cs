@@ -180,7 +180,7 @@ namespace App.Tests
         }
 
         // The dialog's buttons close it: 取消 hides the logout dialog (tree marks it hidden), the user stays, and the
-        // next logout click opens it again. A click while the body still rises is ignored, so the test waits it out.
+        // next logout click opens it again. A click while the body still rises does not close it, so the test waits it out.
         [Fact]
         public void CancelClosesTheLogoutDialogAndTheNextLogoutOpensItAgain()
         {

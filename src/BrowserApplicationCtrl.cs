@@ -49,6 +49,10 @@ public class BrowserApplicationCtrl : ApplicationController
 				Time.timeScale = 0f;
 				break;
 
+			case (ushort)GlobalDefine.Application_resume:
+				Time.timeScale = 1f;
+				break;
+
 			case (ushort)GlobalDefine.Application_loadscene:
 				nextScene = (msg as ObjectMessage).value as SceneBean;
 				LoadSceneAsync();

@@ -104,14 +104,12 @@ public class XluaHotfixCtrl : HotfixControllerBase
     /// <param name="scripts"></param>
     public void Require(TextAsset[] scripts)
     {
-        // Dictionary.Add throws on a name already present, so requiring the same script twice
-        // stops partway through.
         for (int i = 0; i < scripts.Length; i++)
         {
             // Key is the asset name cut at its last dot, e.g. "ui.lua" gives "ui"; a name with no
             // dot makes LastIndexOf return -1 and Substring throw.
             string name = scripts[i].name.Substring(0, scripts[i].name.LastIndexOf('.'));
-            luaScripts.Add(name, scripts[i]);
+            luaScripts[name] = scripts[i];
         }
     }
     public void UnRegisterScript(XLuaBehaviour behaviour)

@@ -39,13 +39,14 @@ function back() CS.XLuaLoader.Instance:Back() end";
             return new PacketResConfig { packetid = appid, scenetemplate = "bookscene" };
         }
 
-        // A sub-app's files in dir: its config naming the scene, the scene bundle whose scene runs main.lua, and the Lua bundle.
+        // A sub-app's files in dir: its config naming the scene, the scene bundle whose scene runs main.lua, and the Lua bundle,
+        // which also holds a helper script that no scene lists.
         static string Files(string dir, string appid, string template, string lua, bool withScene = true)
         {
             Directory.CreateDirectory(dir);
             File.WriteAllText(dir + "subapp_config.json", "{\"appid\":\"" + appid + "\",\"appname\":\"Book\",\"template\":\"" + template + "\",\"icon\":\"\",\"maxver\":3,\"minver\":1}");
             if (withScene) Zip(dir + "scene.unity3d", (template + ".unity", "main.lua\n"));
-            Zip(dir + "xlua.bundle", ("main.lua.txt", lua));
+            Zip(dir + "xlua.bundle", ("main.lua.txt", lua), ("common.lua.txt", "return {}"));
             return dir;
         }
 
@@ -185,11 +186,13 @@ function back() CS.XLuaLoader.Instance:Back() end";
         }
 
         [Fact]
-        public void PauseStopsTimeAndQuitEndsTheApp()
+        public void PauseStopsTimeResumeRestartsItAndQuitEndsTheApp()
         {
             Start("book4");
             MessageCenter.Instance.SendMsg(new MessageBase((ushort)GlobalDefine.Application_pause));
             Assert.Equal(0f, Time.timeScale);
+            MessageCenter.Instance.SendMsg(new MessageBase((ushort)GlobalDefine.Application_resume));
+            Assert.Equal(1f, Time.timeScale);
             Assert.False(EngineLoop.QuitRequested);
             MessageCenter.Instance.SendMsg(new MessageBase((ushort)GlobalDefine.Application_quit));
             Assert.True(EngineLoop.QuitRequested);

@@ -83,9 +83,9 @@ namespace SceneStudio
             if (type.Contains("."))
             {
                 string name = type.Substring(0, type.IndexOf('.'));
-                // Assembly.Load throws rather than returning null when the assembly cannot be
-                // found.
-                System.Reflection.Assembly assembly = System.Reflection.Assembly.Load(name);
+                System.Reflection.Assembly assembly = null;
+                try { assembly = System.Reflection.Assembly.Load(name); }
+                catch (Exception) { assembly = null; }
                 if (assembly == null)
                     return null;
                 type1 = assembly.GetType(type);

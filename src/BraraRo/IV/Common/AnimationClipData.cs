@@ -141,7 +141,9 @@ namespace BraraRo.IV.Common
             if (typeName.Contains("."))
             {
                 string m_AssemblyName = typeName.Substring(0, typeName.IndexOf('.'));
-                Assembly m_Assembly = Assembly.Load(new AssemblyName(m_AssemblyName));
+                Assembly m_Assembly = null;
+                try { m_Assembly = Assembly.Load(new AssemblyName(m_AssemblyName)); }
+                catch (Exception) { m_Assembly = null; }
                 if (m_Assembly == null)
                     return null;
                 curType = m_Assembly.GetType(typeName);

@@ -17,7 +17,7 @@ namespace BraraRo.IV.Common
 
         public static Dictionary<string, string> Params(this Uri uri)
         {
-            var matches = regex.Matches(Uri.UnescapeDataString(uri.AbsoluteUri));
+            var matches = regex.Matches(uri.AbsoluteUri);
             // A key repeated in the query makes ToDictionary throw ArgumentException.
             return matches.Cast<Match>().ToDictionary
                 (

@@ -118,6 +118,8 @@ namespace BraraRo.IV.ResourceTree
                 //根的子节点里找不到，再依次查找子节点里有没有子ContainerNode
                 else
                 {
+                    if (!recursively)
+                        return null;
                     // Checks each container's direct children, then descends into its
                     // sub-containers before moving to the next sibling, so the first match
                     // depth-first wins.

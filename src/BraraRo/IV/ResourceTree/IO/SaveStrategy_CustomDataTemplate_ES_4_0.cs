@@ -48,15 +48,23 @@ namespace BraraRo.IV.ResourceTree.IO
                     // An enum entry adds its option count and then a name and value per option
                     // after the common part.
                     var fields = (template as IEnumCustomFieldTemplate).GetOptions();
-                    writer.Write(fields.Length);
+                    var supportedCount = 0;
+                    for (var k = 0; k < fields.Length; k++)
+                    {
+                        if (CustomDataTypeHelper.IsSubTypeSupported(fields[k].Type))
+                        {
+                            supportedCount++;
+                        }
+                    }
+                    writer.Write(supportedCount);
 
                     for (var j = 0; j < fields.Length; j++)
                     {
-                        writer.Write(fields[j].Name);
-                        // An unsupported option type writes its name but no value, so the reader
-                        // goes out of step with the stream from there on.
+                        // An unsupported option type is skipped whole and left out of the count,
+                        // so the reader stays in step with the stream.
                         if (CustomDataTypeHelper.IsSubTypeSupported(fields[j].Type))
                         {
+                            writer.Write(fields[j].Name);
                             SaveUntypedValue(writer, fields[j].Type.ToString(), fields[j].Value);
                         }
                         else

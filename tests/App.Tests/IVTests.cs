@@ -491,7 +491,7 @@ namespace App.Tests
             {
                 1 => "text", 2 => 1.5f, 3 => true, 4 => new Vector2(1, 2), 5 => new Vector3(1, 2, 3), 6 => new Vector4(1, 2, 3, 4),
                 7 => new Quaternion(0, 0.6f, 0, 0.8f), 8 => new Color(0.1f, 0.2f, 0.3f, 0.4f), 9 => scene, 10 => tex, 11 => mat, 12 => file,
-                13 => L("a", "b"), 14 => L(1f, 2f), 15 => L(Color.red, Color.white), 16 => L(scene), 17 => L(tex, tex), 18 => L(mat),
+                13 => L("a", "b"), 14 => L(1f, 2f), 15 => L(Color.red, Color.white), 16 => L(scene, null), 17 => L(tex, tex), 18 => L(mat),
                 19 => L(file), 20 => od, _ => L(od, null),
             };
             var path = Path.Combine(IV.Dir("ids"), id + ".es2");

@@ -125,13 +125,13 @@ namespace BraraRo.IV.ResourceTree.IO
                     }
                     break;
                 case 16:
-                    // In cases 16–19 a null element throws when its Guid is read. Only case 21
-                    // maps null entries to Guid.Empty.
+                    // In cases 16–19, as in case 21, a null element is written as
+                    // Guid.Empty.
                     var ssCount = (value as ObservableList<SceneResource>).Count;
                     writer.Write(ssCount);
                     for (int i = 0; i < ssCount; i++)
                     {
-                        writer.Write((value as ObservableList<SceneResource>)[i].Guid);
+                        writer.Write((value as ObservableList<SceneResource>)[i] != null ? (value as ObservableList<SceneResource>)[i].Guid : Guid.Empty);
                     }
                     break;
                 case 17:
@@ -139,7 +139,7 @@ namespace BraraRo.IV.ResourceTree.IO
                     writer.Write(stCount);
                     for (int i = 0; i < stCount; i++)
                     {
-                        writer.Write((value as ObservableList<TextureResource>)[i].Guid);
+                        writer.Write((value as ObservableList<TextureResource>)[i] != null ? (value as ObservableList<TextureResource>)[i].Guid : Guid.Empty);
                     }
                     break;
                 case 18:
@@ -147,7 +147,7 @@ namespace BraraRo.IV.ResourceTree.IO
                     writer.Write(smCount);
                     for (int i = 0; i < smCount; i++)
                     {
-                        writer.Write((value as ObservableList<MaterialResource>)[i].Guid);
+                        writer.Write((value as ObservableList<MaterialResource>)[i] != null ? (value as ObservableList<MaterialResource>)[i].Guid : Guid.Empty);
                     }
                     break;
                 case 19:
@@ -155,7 +155,7 @@ namespace BraraRo.IV.ResourceTree.IO
                     writer.Write(ssouCount);
                     for (int i = 0; i < ssouCount; i++)
                     {
-                        writer.Write((value as ObservableList<FileResource>)[i].Guid);
+                        writer.Write((value as ObservableList<FileResource>)[i] != null ? (value as ObservableList<FileResource>)[i].Guid : Guid.Empty);
                     }
                     break;
                 //仿真物体

@@ -385,7 +385,7 @@ namespace BraraRo.IV.ResourceTree.IO
                 }
                 // The template Guid is written as a Guid value, not as a byte array like the other
                 // custom data templates.
-                var templateGuid = root.FindResource(customData.Template).Guid;
+                var templateGuid = customData.Template != null && root.FindResource(customData.Template) != null ? root.FindResource(customData.Template).Guid : Guid.Empty;
                 writer.Write(templateGuid);
             }
         }

@@ -435,9 +435,7 @@ namespace BraraRo.IV.ResourceTree.IO
                     SaveUntypedValue(writer, item.Type.ToString(), item.Value);
                 }
 
-                // Unlike the other custom data blocks, this one has no fallback to Guid.Empty. It
-                // requires the template to be present in the resource tree.
-                var guid = root.FindResource(customData.Template).Guid;
+                var guid = customData.Template != null && root.FindResource(customData.Template) != null ? root.FindResource(customData.Template).Guid : Guid.Empty;
                 writer.Write(guid);
             }
         }

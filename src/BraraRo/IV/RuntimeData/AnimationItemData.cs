@@ -97,8 +97,8 @@ namespace BraraRo.IV.RuntimeData
         public override AnimationItemData Copy()
         {
             var result = new CustomAnimationItemData();
-            // Throws when the animation has no custom data.
-            result.animationcustomData = animationcustomData.Clone();
+            // Stays null when the animation has no custom data.
+            result.animationcustomData = animationcustomData?.Clone();
 
             return result;
         }

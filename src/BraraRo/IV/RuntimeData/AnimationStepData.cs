@@ -231,11 +231,12 @@ namespace BraraRo.IV.RuntimeData
             List<Guid> objGuidList = objList.Select(o => o.GetComponent<ObjectData>().Guid).ToList();
 
             // allKeys is a live view of the dictionary keys, so after this loop both recordDic and
-            // allKeys are empty.
+            // allKeys hold only Guids still found under rootObj.
             var allKeys = recordDic.Keys;
             for (int i = allKeys.Count() - 1; i >= 0; i--)
             {
-                recordDic.Remove(allKeys.ElementAt(i));
+                if (!objGuidList.Contains(allKeys.ElementAt(i)))
+                    recordDic.Remove(allKeys.ElementAt(i));
             }            
 
             if (rerecord)

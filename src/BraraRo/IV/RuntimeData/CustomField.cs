@@ -75,7 +75,7 @@ namespace BraraRo.IV.RuntimeData
         {
           if (!typeof (T).IsAssignableFrom(value.GetType()))
             return;
-          this.value = (T) Convert.ChangeType(value, typeof (T));
+          this.value = (T) value;
         }
       }
     }
@@ -86,14 +86,16 @@ namespace BraraRo.IV.RuntimeData
     }
 
     /// <summary>
-    /// Strings, value types and ResourceNode subclasses are returned as the same instance; a list
-    /// is copied shallowly with its items shared; any other object has all its fields copied
-    /// recursively.
+    /// Strings, value types and ResourceNode subclasses are returned as the same instance; an array
+    /// or a list is copied shallowly with its items shared; any other object has all its fields
+    /// copied recursively.
     /// </summary>
     private static U DeepCopyByReflect<U>(U obj)
     {
       if ((object) (obj as string) != null || obj.GetType().GetTypeInfo().IsValueType || obj.GetType().IsSubclassOf(typeof (ResourceTree.ResourceNode)))
         return obj;
+      if (obj is Array)
+        return (U) ((Array) (object) obj).Clone();
       if (typeof (IList).IsAssignableFrom(obj.GetType()))
       {
         object instance = Activator.CreateInstance(obj.GetType());
@@ -104,13 +106,20 @@ namespace BraraRo.IV.RuntimeData
       object instance1 = Activator.CreateInstance(obj.GetType());
       foreach (FieldInfo field in obj.GetType().GetFields(BindingFlags.Instance | BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public))
       {
-        // A field that cannot be copied keeps whatever the new instance's constructor gave it.
+        // A field that cannot be copied shares the original's value instead.
         try
         {
           field.SetValue(instance1, CustomField<T>.DeepCopyByReflect<object>(field.GetValue((object) obj)));
         }
         catch
         {
+          try
+          {
+            field.SetValue(instance1, field.GetValue((object) obj));
+          }
+          catch
+          {
+          }
         }
       }
       return (U) instance1;

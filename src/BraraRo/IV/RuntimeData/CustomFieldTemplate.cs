@@ -58,7 +58,9 @@ namespace BraraRo.IV.RuntimeData
 
     void ICustomFieldTemplate.ResetCustomField(ICustomField field)
     {
-      this.ResetCustomField(field as CustomField<T>);
+      CustomField<T> typedField = field as CustomField<T>;
+      if (typedField != null)
+        this.ResetCustomField(typedField);
     }
 
     /// <summary>

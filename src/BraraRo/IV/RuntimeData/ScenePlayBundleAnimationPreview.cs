@@ -131,6 +131,7 @@ namespace BraraRo.IV.RuntimeData
 
         public void Stop()
         {
+            isPlaying = false;
             if (bundleAnimation.isPlaying)
             {
                 bundleAnimation.Stop();
@@ -184,13 +185,17 @@ namespace BraraRo.IV.RuntimeData
 
                 var player = new GameObject("Temp").AddComponent<BundleAnimationPlayer>();
 
-                // A player already stored for this item is replaced here, not stopped.
+                // A player already stored for this item is stopped and replaced here.
                 if (!playerDic.ContainsKey(modelAnimationItemData))
                 {
                     playerDic.Add(modelAnimationItemData, player);
                 }
                 else
                 {
+                    if (playerDic[modelAnimationItemData])
+                    {
+                        playerDic[modelAnimationItemData].Stop();
+                    }
                     playerDic[modelAnimationItemData] = player;
                 }
                 player.Play(modelAnimationItemData.Target, callback, modelAnimationItemData.DelayTime, modelAnimationItemData.StartTime, modelAnimationItemData.Speed, modelAnimationItemData.DurationTime);

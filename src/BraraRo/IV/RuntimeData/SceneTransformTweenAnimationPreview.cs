@@ -81,10 +81,10 @@ namespace BraraRo.IV.RuntimeData
 
                 // This cast relies on the enum's numeric values matching DOTween's Ease.
                 var ease = (Ease)tweenAnimationItemData.TransformationType;
-                // A Sequence already stored for this item is replaced here but not killed, so it
-                // keeps running.
+                // A Sequence already stored for this item is killed here and then replaced.
                 if (SequenceDic.ContainsKey(tweenAnimationItemData))
                 {
+                    SequenceDic[tweenAnimationItemData].Kill(false);
                     SequenceDic[tweenAnimationItemData] = DG.Tweening.DOTween.Sequence();
                 }
                 else

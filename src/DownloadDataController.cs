@@ -188,6 +188,7 @@ public class DownloadDataController : DataControllerBase
 			string keyvalue = templist[i];
 			orderTree[keyvalue].deleteself();
 			UnRegisterOrder(orderTree[keyvalue]);
+			orderTree.Remove(keyvalue);
 		}
 	}
 }

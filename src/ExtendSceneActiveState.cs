@@ -151,7 +151,7 @@ public class ExtendSceneActiveState : FSMStateBase
                 break;
             }
         }
-        GameObject origin_point = GameObject.Instantiate(Resources.Load("Prefabs/controllers/model/StandardCube")) as GameObject;
+        GameObject origin_point = StandardCube = GameObject.Instantiate(Resources.Load("Prefabs/controllers/model/StandardCube")) as GameObject;
         target.SendMsg(new MessageBase(MsgID.extendscene_change_change_lightmanager));
     }
 }

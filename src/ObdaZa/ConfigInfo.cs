@@ -66,8 +66,8 @@ namespace ObdaZa
                 if (row.IndexOf("downsize:") == 0)
                 {
                     string[] parts = row.Split(new string[] { "downsize:" }, StringSplitOptions.RemoveEmptyEntries);
-                    // float.Parse uses the current culture and throws on malformed text.
-                    DownSize = float.Parse(parts[0]);
+                    // float.Parse uses the invariant culture and throws on malformed text.
+                    DownSize = float.Parse(parts[0], System.Globalization.CultureInfo.InvariantCulture);
                 }
                 if (row.IndexOf("build:") == 0 && this is AppConfigInfo)
                     ((AppConfigInfo)this).Build = int.Parse(row.Substring("build:".Length));

@@ -212,8 +212,11 @@ namespace ObdaZa
                                 {
                                     SendMsg(new EventMessage(18089, (object[] objs) => {
                                         SubAppBean substatebean = objs[0] as SubAppBean;
-                                        substatebean.type = 7;
-                                        substatebean.errorbean = errorbean;
+                                        if (substatebean != null)
+                                        {
+                                            substatebean.type = 7;
+                                            substatebean.errorbean = errorbean;
+                                        }
                                     }, task.CreatorID.Split(new char[] { '@' })[0]));
 
                                     errorexpection.errorentry.tiptype = ErrorTipType.customTip;

@@ -141,6 +141,10 @@ namespace ObdaZa
                     {
                         OnError(DownloaderErrorID.httperror);
                     }
+                    else
+                    {
+                        OnError(DownloaderErrorID.httperror);
+                    }
                     return error;
                 }
 
@@ -218,6 +222,7 @@ namespace ObdaZa
                     {
                         Debug.Log("task.resinfo.size = " + target.task.size);
                         OnError(DownloaderErrorID.reserror);
+                        return;
                     }
                 }
                 // The first progress report fills in an unknown size.

@@ -139,6 +139,7 @@ namespace ObdaZa
                     Debug.Log("downloadlength = " + downloadlength);
                     Debug.Log("task.resinfo.size = " + target.task.size);
                     OnError(DownloaderErrorID.reserror);
+                    return;
                 }
             }
             target.task.progress = progress;

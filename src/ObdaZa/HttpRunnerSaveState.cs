@@ -59,12 +59,17 @@ namespace ObdaZa
             if (target.task.isSupportRange)
             {
                 Range range = target.request.GetRange();
-                // A null range leaves the runner in save with nothing happening.
+                // A null range (e.g. a 200 reply to a ranged request) is a range error: retried, then reported.
                 if (range != null)
                 {
                     Debug.Log("range.LastBytePos = " + range.LastBytePos);
                     Debug.Log("range.ContentLength = " + range.ContentLength);
                     target.saveFile(target.request.downloadHandler.data, range.ContentLength, target.task.savepath, savefinish);
+                }
+                else
+                {
+                    target.task.errorid = DownloaderErrorID.rangeerror;
+                    target.ChangeState(DownloaderTranID.error);
                 }
             }
             else

@@ -139,7 +139,7 @@ namespace ObdaZa
 
         /// <summary>
         /// Same dispatch rules as MsgManagerBase, but async listeners run on a new thread, which
-        /// captures tmp.
+        /// captures its own node.
         /// </summary>
         public override bool HandleMessage(MessageBase msg)
         {
@@ -159,9 +159,10 @@ namespace ObdaZa
                     {
                         // Each worker thread gets a unique generated ID as its name.
                         string threadid = new IdWorker().nextId()+"";
+                        MessageNodeBase asyncNode = tmp;
                         ThreadsHelper.StartThread(threadid, () =>
                         {
-                            if (!tmp.listener.HandleMessage(msg))
+                            if (!asyncNode.listener.HandleMessage(msg))
                             {
                                 Debug.Log("message false!");
                                 ThreadsHelper.QueueOnMainThread(() =>

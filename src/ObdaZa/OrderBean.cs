@@ -9,7 +9,7 @@ namespace ObdaZa
   public  class OrderBean
     {
         public  string id;
-        public  string CreatedTime = DateTime.Now.ToString("yyyyMMddhhmmss");
+        public  string CreatedTime = DateTime.Now.ToString("yyyyMMddHHmmss");
         public  string tag;
         public  int type;
         public  float progress;

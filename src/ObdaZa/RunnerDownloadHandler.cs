@@ -50,7 +50,7 @@ namespace ObdaZa
         /// </summary>
         protected override float GetProgress()                                           
         {                                                                               
-            return this.buffer.Length;                                         
+            return this.buffer == null ? 0 : this.buffer.Length;                                         
         }                                                                               
 
         /// <summary>
@@ -73,7 +73,7 @@ namespace ObdaZa
         /// </summary>
         protected override byte[] GetData()                                              
         {                                                                               
-            return this.buffer.ToArray();                                               
+            return this.buffer == null ? new byte[0] : this.buffer.ToArray();                                               
         }                                                                               
 
         /// <summary>
@@ -94,7 +94,10 @@ namespace ObdaZa
         /// </summary>
         public void Dispose()                                                            
         {
-            this.buffer.Dispose();
+            if (this.buffer != null)
+            {
+                this.buffer.Dispose();
+            }
             OnProgress = null;
             OnDownloadCallBack = null;
         }                                                                               

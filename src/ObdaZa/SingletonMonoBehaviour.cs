@@ -34,6 +34,7 @@ namespace ObdaZa
 
         protected virtual void OnApplicationQuit()
         {
+            SingletonMonoBehaviour<T>._applicationIsQuitting = true;
             if (null == _instance)
                 return;
 

@@ -196,9 +196,6 @@ function back() CS.XLuaLoader.Instance:Back() end";
             Assert.False(EngineLoop.QuitRequested);
             MessageCenter.Instance.SendMsg(new MessageBase((ushort)GlobalDefine.Application_quit));
             Assert.True(EngineLoop.QuitRequested);
-            // The process would end here; the next test's app needs its singletons back.
-            foreach (var t in typeof(XluaHotfixCtrl).Assembly.GetTypes().Select(t => t.BaseType).Where(b => b != null && b.IsGenericType && !b.ContainsGenericParameters && b.GetGenericTypeDefinition() == typeof(SingletonMonoBehaviour<>)))
-                t.GetField("_applicationIsQuitting", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
         }
 
         [Fact]

@@ -55,6 +55,8 @@ namespace App.Tests
                 for (var b = t.BaseType; b != null; b = b.BaseType)
                     if (b.IsGenericType && b.GetGenericTypeDefinition() == typeof(ObdaZa.Singleton<>) && !b.ContainsGenericParameters)
                         b.GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+                    else if (b.IsGenericType && b.GetGenericTypeDefinition() == typeof(ObdaZa.SingletonMonoBehaviour<>) && !b.ContainsGenericParameters)
+                        b.GetField("_applicationIsQuitting", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
         }
 
         public static bool RunUntil(Func<bool> cond, int maxFrames = 600)

@@ -106,6 +106,10 @@ namespace ObdaZa
                 {
                     OnError(DownloaderErrorID.httperror);
                 }
+                else
+                {
+                    OnError(DownloaderErrorID.httperror);
+                }
                 return error;
 
             }

@@ -221,15 +221,16 @@ public class SubAppPanelCtrl : PanelUIBehaviour, IDragHandler {
         RectTransform target =  this.transform.Find("viewport/content/info/t_icon").GetComponent<RectTransform>();
         MsgUIBehaviour text = this.GetUI("viewport/content/info/text");
 
-        iconanim = iconrect.DOSizeDelta(target.sizeDelta,0.5f);
-        iconmoveanim = iconrect.DOLocalMove(target.localPosition,0.5f);
+        iconanim = iconrect.DOSizeDelta(target.sizeDelta,0.5f).SetAutoKill(false).Pause();
+        iconmoveanim = iconrect.DOLocalMove(target.localPosition,0.5f).SetAutoKill(false).Pause();
         // The text block fades from 1 to 0 over 0.3 s while the icon shrinks and moves for 0.5 s.
-        infoanim = DOTween.To(()=> 1f, x=>text.GetComponent<CanvasGroup>().alpha = x , 0f, 0.3f);
+        infoanim = DOTween.To(()=> 1f, x=>text.GetComponent<CanvasGroup>().alpha = x , 0f, 0.3f).SetAutoKill(false).Pause();
         // The animated copy stays hidden for 0.7 s and then fades in over 0.3 s, so it appears
         // only near the end of the scroll range.
         ainfoanim = DOTween.Sequence()
             .Append(DOTween.To(()=> 0f, x=>anim.GetComponent<CanvasGroup>().alpha = x, 0f, 0.7f))
-            .Append(DOTween.To(()=> 0f, x=>anim.GetComponent<CanvasGroup>().alpha = x , 1f, 0.3f));
+            .Append(DOTween.To(()=> 0f, x=>anim.GetComponent<CanvasGroup>().alpha = x , 1f, 0.3f))
+            .SetAutoKill(false).Pause();
     }   
 
     public void OnDrag (PointerEventData data)

@@ -16,7 +16,7 @@ namespace DG.Tweening
         internal int loops = 1, lastLoop = -1;
         internal LoopType loopType;
         internal Ease ease = Ease.OutQuad;
-        internal bool isRelative, playing = true, active = true, started, complete;
+        internal bool isRelative, playing = true, active = true, started, complete, autoKill = true;
         internal TweenCallback onComplete;
         internal Sequence parent;
 
@@ -57,7 +57,7 @@ namespace DG.Tweening
             {
                 complete = true;
                 onComplete?.Invoke();
-                Kill();
+                if (autoKill) Kill();
             }
         }
 

@@ -73,7 +73,8 @@ namespace ObdaZa
             yield return null;
             // The old material is destroyed one frame after the swap, once it is no longer
             // rendered.
-            UnityEngine.Object.Destroy(mat);
+            if (mat != rawImage.defaultMaterial)
+                UnityEngine.Object.Destroy(mat);
         }
 
         protected virtual void OnDestroy()

@@ -11,8 +11,12 @@ namespace UnityEngine.UI
         Color m_Color = Color.white;
         UnityAction m_OnDirtyLayout;
         Coroutine m_Fade;
+        Material m_Material;
+        static Material s_DefaultGraphicMaterial;
         public virtual Color color { get { return m_Color; } set { m_Color = value; } }
-        public virtual Material material { get; set; }
+        // Without a material of its own a graphic reports the one default material all graphics share.
+        public virtual Material material { get { return m_Material != null ? m_Material : defaultMaterial; } set { m_Material = value; } }
+        public virtual Material defaultMaterial { get { return s_DefaultGraphicMaterial ?? (s_DefaultGraphicMaterial = new Material((Shader)null)); } }
         public RectTransform rectTransform { get { return transform as RectTransform; } }
         public CanvasRenderer canvasRenderer { get { var c = GetComponent<CanvasRenderer>(); return c != null ? c : gameObject.AddComponent<CanvasRenderer>(); } }
         public void RegisterDirtyLayoutCallback(UnityAction action) { m_OnDirtyLayout += action; }

@@ -80,11 +80,13 @@ namespace ObdaZa
 
                 // Content-Length that does not parse as int, for example above int.MaxValue, falls
                 // back to Content-Range.
-                return GetRange(request).ContentLength;
+                Range parsedRange = GetRange(request);
+                return parsedRange != null ? parsedRange.ContentLength : -1;
             }
 
             // Content-Range: bytes 42-1233/1234
-            return GetRange(request).ContentLength;
+            Range range = GetRange(request);
+            return range != null ? range.ContentLength : -1;
         }
 
         /// <summary>

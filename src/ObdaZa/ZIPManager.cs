@@ -85,6 +85,8 @@ namespace ObdaZa
             if (isFullCapacity())
                 return;
 
+            param.started = true;
+
             if (param.isAsync)
             {
                 ThreadsHelper.StartThread(name, AsyncDecompressFile, param, true, false);
@@ -106,7 +108,8 @@ namespace ObdaZa
             param.onFinish = onFinish;
             param.isAsync = isAsync;
             // Compress skips the capacity check and always starts at once, but its entry still
-            // counts toward isFullCapacity for later Decompress calls.
+            // counts toward isFullCapacity for later Decompress calls until it finishes.
+            param.started = true;
             ziparams.Add(param);
 
             if (isAsync)
@@ -214,6 +217,7 @@ namespace ObdaZa
             {
                 Debug.Log("EXCEPTION = " + ex.Message); ;
             }
+            ThreadsHelper.QueueOnMainThread(() => { ziparams.Remove(p); StartNext(); });
         }
 
 
@@ -280,7 +284,9 @@ namespace ObdaZa
             {
                 if (ziparams[i].id.Equals(id))
                 {
-
+                    if (ziparams[i].started)
+                        break;
+                    ziparams[i].started = true;
                     if (ziparams[i].isAsync)
                     {
                         // This runs the task on the calling thread; no new thread is started here.
@@ -308,7 +314,10 @@ namespace ObdaZa
                     {
                         Directory.Delete(path, true);
                     }
+                    bool wasStarted = ziparams[i].started;
                     ziparams.Remove(ziparams[i]);
+                    if (wasStarted)
+                        StartNext();
                     break;
                 }
             }
@@ -322,8 +331,10 @@ namespace ObdaZa
         {
             // State 0 leaves the entry in the list, calls nothing and starts no next task.
             if (zipparam.state == 0)
-
+            {
+                zipparam.started = false;
                 return;
+            }
             zipparam.onFinish(zipparam.state);
 
             // Removal, cleanup and starting the next task run in a later main-thread callback, after
@@ -340,21 +351,30 @@ namespace ObdaZa
                     if (Directory.Exists(zipparam.inpath))
                         Directory.Delete(Path.GetDirectoryName(zipparam.inpath));
                 }
-                if (ziparams.Count > 0)
-                {
-                    // The next task started is the oldest remaining entry.
-                    ZIPParam state = ziparams[0];
-                    if (state.isAsync)
-                    {
-                        ThreadsHelper.StartThread(state.id, AsyncDecompressFile, state, true, false);
-                    }
-                    else
-                    {
-                        DecompressFile(state);
-                    }
-                }
+                StartNext();
 
             });
+        }
+
+        private void StartNext()
+        {
+            // The next task started is the oldest entry that has not been started.
+            for (int i = 0; i < ziparams.Count; i++)
+            {
+                ZIPParam state = ziparams[i];
+                if (state.started)
+                    continue;
+                state.started = true;
+                if (state.isAsync)
+                {
+                    ThreadsHelper.StartThread(state.id, AsyncDecompressFile, state, true, false);
+                }
+                else
+                {
+                    DecompressFile(state);
+                }
+                return;
+            }
         }
 
         public bool isFullCapacity()
@@ -397,6 +417,8 @@ namespace ObdaZa
 
             public bool isAsync { get; set; }
             public int state { get; set; }
+
+            public bool started { get; set; }
 
             public bool once { get; set; }
         }

@@ -307,7 +307,7 @@ public class LocalVersion
 
 	/// <summary>
 	/// Cached entries are reused; otherwise the record is read from disk. If that read fails no
-	/// entry is stored and the lookup before onInit throws.
+	/// entry is stored and onInit is not called.
 	/// </summary>
 	public void BeginInitVerCache(Action<PacketVerInfo> onInit, string packetid, string urlbase)
 	{
@@ -323,7 +323,8 @@ public class LocalVersion
 		}
 
 		ReadLocalVer(packetid, urlbase);
-		onInit(packetVerInfos[packetid]);
+		if (packetVerInfos.ContainsKey(packetid))
+			onInit(packetVerInfos[packetid]);
 
 
 
@@ -374,7 +375,15 @@ public class LocalVersion
 	{
 		var info = new PacketVerInfo(packetid);
 		info.Rooturl = urlbase;
-		bool ret = info.ReadLocal(info.savepath);
+		bool ret = false;
+		try
+		{
+			ret = info.ReadLocal(info.savepath);
+		}
+		catch (Exception e)
+		{
+			Debug.Log("packet读取失败:" + packetid + " " + e.Message);
+		}
 		
 		if (ret)
 		{
@@ -392,9 +401,10 @@ public class LocalVersion
 		bool ret = info.ReadLocal(path);
 		if (ret)
 		{
-			// Union returns a new sequence that is discarded here, so the stored list stays as it
-			// was before the save.
-			packetVerInfos[packetid].listfiles.Union(info.listfiles);
+			// Files of the new list that the stored list lacks are added before the save.
+			foreach (var kv in info.listfiles)
+				if (!packetVerInfos[packetid].listfiles.ContainsKey(kv.Key))
+					packetVerInfos[packetid].listfiles.Add(kv.Key, kv.Value);
 			SaveGroup(packetid);
 			Debug.Log("(ver)更新packetid:" + packetid);
 		}

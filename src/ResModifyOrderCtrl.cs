@@ -63,7 +63,7 @@ public class ResModifyOrderCtrl : ObdaZa.OrderController {
                 StringMessage stringm_continue= msg as StringMessage;
                 if (orderTree.ContainsKey(stringm_continue.value))
                 {
-                    var strmsg = new ObjectMessage(TaskMsgID.ExitTask, tasks[orderTree[stringm_continue.value].id]);
+                    var strmsg = new ObjectMessage(TaskMsgID.StartTask, tasks[orderTree[stringm_continue.value].id]);
                     SendMsg(strmsg);
                 }
                 break;

@@ -18,11 +18,11 @@ namespace SceneStudio
         public override object Read(ES2Reader reader)
         {
             // Loading without a target builds a fresh GameObject, adds a Light, fills it and
-            // returns the GameObject rather than the Light.
+            // returns the Light.
             GameObject go = new GameObject();
             Light light = go.AddComponent<Light>();
             Read(reader, light);
-            return go;
+            return light;
         }
         public override void Read(ES2Reader reader, object obj)
         {

@@ -13,15 +13,14 @@ namespace BraraRo.IV
         }
 
         /// <summary>
-        /// The Light is hosted on a new GameObject, and the GameObject is returned, not the Light
-        /// component.
+        /// The Light is hosted on a new GameObject, and the Light component is returned.
         /// </summary>
         public override object Read(ES2Reader reader)
         {
             GameObject instance = new GameObject ();
             Light light = instance.AddComponent<Light> ();
             Read (reader, light);
-            return instance;
+            return light;
         }
 
         public override void Read(ES2Reader reader, object obj)

@@ -34,14 +34,14 @@ namespace SceneStudio
             Material material = new Material(Shader.Find("Diffuse"));
 
             SceneStudioMaterial ms = new SceneStudioMaterial(material);
-            // The Material itself, not the wrapper, is what the two-argument Read expects.
-            Read(reader, material);
+            // The wrapper, not the Material itself, is what the two-argument Read expects.
+            Read(reader, ms);
             return ms;
         }
 
         public override void Read(ES2Reader reader, object obj)
         {
-            Material material = (Material)obj;
+            Material material = ((SceneStudioMaterial)obj).material;
             // If the saved shader name is not found, Shader.Find returns null for this assignment.
             material.shader = Shader.Find(reader.reader.ReadString());
             // Category order is fixed: 0 textures, 1 colours, 2 floats. Any count above 3 stops at

@@ -206,7 +206,7 @@ namespace SceneStudio
                 return;
             }
 
-            if (objects.ContainsKey(obj.ID))
+            if (objects.ContainsKey(obj.ID) && ReferenceEquals(objects[obj.ID], obj))
             {
                 objects.Remove(obj.ID);
             }

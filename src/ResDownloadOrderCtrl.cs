@@ -124,6 +124,8 @@ public class ResDownloadOrderCtrl : OrderController
 	}
 	private void DisposeOrder(string creatorID)
 	{   
+		if (!orderTree.ContainsKey (creatorID))
+			return;
 		OrderBase order = orderTree [creatorID];
 		UnRegisterOrder (orderTree [order.CreatorID], true);
 		SendMsg(new StringMessage((int)O2C.Order_DeleteOrder_Ret,order.CreatorID));

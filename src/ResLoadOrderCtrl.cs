@@ -125,12 +125,11 @@ public class ResLoadOrderCtrl : OrderController
         }
     }
 
-    /// <summary>
-    /// Throws if creatorID is not in orderTree. Callers must pass an active id.
-    /// </summary>
     private void DisposeOrder(string creatorID)
     {
         Debug.Log("DisposeOrder = " + creatorID);
+        if (!orderTree.ContainsKey(creatorID))
+            return;
         ResLoadOrder resOrder = orderTree[creatorID] as ResLoadOrder;
         UnRegisterOrder(orderTree[resOrder.CreatorID],true);
         SendMsg(new StringMessage(MessageCenter.ORDER_SCHEDULE_ORDER_REMOVE, resOrder.CreatorID));

@@ -76,8 +76,6 @@ public class ResModifyOrderCtrl : ObdaZa.OrderController {
                 break;
             case OrderMsgID.TaskError:
                 var errormsg = msg as StringMessage;
-                // Reads orderTree without checking the key, so an error for a creator with no live
-                // order throws KeyNotFoundException.
                 DisposeOrder(errormsg.value);
                 break;
             case OrderMsgID.SubmitOrder:
@@ -157,6 +155,8 @@ public class ResModifyOrderCtrl : ObdaZa.OrderController {
 
     private void DisposeOrder(string creatorID)
     {
+        if (!orderTree.ContainsKey(creatorID))
+            return;
         var order = orderTree[creatorID];
         UnRegisterOrder(orderTree[order.CreatorID], true);
         SendMsg(new StringMessage(OrderDisposedMsgID, order.CreatorID));

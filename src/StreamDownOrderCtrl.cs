@@ -113,6 +113,8 @@ public class StreamDownOrderCtrl : OrderController
 	}
 	private void DisposeOrder(string creatorID)
 	{   
+		if (!orderTree.ContainsKey (creatorID))
+			return;
 		OrderBase order = orderTree [creatorID];
 		UnRegisterOrder (orderTree [order.CreatorID], true);
 		SendMsg(new StringMessage((int)O2C.Order_DeleteOrder_Ret,order.CreatorID));

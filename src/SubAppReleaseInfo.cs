@@ -21,17 +21,17 @@ public class SubAppReleaseInfo : ConfigInfo
             if (line.IndexOf("authorname:") == 0)
             {
                 string[] txt = line.Split(new string[]{"authorname:"}, StringSplitOptions.RemoveEmptyEntries);
-                this.authorname = txt[0];
+                this.authorname = txt.Length > 0 ? txt[0] : string.Empty;
             }
             if (line.IndexOf("releasedata:") == 0)
             {
                 string[] txt = line.Split(new string[]{"releasedata:"}, StringSplitOptions.RemoveEmptyEntries);
-                this.releasedate = txt[0];
+                this.releasedate = txt.Length > 0 ? txt[0] : string.Empty;
             }
             if (line.IndexOf("releaseid:") == 0)
             {
                 string[] txt = line.Split(new string[]{"releaseid:"}, StringSplitOptions.RemoveEmptyEntries);
-                this.releaseid = txt[0];
+                this.releaseid = txt.Length > 0 ? txt[0] : string.Empty;
             }
         }
     }

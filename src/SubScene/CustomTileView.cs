@@ -41,7 +41,8 @@ namespace SubScene
 
             DataSource[index].IsSelected = true;
             var sel = component as CustomTileViewComponent;
-            sel.SelectedSignal.SetActive(DataSource[index].IsSelected);
+            if (sel != null)
+                sel.SelectedSignal.SetActive(DataSource[index].IsSelected);
 
             string postMessage = "pagelist://doType?#";
             OnPageSelect.Invoke(

@@ -63,7 +63,7 @@ public class UniWebViewUI :UIControllerBase
         {
             // Grows the view 150 units past the bottom edge when a back target exists; 15013 with
             // 1 tells listeners to show back controls.
-            webview.ReferenceRectTransform.SetInsetAndSizeFromParentEdge(RectTransform.Edge.Bottom, -150, webview.ReferenceRectTransform.rect.height+150);
+            webview.ReferenceRectTransform.SetInsetAndSizeFromParentEdge(RectTransform.Edge.Bottom, -150, _height+150);
             SendMsg(new IntegerMessage(15013,1));
         }
         else
@@ -145,6 +145,7 @@ public class UniWebViewUI :UIControllerBase
         webview.SetBackButtonEnabled(false);
         GetUI("error").hide();
         webview.Stop();
+        webview.ReferenceRectTransform.SetInsetAndSizeFromParentEdge(RectTransform.Edge.Bottom, 0, _height);
         // Only the component is removed; the next openUrl builds a fresh one through init.
         Destroy(webview);
         SendMsg(new IntegerMessage(15013,0));

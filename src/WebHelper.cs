@@ -102,8 +102,8 @@ public class WebHelper
                 WWWForm form = new WWWForm();
                 for (int i = 0; i < fields.Length; i++)
                 {
-                    // "as string" turns non-string field values into null.
-                    form.AddField(fields[i].Name, fields[i].GetValue(param) as string);
+                    // Field values are sent as their string form.
+                    form.AddField(fields[i].Name, Convert.ToString(fields[i].GetValue(param)));
                 }
 
                 req = UnityWebRequest.Post(urlstring, form);
@@ -147,11 +147,11 @@ public class WebHelper
             JsonData subVal = null;
             // The payload is taken from "data", then from "datas", otherwise the whole reply is
             // used.
-            if (((IDictionary) json).Contains("data"))
+            if (json.IsObject && ((IDictionary) json).Contains("data"))
             {
                 subVal = json["data"];
             }
-            else if (((IDictionary) json).Contains("datas"))
+            else if (json.IsObject && ((IDictionary) json).Contains("datas"))
             {
                 subVal = json["datas"];
             }

@@ -123,8 +123,8 @@ public class XLuaLoader : MonoBehaviour
     }
     public void require()
     {
-        // One LuaEnv per loader; this component never clears luaEnv, so a second call always
-        // reports failure.
+        // One LuaEnv per loader; only Dispose (at OnDestroy) clears luaEnv, so a second call on a
+        // live loader reports failure.
         if (luaEnv != null)
         {
             Debug.LogWarning("Xlua库未被释放，不能重新加载");
@@ -192,6 +192,11 @@ public class XLuaLoader : MonoBehaviour
             ls[i] = null;
         }
         ls = null;
+        if (luaEnv != null)
+        {
+            luaEnv.Dispose();
+            luaEnv = null;
+        }
     }
 
     /// <summary>

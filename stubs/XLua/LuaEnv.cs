@@ -65,6 +65,9 @@ namespace XLua
         // MoonSharp collects with the .NET GC; there is no Lua heap to step.
         public void Tick() { }
 
+        // MoonSharp holds no native state to free; the loaders are dropped so nothing is served after it.
+        public void Dispose() => loaders.Clear();
+
         DynValue Require(string name)
         {
             Table package = script.Globals.Get("package").Table, loaded = package.Get("loaded").Table;

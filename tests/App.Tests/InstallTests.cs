@@ -132,6 +132,11 @@ namespace App.Tests
         public void InterruptedDownloadResumesFromTheSavedSizeAfterRestart()
         {
             BootReady();
+            // An installed sub-app whose record file is gone does not stop the others' records from being read at start.
+            Publish("vercache_3", "appW", 1, ("base.zip", Zip(("appW_android/subapp_config.json", AppConfig("appW")))));
+            Install("appW");
+            Assert.True(TestApp.RunUntil(() => Installed("appW"), 900));
+            File.Delete(Path.Combine(Cache, "appW_android.ver.txt"));
             var big = new byte[5 * 1024 * 1024];
             new System.Random(7).NextBytes(big);
             Publish("vercache_3", "appR", 1, ("big.zip", Zip(("appR_android/subapp_config.json", AppConfig("appR")), ("appR_android/big.bin", big))));
@@ -167,6 +172,13 @@ namespace App.Tests
             var bean = Shelf("appI");
             Assert.Equal(("2.1", "12MB", "Ann", "2020-01-02"), (bean.version, bean.sizeinfo, bean.authorname, bean.releasedate));
             Assert.Equal(new[] { "a.png", "b.png" }, bean.previewImageUrls);
+            // A key with no value is read as empty; the rows after it are still read.
+            string cfgJ = Path.Combine(TestApp.ServerRoot, "vercache_3", "appJ_config");
+            Directory.CreateDirectory(cfgJ);
+            File.WriteAllText(Path.Combine(cfgJ, "releaseinfo.txt"), "authorname:\nreleasedata:2020-01-03\nreleaseid:R8\n");
+            Import("appJ");
+            Assert.True(TestApp.RunUntil(() => Shelf("appJ")?.releaseid == "R8", 300));
+            Assert.Equal(("", "2020-01-03"), (Shelf("appJ").authorname, Shelf("appJ").releasedate));
 
             // Offline, the same files come from the stream cache.
             Directory.Delete(cfg, true);

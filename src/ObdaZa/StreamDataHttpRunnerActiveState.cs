@@ -106,6 +106,10 @@ namespace ObdaZa
                 {
                     OnError(DownloaderErrorID.httperror);
                 }
+                else
+                {
+                    OnError(DownloaderErrorID.httperror);
+                }
                 return error;
 
             }
@@ -139,6 +143,7 @@ namespace ObdaZa
                     Debug.Log("downloadlength = " + downloadlength);
                     Debug.Log("task.resinfo.size = " + target.task.size);
                     OnError(DownloaderErrorID.reserror);
+                    return;
                 }
             }
             target.task.progress = progress;

@@ -11,7 +11,7 @@ public class MainLayerUI : UIControllerBase {
 
     void Awake() {
         msgids = new ushort[] {
-            15050,
+            MsgID.mainscene_refresh,
             15051,
             15052,
             15053,
@@ -39,7 +39,7 @@ public class MainLayerUI : UIControllerBase {
 
     public override bool HandleMessage(MessageBase msg) {
         switch (msg.msgID) {
-            case 15050:
+            case MsgID.mainscene_refresh:
                 // Asks for a value via 24009; the login menu is shown only when the reply is -999.
                 SendMsg(new EventMessage(24009, (objs) => {
                     int value = (int)objs[0];

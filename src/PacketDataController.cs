@@ -14,7 +14,7 @@ public class PacketDataController : DataControllerBase
     private void Awake()
     {
         // Only these message ids reach HandleMessage; a case for an id missing here never runs.
-        this.msgids = new ushort[] { 18014, 18016, 18017, 18018, 18019,18020,18021,18015};
+        this.msgids = new ushort[] { 18014, MessageCenter.ORDER_INIT_INSTALLPACKET_START, MessageCenter.ORDER_FINISHED_DECOMPRESS, 18018, MessageCenter.ORDER_UPDATE_PACKETRES_TASKPRODUCE,18020,18021,18015};
         RegisterSelf(this, this.msgids);
         ConvertInstance();
 
@@ -35,14 +35,14 @@ public class PacketDataController : DataControllerBase
                 List<PacketResConfig> datas = new List<PacketResConfig>(this.configs.Values);
                 foreach (PacketResConfig data in datas)
                 {
-                    ObjectMessage _sendm = new ObjectMessage(6019, data);
+                    ObjectMessage _sendm = new ObjectMessage(MessageCenter.RESOURCE_PACKET_INIT_INITINSTALLPACKETINFO, data);
                     this.SendMsg(_sendm);
 
                     // Packets tagged 303 get a second notice on 30015 as well as the 6019 one sent
                     // for every packet.
                     if(data.Tags.hasType(303))
                     {
-                        ObjectMessage _sendm2 = new ObjectMessage(30015, data);
+                        ObjectMessage _sendm2 = new ObjectMessage(MsgIDUtils.t_NETWORK_NETPACKETRESCONFIG_DEQUEUE, data);
                         this.SendMsg(_sendm2);
                     }
                 }
@@ -66,7 +66,7 @@ public class PacketDataController : DataControllerBase
                 }
 
                 break;
-            case 18016:
+            case MessageCenter.ORDER_INIT_INSTALLPACKET_START:
                 ObjectMessage _resm = msg as ObjectMessage;
                 PacketVerInfo _packet = _resm.value as PacketVerInfo;
 
@@ -83,7 +83,7 @@ public class PacketDataController : DataControllerBase
                 DBHelper.InsertOrReplacePacketConfigInfo(item);
 
                 break;
-            case 18017:
+            case MessageCenter.ORDER_FINISHED_DECOMPRESS:
                 ObjectMessage msg17 = msg as ObjectMessage;
                 OrderBase order17 = msg17.value as OrderBase;
                 // Orders for packets not in the map are ignored and nothing is written to the
@@ -103,7 +103,7 @@ public class PacketDataController : DataControllerBase
                     DBHelper.InsertOrReplacePacketConfigInfo(this.configs[order.CreatorID]);
                 }
                 break;
-            case 18019:
+            case MessageCenter.ORDER_UPDATE_PACKETRES_TASKPRODUCE:
                 ObjectMessage msg19 = msg as ObjectMessage;
                 OrderBase order19 = msg19.value as OrderBase;
                 if (this.configs.ContainsKey(order19.CreatorID))
@@ -124,7 +124,7 @@ public class PacketDataController : DataControllerBase
                     PacketResConfig config = JsonHelper.ReadPacketResConfig(info.data as string, this.configs[order20.CreatorID]);
                     DBHelper.InsertOrReplacePacketConfigInfo(config);
 
-                    ObjectMessage _sendm = new ObjectMessage(30015, config);
+                    ObjectMessage _sendm = new ObjectMessage(MsgIDUtils.t_NETWORK_NETPACKETRESCONFIG_DEQUEUE, config);
                     this.SendMsg(_sendm);
                 }
                 break;

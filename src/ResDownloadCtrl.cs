@@ -15,7 +15,7 @@ public class ResDownloadCtrl : DownloadCtrlBase
     {
 
         // 3006 and 3010 are registered but have no case, so they fall to default and are ignored.
-        this.RegisterSelf(this, 3001, 3002, 3003, 3004, 3005, 3008, 3006, 3010, 3009, 3007);
+        this.RegisterSelf(this, 3001, 3002, 3003, 3004, 3005, MessageID.DldFinish, MessageID.DldPeopleNumber, 3010, MessageID.DldErr, 3007);
         this.ConvertInstance();
     }
 
@@ -44,7 +44,7 @@ public class ResDownloadCtrl : DownloadCtrlBase
                 this.CreateTask(msg3001.value as DownResTask);
                 break;
 
-            case 3008:
+            case MessageID.DldFinish:
                 ObjectMessage sendProgt = msg as ObjectMessage;
                 ushort ProMsgID = 18041;
                 // WWW and HTTP tasks both report progress on 18041, stream tasks on 18052; unknown
@@ -81,7 +81,7 @@ public class ResDownloadCtrl : DownloadCtrlBase
             case 3005:
                 this.StopAll();
                 break;
-            case 3009:
+            case MessageID.DldErr:
                 ObjectMessage msgerro = msg as ObjectMessage;
                 MessageException exp = new MessageException();
                 exp.errorentry = new ErrorHandleEntry();

@@ -14,7 +14,7 @@ public class SubAppDataController : DataControllerBase {
     void Awake(){
 
         datas = new Dictionary<string, SubAppBean>();
-        this.msgids = new ushort[] { 18082 , 18091 ,18090 ,18088 , 18089,18085,18083,18086,18093,18017,18018, 18019,18087,18094,18075,9003,18092,18078,MessageID.CS_DownSubAppResFiles };
+        this.msgids = new ushort[] { 18082 , MessageID.SUBAPP_OPTION_EVENT ,MessageID.COMMAND_REMOVE_LOCALSUBAPP ,MessageID.CS_RefreshDownLocalList , 18089,18085,18083,18086,18093,MessageCenter.ORDER_FINISHED_DECOMPRESS,18018, MessageCenter.ORDER_UPDATE_PACKETRES_TASKPRODUCE,MessageID.CS_StopDownSubAppReplace,18094,18075,9003,18092,18078,MessageID.CS_DownSubAppResFiles };
         RegisterSelf(this, this.msgids);
         ConvertInstance();
     }
@@ -52,7 +52,7 @@ public class SubAppDataController : DataControllerBase {
                                     item.type = 1;
                                     break;
                             }
-                            SendMsg(new ObjectMessage(15042, item));
+                            SendMsg(new ObjectMessage(MessageID.UPDATE_ADD_SUBAPP, item));
                         }
                         else
                         {
@@ -112,7 +112,7 @@ public class SubAppDataController : DataControllerBase {
                        
                     //免费
                     case 1:
-                        type = 9014;
+                        type = MsgIDUtils.t_NETWORK_GETFREEUSERAPP;
 
                         // One request per id, for example "a,b" sends two 9014 requests, and each
                         // reply is merged on its own.
@@ -128,7 +128,7 @@ public class SubAppDataController : DataControllerBase {
                         break;
                     //付费
                     case 2:
-                        type = 9013;
+                        type = MsgIDUtils.t_NETWORK_GETALLUSERAPP;
 
                         string[] boughtIDs = ExtConfig.APPID.Split(',');
                         for (int i = 0; i < boughtIDs.Length; i++)
@@ -155,7 +155,7 @@ public class SubAppDataController : DataControllerBase {
                 ObjectMessage msg13 = msg as ObjectMessage;
                 this.handleAppinfos(msg13.value as List<AppInfoBean>, SubAppOriginType.import);
                 break;
-            case 18090:
+            case MessageID.COMMAND_REMOVE_LOCALSUBAPP:
                 string appid = ((StringMessage)msg).value;
                 if (this.datas != null && this.datas.ContainsKey(appid))
                 {
@@ -186,7 +186,7 @@ public class SubAppDataController : DataControllerBase {
                     return true;
                 }
                 break;
-            case 18088:
+            case MessageID.CS_RefreshDownLocalList:
                 foreach (SubAppBean item in this.datas.Values)
                     SendMsg(new ObjectMessage(15042, item));
 
@@ -209,7 +209,7 @@ public class SubAppDataController : DataControllerBase {
             case 18092:
                 if (this.datas != null && this.datas.ContainsKey(((StringMessage)msg).value))
                 {
-                    ObjectMessage _sendm92 = new ObjectMessage(15042, this.datas[((StringMessage)msg).value]);
+                    ObjectMessage _sendm92 = new ObjectMessage(MessageID.UPDATE_ADD_SUBAPP, this.datas[((StringMessage)msg).value]);
                     SendMsg(_sendm92);
                 }
                 else
@@ -218,7 +218,7 @@ public class SubAppDataController : DataControllerBase {
                 }
                 break;
             //下载构建作为子应用的包
-            case 18017:
+            case MessageCenter.ORDER_FINISHED_DECOMPRESS:
                 ObjectMessage msg17 = msg as ObjectMessage;
                 OrderBase order17 = msg17.value as OrderBase;
                 // Entry types here follow the packet order states: 18017 gives 6 and 18018 gives
@@ -240,7 +240,7 @@ public class SubAppDataController : DataControllerBase {
                     DBHelper.CreateApp(this.datas[order18.CreatorID]);
                 }
                 break;
-            case 18091:
+            case MessageID.SUBAPP_OPTION_EVENT:
                 string appid18 = ((StringMessage)msg).value;
                 if(this.datas.ContainsKey(appid18))
                 {
@@ -299,7 +299,7 @@ public class SubAppDataController : DataControllerBase {
                         item.intruduction = data;
                     }
 
-                    ObjectMessage _sendm86 = new ObjectMessage(15036, item);
+                    ObjectMessage _sendm86 = new ObjectMessage(MessageID.SUBAPP_TAG_UPDATED, item);
                     SendMsg(_sendm86);
                 }
                 break;
@@ -328,7 +328,7 @@ public class SubAppDataController : DataControllerBase {
                 if (loginBean78.isonlywifi == 1)
                     this.PauseInstallOrder();
                 break;
-            case 18087:
+            case MessageID.CS_StopDownSubAppReplace:
                 this.PauseInstallOrder();
                 break;
             case MessageID.CS_DownSubAppResFiles:
@@ -412,13 +412,13 @@ public class SubAppDataController : DataControllerBase {
         // only the ones in this batch.
         if(this.datas.Count == 0)
         {
-            SendMsg(new MessageBase(15035));
+            SendMsg(new MessageBase(MessageID.SUBAPP_UIUNFEPARED));
             return;
         }
 
         foreach (SubAppBean subinfo in this.datas.Values)
         {
-            this.SendMsg(new ObjectMessage(15042, subinfo));
+            this.SendMsg(new ObjectMessage(MessageID.UPDATE_ADD_SUBAPP, subinfo));
             this.loadSubAppConfig(subinfo);
         }
 
@@ -426,7 +426,7 @@ public class SubAppDataController : DataControllerBase {
 
     public void loadSubAppConfig(SubAppBean data)
     {
-        this.SendMsg(new ObjectMessage(6037, data));
+        this.SendMsg(new ObjectMessage(CoreMsgID.DownlaodSubAppDataOrder, data));
     }
     /// <summary>
     /// Moves every app tagged 3 to type 4 and sends each on 18032.

@@ -53,7 +53,7 @@ public class SubAppMsgUI : UIControllerBase, IPointerDownHandler,IPointerUpHandl
     {
         // 15038 and 15039 have cases below but are not registered here, so those branches run only
         // if they are delivered some other way.
-        msgids = new ushort[3] { 15037,15036,15040};
+        msgids = new ushort[3] { 15037,MessageID.SUBAPP_TAG_UPDATED,15040};
         RegisterSelf(this, msgids);
     }
 
@@ -97,7 +97,7 @@ public class SubAppMsgUI : UIControllerBase, IPointerDownHandler,IPointerUpHandl
             case 15039:  //触发再打开
                 ChangeState(SubAppUITranID.local);
                 break;
-            case 15036:  //子应用数据库更新同步
+            case MessageID.SUBAPP_TAG_UPDATED:  //子应用数据库更新同步
                 ObjectMessage oup1 = msg as ObjectMessage;
                 SubAppBean cloudbean = oup1.value as SubAppBean;
                 // Every tile gets these sync messages; the app id check keeps only the tile they
@@ -214,7 +214,7 @@ public class SubAppMsgUI : UIControllerBase, IPointerDownHandler,IPointerUpHandl
         }
 
         MsgTransction trans=new MsgTransction();
-        trans.AddMessage(new StringMessage(18090, data.appid),new StringMessage(6022,data.appid), new StringMessage(18021, data.appid));
+        trans.AddMessage(new StringMessage(MessageID.COMMAND_REMOVE_LOCALSUBAPP, data.appid),new StringMessage(6022,data.appid), new StringMessage(18021, data.appid));
         trans.onCheck += ()=>
         {trans.allow=false;
             TipsBean bean=new TipsBean();

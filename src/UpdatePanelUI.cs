@@ -15,7 +15,7 @@ public class UpdatePanelUI : PanelUIBehaviour
     {
         msgids = new ushort[]
         {
-            15063,15064,15066,15065
+            15063,MsgID.update_application,15066,15065
         };
         RegisterSelf(this, msgids);
     }
@@ -30,7 +30,7 @@ public class UpdatePanelUI : PanelUIBehaviour
         {
             case 15063:
                 break;
-            case 15064:
+            case MsgID.update_application:
                 ObjectMessage om = (ObjectMessage)msg;
                 // The bean must be set before open and the button wiring, because later handlers
                 // and 15065 read it.
@@ -113,7 +113,7 @@ public class UpdatePanelUI : PanelUIBehaviour
         }
         MsgTransction trans = new MsgTransction();
 
-        trans.AddMessage(new StringMessage(18091, bean.appid),new StringMessage(18030, bean.appid), new ObjectMessage(15047,SubAppPanelTranID.download));
+        trans.AddMessage(new StringMessage(MessageID.SUBAPP_OPTION_EVENT, bean.appid),new StringMessage(18030, bean.appid), new ObjectMessage(MessageID.TERM_PANELACTION_EVENT,SubAppPanelTranID.download));
         // Runs before the queued messages are sent; vetoing sets allow false and passes the same
         // queue to the tip's confirm button.
         trans.onCheck += () => { 
@@ -144,12 +144,12 @@ public class UpdatePanelUI : PanelUIBehaviour
         // Restart clears and re-fetches the sub-app before switching to the download view, so this
         // queue is longer than in startUpdate.
         trans.AddMessage(
-            new StringMessage(18090, bean.appid),
+            new StringMessage(MessageID.COMMAND_REMOVE_LOCALSUBAPP, bean.appid),
             new StringMessage(6022, bean.appid),
             new StringMessage(18021, bean.appid),
             new StringMessage(18031, bean.appid),
             new ObjectMessage(6038, bean),
-            new ObjectMessage(15047,SubAppPanelTranID.download));
+            new ObjectMessage(MessageID.TERM_PANELACTION_EVENT,SubAppPanelTranID.download));
         trans.onCheck += () => {
             DataBase db = new DataBase("userbean");
             UserInfoBean ufb = db.Value as UserInfoBean;

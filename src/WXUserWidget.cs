@@ -42,7 +42,7 @@ public class WXUserWidget : UserWidgetBase
     {
         // Each token reply is stored into user data by a nested request; the refresh token is
         // copied inside that callback.
-        SendMsg(new NetMessage(9008, wxcode, (data) =>
+        SendMsg(new NetMessage(MsgIDUtils.t_NETWORK_WXREQACCESSTOKEN, wxcode, (data) =>
         {
             foreach (var wxat in data as List<ResponseBean.wxAccessTokenBean>)
             {
@@ -71,7 +71,7 @@ public class WXUserWidget : UserWidgetBase
         {
             return;
         }
-        SendMsg(new NetMessage(9009, refreshtoken, (data) => {
+        SendMsg(new NetMessage(MsgIDUtils.t_NETWORK_WXREFRESHTOKEN, refreshtoken, (data) => {
             foreach (var wxata in data as List<ResponseBean.refreshTokenBean>)
             {
                 RequestBean.wxreqUserInfo reqwxinfo = new RequestBean.wxreqUserInfo();
@@ -79,7 +79,7 @@ public class WXUserWidget : UserWidgetBase
                 reqwxinfo.openid = wxata.openid;
                 // The server returns a new refresh token, which replaces the one just used.
                 refreshtoken = wxata.refresh_token;
-                SendMsg(new NetMessage(9010, reqwxinfo, (userdata) =>
+                SendMsg(new NetMessage(MsgIDUtils.t_NETWORK_WXREQUSERINFO, reqwxinfo, (userdata) =>
                 {
                     foreach (var userwxinfo in userdata as List<ResponseBean.wxreqUserInfoBean>)
                     {
@@ -185,7 +185,7 @@ public class WXUserWidget : UserWidgetBase
     void RequsetWX()
     {
         Debug.Log("RequsetWX");
-        SendMsg(new NetMessage(9008, wxcode, (data) => {
+        SendMsg(new NetMessage(MsgIDUtils.t_NETWORK_WXREQACCESSTOKEN, wxcode, (data) => {
             Debug.Log("reqAccessToken finish");
             foreach (var wxata in data as List<ResponseBean.wxAccessTokenBean>)
             {
@@ -194,7 +194,7 @@ public class WXUserWidget : UserWidgetBase
                 reqwxinfo.access_token = wxata.access_token;
                 reqwxinfo.openid = wxata.openid;
                 refreshtoken = wxata.refresh_token;
-                SendMsg(new NetMessage(9010, reqwxinfo, (userdata) =>
+                SendMsg(new NetMessage(MsgIDUtils.t_NETWORK_WXREQUSERINFO, reqwxinfo, (userdata) =>
                 {
                     Debug.Log("reqUserInfo finish");
                     foreach (var userwxinfo in userdata as List<ResponseBean.wxreqUserInfoBean>)
@@ -219,14 +219,14 @@ public class WXUserWidget : UserWidgetBase
         // Login is confirmed before the token refresh replies, so a failed refresh still leaves
         // the user marked as WeChat.
         SendMsg(new ContextMessage(24008, new IntegerMessage(24004, 2)));//登录
-        SendMsg(new NetMessage(9009, refreshtoken, (data) => {
+        SendMsg(new NetMessage(MsgIDUtils.t_NETWORK_WXREFRESHTOKEN, refreshtoken, (data) => {
             foreach (var wxata in data as List<ResponseBean.refreshTokenBean>)
             {
                 RequestBean.wxreqUserInfo reqwxinfo = new RequestBean.wxreqUserInfo();
                 reqwxinfo.access_token = wxata.access_token;
                 reqwxinfo.openid = wxata.openid;
                 refreshtoken = wxata.refresh_token;
-                SendMsg(new NetMessage(9010, reqwxinfo, (userdata) =>
+                SendMsg(new NetMessage(MsgIDUtils.t_NETWORK_WXREQUSERINFO, reqwxinfo, (userdata) =>
                 {
                     foreach (var userwxinfo in userdata as List<ResponseBean.wxreqUserInfoBean>)
                     {

@@ -27,7 +27,7 @@ namespace ObdaZa
             if (task.successful)
             {
                 Debug.Log("decompresstask successful");
-                ObjectMessage msg = new ObjectMessage(18072, task);
+                ObjectMessage msg = new ObjectMessage(OrderMsgID.TaskSucceed, task);
 
                 if (task.next != null)
                 {
@@ -47,7 +47,7 @@ namespace ObdaZa
             }
             else
             {
-                StringMessage msg1 = new StringMessage(18070, task.CreatorID);
+                StringMessage msg1 = new StringMessage(OrderMsgID.TaskError, task.CreatorID);
                 Singleton<ResourceManager>.Instance.SendMsg(msg1);
                 Singleton<ResourceManager>.Instance.UnRegisterRunner(target.id);
             }

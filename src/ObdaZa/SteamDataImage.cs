@@ -19,7 +19,7 @@ namespace ObdaZa
         private void Awake()
         {
             // Only this list is passed to the manager; the base OnDestroy unregisters it.
-            msgids = new ushort[] { 15015, 15016, 15017, 15018, 15020, 15019 };
+            msgids = new ushort[] { 15015, MessageID.CS_ReloadPreviewPicItemListSlide, 15017, 15018, 15020, 15019 };
             RegisterSelf(this, msgids);
             // The id builds the key "<id>@streamdataimage" that matches loaded results to this
             // instance.
@@ -42,7 +42,7 @@ namespace ObdaZa
                 case 15015:
                     break;
 
-                case 15016:
+                case MessageID.CS_ReloadPreviewPicItemListSlide:
                     {
                         StringMessage strmsg = msg as StringMessage;
                         // If the message is not a StringMessage, the previous uri is reloaded.

@@ -46,7 +46,7 @@ namespace ObdaZa
             // The finished task is captured before target.task moves on, so the message reports
             // this task rather than the next one.
             StreamDataTask task = target.task;
-            ObjectMessage msg = new ObjectMessage(3008, task);
+            ObjectMessage msg = new ObjectMessage(MessageID.DldFinish, task);
             if (task.successful)
             {
                 // A chained next task reuses this runner: it takes over runner id and goes back to

@@ -72,7 +72,7 @@ namespace ObdaZa
                         break;
                 }
                 //广播下载失败消息
-                ObjectMessage msg = new ObjectMessage(3009, target.task);
+                ObjectMessage msg = new ObjectMessage(MessageID.DldErr, target.task);
                 Singleton<DownloadManager>.Instance.SendMsg(msg);
 
 

@@ -35,7 +35,7 @@ namespace ObdaZa
             if (task.successful)
             {
 
-                ObjectMessage msg = new ObjectMessage(3008, target.task);
+                ObjectMessage msg = new ObjectMessage(MessageID.DldFinish, target.task);
                 Debug.Log("successful");
                 if (task.next != null)
                 {

@@ -382,7 +382,7 @@ public class LocalVersion
 		}
 		catch (Exception e)
 		{
-			Debug.Log("packet读取失败:" + packetid + " " + e.Message);
+			Debug.Log(e.Message);
 		}
 		
 		if (ret)

@@ -85,9 +85,9 @@ public class DialogTipUI : PanelUIBehaviour {
     }
 
     private System.Collections.IEnumerator _open() {
-        // The panel is opened before waiting, so it is visible while a previous close finishes.
-        base.open(true);
+        // The panel is opened after a previous close has finished, so that close does not hide it again.
         yield return new WaitWhile(() => { return isopen; });
+        base.open(true);
         DOTween.To(
             () => 0f,
             x => GetComponent<CanvasGroup>().alpha = x,

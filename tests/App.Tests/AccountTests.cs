@@ -194,6 +194,12 @@ namespace App.Tests
             Assert.True(TestApp.RunUntil(() => TestApp.Command("tree").Contains("(hidden) DialogTipUI\n")));
             TestApp.Run("click MenuUI/content/userdomain/LogoutButton");
             Assert.True(TestApp.RunUntil(() => TestApp.Command("tree").Contains("    DialogTipUI\n")));
+            // A second logout click on the open dialog closes it and opens it again, touchable.
+            TestApp.Frames(40);
+            TestApp.Run("click MenuUI/content/userdomain/LogoutButton");
+            TestApp.Frames(80);
+            var dialog = GameObject.Find("Canvas/DialogTipUI").GetComponent<CanvasGroup>();
+            Assert.True(dialog.alpha == 1 && dialog.blocksRaycasts);
             Assert.True(InScene("BrowserSceneugui"));
             Assert.Equal("guest", CurrentUser.unionid);
         }

@@ -41,6 +41,8 @@ public class NotifyTipsUI : PanelUIBehaviour
                 var yesbutton = transform.Find("Button");
                 transform.Find("Button/errormsg").GetComponent<Text>().text = bean.message;
                 open();
+                // An earlier tip's listener is removed, so a click sends only this tip's messages.
+                yesbutton.GetComponent<Button>().onClick.RemoveAllListeners();
                 // With yes messages the tip stays until clicked; the click clears its own listener
                 // so the messages go out once. Without them it closes after 2 seconds.
                 if(bean.yesmsgs!=null && bean.yesmsgs.Length>0)

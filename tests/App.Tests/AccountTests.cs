@@ -149,6 +149,21 @@ namespace App.Tests
             Assert.False(InScene("BrowserSceneugui"));
         }
 
+        // Two notify tips with yes messages come before a click: the click sends the shown tip's messages only.
+        [Fact]
+        public void ANotifyTipClickSendsOnlyTheLastTipsMessages()
+        {
+            BootToMenu();
+            TestApp.Command("click MainLayerUI/Panel/GuestLoginButton");
+            Assert.True(TestApp.RunUntil(() => InScene("BrowserSceneugui") && GameObject.Find("Canvas/NotifyTipsUI/Button") != null));
+            var l = new Listener();
+            Singleton<UIManager>.Instance.RegisterMessage(l, 15901, 15902);
+            foreach (ushort id in new ushort[] { 15901, 15902 })
+                MessageCenter.Instance.SendMsg(new ObjectMessage((ushort)WindowMsgID.NotifyMsgTip, new TipsBean { message = "tip", yesmsgs = new[] { new MessageBase(id) } }));
+            TestApp.Run("click Canvas/NotifyTipsUI/Button");
+            Assert.Equal(new ushort[] { 15902 }, l.got);
+        }
+
         [Theory]
         [InlineData("ERR_USER_CANCEL")]
         [InlineData("ERR_AUTH_DENIED")]

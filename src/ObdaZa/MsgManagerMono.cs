@@ -167,9 +167,14 @@ namespace ObdaZa
                                 Debug.Log("message false!");
                                 ThreadsHelper.QueueOnMainThread(() =>
                                 {
-                                    // This exception is thrown later on the main thread, outside
-                                    // the try below, so async failures never reach HandleError.
-                                    throw new MessageException();
+                                    // On the main thread the failure goes to HandleError, as in
+                                    // MsgManagerBase, unless the message is marked ignore.
+                                    if (msg.errorPriority == ErrorPriority.ignore) return;
+                                    MessageException ame = new MessageException();
+                                    ame.errorentry = new ErrorHandleEntry();
+                                    ame.errorentry.errormsg = msg;
+                                    ame.errorentry.errornode = asyncNode;
+                                    HandleError(ame);
                                 });
 
                             }

@@ -84,6 +84,26 @@ namespace App.Tests
             Assert.Equal(expected, string.Join(",", log));
         }
 
+        class MonoManager : MsgManagerMono
+        {
+            public List<string> log;
+            public override bool HandleError(MessageException me) { log.Add("err:" + me.errorentry.errormsg.msgID); return false; }
+        }
+
+        // A failing async listener of a Mono manager reports on the main thread through its HandleError.
+        [Fact]
+        public void AFailingAsyncListenerReachesHandleErrorOnTheMainThread()
+        {
+            Bus();
+            var log = new List<string>();
+            var m = new GameObject("MonoManager").AddComponent<MonoManager>();
+            m.log = log;
+            m.init();
+            m.RegisterMessage(new Listener(log, "a", 1, false), 18902);
+            m.HandleMessage(new MessageBase(18902) { isAsync = true, errorPriority = ErrorPriority.warning });
+            Assert.True(TestApp.RunUntil(() => { ThreadsHelper.Update(); return log.Contains("err:18902"); }));
+        }
+
         class ErrorListener : IMessageListener
         {
             readonly List<string> log;

@@ -96,7 +96,7 @@ public class SubAppPanelOpenState : FSMStateBase
         {
             for (int i = bean.previewImageUrls.Length; i < imgS.Length; i++)
             {
-                GameObject.DestroyImmediate(imgS[i]);
+                GameObject.DestroyImmediate(imgS[i].gameObject);
             }
         }
         // Sent after the children change so the slide list can rebuild from the new item count.

@@ -207,6 +207,13 @@ namespace EzStoryboard.Player
 			}
 
 			LoadJSON(qsc);
+
+			// Start has run before this load ended, so a player that is playing now sends it here.
+			if (playing) {
+				foreach (IMonoEventHandler handler in monoEventHandlers) {
+					handler.Start();
+				}
+			}
 		}
 			
 		// load
@@ -569,8 +576,7 @@ namespace EzStoryboard.Player
 				Load();
 
 			// With autoLoad and autoPlay set and a synchronous load, playing is already true here
-			// and handlers get Start this frame. A "jar:" load finishes later, and Play called
-			// afterwards never sends Start.
+			// and handlers get Start this frame. A "jar:" load finishes later and sends Start itself.
 			if (!playing)
 				return;
 

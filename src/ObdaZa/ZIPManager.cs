@@ -203,14 +203,14 @@ namespace ObdaZa
                 switch (p.type)
                 {
                     case ZipType.lzma:
-                        lzma.doDecompress7zip(p.inpath, p.outpath, p.progess, true, true);
+                        p.state = lzma.LzmaUtilEncode(p.inpath, p.outpath);
                         break;
                     default:
                         break;
                 }
-                // The input is deleted after the call. Exceptions are only logged, and onFinish is
-                // not called here.
-                File.Delete(p.inpath);
+                // The input is deleted once it is compressed. Exceptions are only logged, and
+                // onFinish is not called here.
+                if (p.state == 1) File.Delete(p.inpath);
 
             }
             catch (Exception ex)

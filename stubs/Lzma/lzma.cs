@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using SharpCompress.Archives;
 using SharpCompress.Common;
+using SharpCompress.Compressors.LZMA;
 
 public static class lzma
 {
@@ -35,6 +36,29 @@ public static class lzma
                 return archive.Entries.Where(e => !e.IsDirectory && (fileName == null || e.Key == fileName)).Sum(e => e.Size);
         }
         catch (Exception) { return -1; }
+    }
+
+    // Writes the file LZMA-compressed (.lzma: 5 property bytes, the 8-byte size, the stream); 1 when written, -2 when not.
+    public static int LzmaUtilEncode(string inFile, string outFile)
+    {
+        try
+        {
+            using (var input = File.OpenRead(inFile))
+            using (var output = File.Create(outFile))
+            {
+                var encoder = new LzmaStream(new LzmaEncoderProperties(), false, output);
+                output.Write(encoder.Properties, 0, encoder.Properties.Length);
+                output.Write(BitConverter.GetBytes(input.Length), 0, 8);
+                input.CopyTo(encoder);
+                encoder.Dispose();
+            }
+            return 1;
+        }
+        catch (Exception e)
+        {
+            UnityEngine.Debug.LogWarning("lzma: " + inFile + ": " + e.Message);
+            return -2;
+        }
     }
 
     // Returns 1 when every file is written, -1 when the archive is missing, -2 when it cannot be read or written.

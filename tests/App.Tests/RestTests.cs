@@ -260,5 +260,21 @@ namespace App.Tests
             Assert.NotSame(fresh.AcquireObject<Note>(), fresh.AcquireObject("App.Tests.Note"));
             Assert.IsType<Note>(fresh.AcquireObject("App.Tests.Note"));
         }
+
+        // Compress with lzma writes the archive and then deletes the input; an archive it can't write keeps the input.
+        [Fact]
+        public void CompressWritesTheLzmaArchiveAndThenDeletesTheInput()
+        {
+            Rest.BootToLogin();
+            string dir = Path.Combine(Application.persistentDataPath, "zip"), input = Path.Combine(dir, "a.txt"), output = Path.Combine(dir, "a.lzma");
+            Directory.CreateDirectory(dir);
+            File.WriteAllText(input, new string('a', 5000));
+            ZIPManager.Instance.Compress(ZipType.lzma, input, output, "a", null, false);
+            Assert.True(File.Exists(output) && new FileInfo(output).Length < 5000);
+            Assert.False(File.Exists(input));
+            File.WriteAllText(input, "b");
+            ZIPManager.Instance.Compress(ZipType.lzma, input, Path.Combine(dir, "none", "b.lzma"), "b", null, false);
+            Assert.True(File.Exists(input));
+        }
     }
 }

@@ -161,6 +161,7 @@ public class SubAppMsgUI : UIControllerBase, IPointerDownHandler,IPointerUpHandl
         //状态 删除 
         stateDel.AddTransition((ushort)SubAppUITranID.init, (ushort)SubAppUIID.init);
         stateDel.AddTransition((ushort)SubAppUITranID.cloud, (ushort)SubAppUIID.cloud);
+        stateDel.AddTransition((ushort)SubAppUITranID.local, (ushort)SubAppUIID.local);
         
         
         stateCloud.AddTransition((ushort)SubAppUITranID.download, (ushort)SubAppUIID.download);

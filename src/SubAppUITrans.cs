@@ -370,8 +370,9 @@ public class SubAppUIDelState : FSMStateBase
         target.RegisterSelf(target, MessageID.CS_RelDelState);
     }
     /// <summary>
-    /// On leave the button is given a handler that ends delete mode for every item and then deletes
-    /// this app. Each leave adds one more handler, as the listeners are only cleared on entry.
+    /// On leave the button gets its tap back: it ends delete mode for every item and then selects
+    /// this app (CS_DelApp is the tap's 15044). Each leave adds one more handler, as the listeners
+    /// are only cleared on entry.
     /// </summary>
     public override void DoBeforeLeaving()
     {

@@ -207,6 +207,22 @@ namespace App.Tests
             TestApp.Run("click " + Panel + "title/backButton");
         }
 
+        // Cancel leaves delete mode: the tile is local again, and a tap opens its panel; the app stays installed.
+        [Fact]
+        public void CancelLeavesDeleteModeAndATapOpensThePanel()
+        {
+            BootInstalled();
+            TestApp.Run("tile bookA press");
+            Assert.True(TestApp.RunUntil(() => Tile("bookA").getCurState() == SubAppUIStateID.Del));
+            TestApp.Run("tile bookA release");
+            TestApp.Run("click Canvas/BrowserMainPanelUI/titlePanel/cancle");
+            Assert.True(TestApp.RunUntil(() => Tile("bookA").getCurState() == SubAppUIStateID.Local));
+            Assert.True(Tile("bookA").delmodel.GetComponent<CanvasGroup>().alpha == 0);
+            TestApp.Run("tile bookA click");
+            Assert.True(TestApp.RunUntil(() => DetailPanel.getCurState() == (ushort)SubAppPanelTranID.local && DetailPanel.curAppbean.appid == "bookA"));
+            Assert.NotNull(DBHelper.GetSingleAppByAppID("bookA"));
+        }
+
         [Fact]
         public void LongPressDeleteAndConfirmRemovesFilesAndRecordAndTheTileGoesBackToCloud()
         {

@@ -61,9 +61,8 @@ namespace SubScene
 
                 if (string.IsNullOrEmpty(wwwPath.error))
                 {
-                    // The texture is sized from the downloaded image, then LoadImageIntoTexture
-                    // fills it.
-                    Texture2D texture = new Texture2D(wwwPath.texture.width, wwwPath.texture.height);
+                    // LoadImageIntoTexture sizes the texture to the downloaded image and fills it.
+                    Texture2D texture = new Texture2D(2, 2);
                     wwwPath.LoadImageIntoTexture(texture);
                     coverSprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
 

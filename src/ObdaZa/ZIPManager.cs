@@ -306,13 +306,16 @@ namespace ObdaZa
             {
                 if (ziparams[i].id.Equals(id))
                 {
-                    // The worker thread is destroyed before its output folder is removed. onFinish
-                    // is not called for a stopped task.
+                    // The worker thread is destroyed before this archive's files are removed from
+                    // the output folder, which other archives of a batch share. onFinish is not
+                    // called for a stopped task.
                     ThreadsHelper.DestroyThread(id);
                     string path = ziparams[i].outpath;
-                    if (Directory.Exists(path))
+                    lzma.get7zInfo(ziparams[i].inpath, null, null);
+                    foreach (string file in lzma.ninfo)
                     {
-                        Directory.Delete(path, true);
+                        if (File.Exists(Path.Combine(path, file)))
+                            File.Delete(Path.Combine(path, file));
                     }
                     bool wasStarted = ziparams[i].started;
                     ziparams.Remove(ziparams[i]);

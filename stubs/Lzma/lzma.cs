@@ -1,5 +1,6 @@
 // Stand-in for the lzma (7-Zip) plug-in: real 7z extraction through SharpCompress; progress[0] counts the files written so far.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using SharpCompress.Archives;
@@ -12,6 +13,8 @@ public static class lzma
     public static string persitentDataPath;
     // Number of files (directories left out) found by the last get7zInfo.
     public static int trueTotalFiles;
+    // Names of those files, as the archive holds them, found by the last get7zInfo.
+    public static List<string> ninfo = new List<string>();
 
     // Total unpacked size of the archive's files, or -1 if it cannot be read.
     public static long get7zInfo(string filePath, string tempPath = null, byte[] FileBuffer = null)
@@ -22,10 +25,11 @@ public static class lzma
             {
                 var files = archive.Entries.Where(e => !e.IsDirectory).ToList();
                 trueTotalFiles = files.Count;
+                ninfo = files.Select(e => e.Key).ToList();
                 return files.Sum(e => e.Size);
             }
         }
-        catch (Exception) { trueTotalFiles = 0; return -1; }
+        catch (Exception) { trueTotalFiles = 0; ninfo = new List<string>(); return -1; }
     }
 
     public static long get7zSize(string filePath, string tempPath = null, string fileName = null, byte[] FileBuffer = null)

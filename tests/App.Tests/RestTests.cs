@@ -276,5 +276,20 @@ namespace App.Tests
             ZIPManager.Instance.Compress(ZipType.lzma, input, Path.Combine(dir, "none", "b.lzma"), "b", null, false);
             Assert.True(File.Exists(input));
         }
+
+        // Stopping one archive of a batch removes its own files and keeps what the others put in the shared folder.
+        [Fact]
+        public void StopRemovesOnlyTheStoppedArchivesFiles()
+        {
+            Rest.BootToLogin();
+            string dir = Path.Combine(Application.persistentDataPath, "batch"), kept = Path.Combine(dir, "other.txt");
+            Directory.CreateDirectory(dir);
+            File.WriteAllText(kept, "from another archive");
+            ZIPManager.Instance.Decompress(ZipType.lzma, Path.Combine(TestApp.Repo, "tests", "App.Tests", "Data", "Install", "appB_pages.7z"), dir, "pages", state => { }, false, false);
+            Assert.True(File.Exists(Path.Combine(dir, "appB_android", "pages", "p1.txt")));
+            ZIPManager.Instance.Stop("pages");
+            Assert.False(File.Exists(Path.Combine(dir, "appB_android", "pages", "p1.txt")));
+            Assert.True(File.Exists(kept));
+        }
     }
 }
